@@ -1,0 +1,8 @@
+namespace Clients.BraveNia.Models;
+
+/// <summary>
+/// БС
+/// </summary>
+public class Base : Error
+{
+}

@@ -1,0 +1,10 @@
+namespace Clients.ZendeNix.Models
+{
+    /// <summary>
+    /// Carries only the common result fields.
+    /// </summary>
+    public class CancelResponse : ResponseBase
+    {
+
+    }
+}

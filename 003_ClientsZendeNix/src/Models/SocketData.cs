@@ -1,0 +1,20 @@
+namespace Clients.ZendeNix.Models
+{
+    /// <summary>
+    /// The connection data for the payment callback, returned by Create.
+    /// </summary>
+    public class SocketData
+    {
+        [Newtonsoft.Json.JsonProperty("socket_server")]
+        public string SocketServer { get; set; }
+
+        /// <summary>
+        /// Maps web_socket_server; the property name stays as spelled.
+        /// </summary>
+        [Newtonsoft.Json.JsonProperty("web_socket_server")]
+        public string WebWocketServer { get; set; }
+
+        [Newtonsoft.Json.JsonProperty("access_token")]
+        public string AccessToken { get; set; }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using Ninject;
+using Ninject.Modules;
+
+namespace Plugin.Ixtano.App.DependencyInjection.Modules
+{
+    /// <summary>
+    /// Holds one Ninject kernel built from a module; ResetModule rebuilds it from the module given
+    /// to the constructor.
+    /// </summary>
+    public class NinjectController : IDisposable
+    {
+        public IKernel Kernel { get; private set; }
+        private readonly NinjectModule Module;
+
+        public NinjectController(NinjectModule modul)
+        {
+            Module = modul;
+            ResetModule();
+        }
+
+        public void ResetModule()
+        {
+            // A new kernel replaces the old one without disposing it.
+            Kernel = new StandardKernel(Module);
+        }
+
+        public void SetModule(NinjectModule ninjectModule)
+        {
+            // The module given here is not kept, so a later ResetModule goes back to the
+            // constructor's module.
+            Kernel = new StandardKernel(ninjectModule);
+        }
+
+        #region IDisposable Members
+
+        // Реализация интерфейса IDisposable.
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            // Only the module is disposed, not the kernel.
+            if (disposing)
+                Module?.Dispose();
+        }
+
+        ~NinjectController()
+        {
+            Dispose(false);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,32 @@
+using System.IO;
+using Clients.Ixtano.Models;
+using Plugin.Ixtano.App.Extensions;
+
+namespace Plugin.Ixtano.App.Helpers.Config
+{
+    internal static class IxtanoConfigHelper
+    {
+        private const string ConfigFileName = "ixtano_config.xml";
+
+        /// <summary>
+        /// Never reads the file. It always writes the defaults over any existing file and returns
+        /// them.
+        /// </summary>
+        public static IxtanoConfig Load()
+        {
+            var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            var defaultConfig = IxtanoConfig.Default;
+
+            Save(defaultConfig);
+
+            return defaultConfig;
+        }
+
+        public static void Save(IxtanoConfig config)
+        {
+            var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            string text = config.ToXml();
+            File.WriteAllText(filePath, text);
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using Plugin.ZendeNix.App.Enums;
+using System.Windows;
+using System.Windows.Forms;
+
+namespace Plugin.ZendeNix.App.Helpers
+{
+    /// <summary>
+    /// Работа с окнами WPF
+    /// </summary> 
+    public static class WindowHelper
+    {
+        /// <summary>
+        /// Центрирование окна
+        /// </summary>
+        public static void CenterWindow(System.Windows.Window window, Screen screen = null)
+        {
+            if (screen == null)
+                screen = Screen.PrimaryScreen;
+            
+            // Uses the full screen bounds, not the working area, so the taskbar is not excluded
+            // when centering.
+            var workingWidth = screen.Bounds.Width;
+            var workingHeight = screen.Bounds.Height;
+            var workingHeightTop = screen.Bounds.Top;
+            var workingWidthLeft = screen.Bounds.Left;
+
+            // The window size is converted from WPF units to pixels so it can be subtracted from
+            // pixel bounds. The result is converted back on assignment.
+            var measureToolWindowTop = workingHeightTop + (workingHeight - window.Height.PointsToPixels(Direction.Y)) / 2;
+            var measureToolWindowLeft = workingWidthLeft + (workingWidth - window.Width.PointsToPixels(Direction.X)) / 2;
+                    
+            window.Top = ((int)measureToolWindowTop).PixelsToPoints(Direction.Y);
+            window.Left = ((int)measureToolWindowLeft).PixelsToPoints(Direction.X);
+        }
+
+        /// <summary>
+        /// Заполнение левой области окна
+        /// </summary>
+        public static void LeftWindow(System.Windows.Window window, Screen screen = null)
+        {
+            if (screen == null)
+                screen = Screen.PrimaryScreen;
+            
+            var workingWidth = screen.Bounds.Width;
+            var workingHeight = screen.Bounds.Height;
+
+            // The position comes from the working area, while the height comes from the full
+            // bounds, and the width is half the screen.
+            window.Top = screen.WorkingArea.Location.Y.PixelsToPoints(Direction.Y);
+            window.Left = screen.WorkingArea.Location.X.PixelsToPoints(Direction.X);
+            window.Height  = workingHeight.PixelsToPoints(Direction.Y);
+            window.Width  = (workingWidth/2).PixelsToPoints(Direction.X);
+        }
+
+        /// <summary>
+        /// Преобразования пикселей в Wpf координаты
+        /// </summary>
+        public static double PixelsToPoints(this int pixels, Direction direction)
+        {
+            // The scale is the ratio of the primary screen's WPF work area to its pixel work area.
+            // For example, a 1920-pixel area at 150% scaling is 1280 units wide, so 300 pixels map
+            // to 200 units. The same ratio is used for every screen.
+            return direction == Direction.X
+                ? pixels * SystemParameters.WorkArea.Width / Screen.PrimaryScreen.WorkingArea.Width
+                : pixels * SystemParameters.WorkArea.Height / Screen.PrimaryScreen.WorkingArea.Height;
+        }
+
+        /// <summary>
+        /// Преобразования Wpf координаты в пиксели
+        /// </summary>
+        public static double PointsToPixels(this double wpfPoints, Direction direction)
+        {
+            return direction == Direction.X
+                ? wpfPoints * Screen.PrimaryScreen.WorkingArea.Width / SystemParameters.WorkArea.Width
+                : wpfPoints * Screen.PrimaryScreen.WorkingArea.Height / SystemParameters.WorkArea.Height;
+        }
+    }
+}

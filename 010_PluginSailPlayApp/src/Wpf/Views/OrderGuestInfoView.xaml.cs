@@ -1,0 +1,44 @@
+using System;
+using System.Windows;
+using Plugin.SailPlay.App.Helpers;
+using Plugin.SailPlay.App.Wpf.Base;
+using Plugin.SailPlay.App.Wpf.Helpers;
+using Plugin.SailPlay.App.Wpf.Models;
+using Plugin.SailPlay.App.Wpf.ViewModels;
+using Resto.Front.Api;
+using Resto.Front.Api.UI;
+
+namespace Plugin.SailPlay.App.Wpf.Views
+{
+    /// <summary>
+    /// Логика взаимодействия для OrderGuestInfoView.xaml
+    /// </summary>
+    public partial class OrderGuestInfoView : Window
+    {
+        public BarcodeScanner BarcodeScanner { get; private set; }
+
+        public OrderGuestInfoView()
+        {
+            InitializeComponent();
+
+            CultureHelper.SetLanguageDictionary(this);
+        }
+
+        /// <summary>
+        /// Unlike the registration windows, orderId here is required, not nullable. A null
+        /// operationService falls back to PluginContext.Operations.
+        /// </summary>
+        public static Window Generator(Guid orderId, IViewManager viewManager, Action<Exception> onError,
+            IOperationService operationService)
+        {
+            var view = new OrderGuestInfoView();
+            var model = new OrderGuestInfoModel(orderId, viewManager, onError, operationService ?? PluginContext.Operations);
+            var viewModel = new OrderGuestInfoViewModel();
+            // The scanner is tied to this view and hands scanned codes to the model's
+            // OnBarcodeScanned. It is created with the model, before MvvmFactory builds the
+            // window.
+            view.BarcodeScanner = new BarcodeScanner(view, model.OnBarcodeScanned);
+            return MvvmFactory.CreateWindow(model, viewModel, view);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace Plugin.Test.App.Models
+{
+    /// <summary>
+    /// Local settings stored as XML; the public parameterless constructor is required by
+    /// XmlSerializer.
+    /// </summary>
+    public class Config : IConfig
+    {
+        public Config()
+        {
+
+        }
+        
+        public bool EnableAdvancedLogging { get; set; }
+
+        public Guid MachineId { get; set; }
+    }
+}

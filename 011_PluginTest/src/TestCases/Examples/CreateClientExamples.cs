@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Resto.Front.Api.Data.Brd;
+
+namespace Plugin.Test.TestCases.Examples
+{
+    public static class CreateClientExamples
+    {
+        public static void CreateClientButton(Stack<IDisposable> subscriptions)
+        {
+            subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Создать клиента", CreateClient));
+        }
+
+        /// <summary>
+        /// Menu callback. The Task from the async overload is not awaited, so this catch sees only
+        /// exceptions thrown before its first await.
+        /// </summary>
+        private static void CreateClient((Resto.Front.Api.UI.IViewManager, Resto.Front.Api.IReceiptPrinter) arg)
+        {
+            try
+            {
+                CreateClient(arg.Item1);
+            }
+            catch (Exception e)
+            {
+                Serilog.Log.Error(e, "Неудалось добавить гостя к заказу: {ErrorMessage}", e.Message);
+            }
+        }
+
+        private static async Task CreateClient(Resto.Front.Api.UI.IViewManager vm)
+        {
+            var name = vm.ShowKeyboard("Введите имя");
+            var phone = vm.ShowKeyboard("Введите номер телефона");
+            // The prompts run on the calling thread; only building and submitting the edit session
+            // runs on a pool thread.
+            await Task.Run(() =>
+            {
+                var session = PluginContext.Operations.CreateEditSession();
+                // The single phone entered is stored as the main phone; the new client gets a
+                // fresh Guid.
+                session.CreateClient(Guid.NewGuid(), name, new List<PhoneDto> {new PhoneDto {IsMain = true, PhoneValue = phone}}, null, DateTime.Now);
+                PluginContext.Operations.SubmitChanges(PluginContext.Credentials, session);
+            });
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.UI;
+
+namespace Plugin.Test.TestCases.Examples
+{
+    /// <summary>
+    /// Menu buttons that attach free text to an order and read it back under one shared key.
+    /// </summary>
+    public static class ExternalData
+    {
+        public static void AddOrderExternalData(Stack<IDisposable> subscriptions)
+        {
+            // The key passed here must match the one read at 26, or the read button finds nothing.
+            subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Прицепить к заказу рандомную инфу", args => {
+                var order = GetOrder(args.Item1);
+                var operationContext = PluginContext.Operations.CreateEditSession();
+                // The keyboard prompt runs before the edit session is submitted, so the text is
+                // fixed when the change is sent.
+                operationContext.AddOrderExternalData("nu tipo", args.Item1.ShowKeyboard("введи инфу которую нужно прикрепить к заказу"), true, order);
+                PluginContext.Operations.SubmitChanges(PluginContext.Credentials, operationContext);
+            }));
+
+            subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Прочитать инфу из заказа", args => {
+                var order = GetOrder(args.Item1);
+                var data = PluginContext.Operations.TryGetOrderExternalDataByKey(order, "nu tipo");
+                args.Item1.ShowOkPopup("данные в заказе", data);
+            }));
+        }
+
+        /// <summary>
+        /// Lists only today's orders that are neither closed nor deleted and returns the one the
+        /// user picks from a chooser.
+        /// </summary>
+        public static IOrder GetOrder(IViewManager viewManager)
+        {
+            var notFinnishedOrderList = PluginContext.Operations.GetOrders().Where(item => item.OpenTime.Date == DateTime.Now.Date)
+                .Where(item => item.Status != OrderStatus.Closed)
+                .Where(item => item.Status != OrderStatus.Deleted).ToList();
+            var guestsNames = notFinnishedOrderList.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
+            int guestIndex = viewManager.ShowChooserPopup("Выбор заказа", guestsNames);
+            // The chooser index maps straight onto the filtered list, because both lists are built
+            // in the same order.
+            return notFinnishedOrderList[guestIndex];
+        }
+    }
+}
