@@ -21,7 +21,6 @@ namespace Plugin
         /// </summary>
         public EntryPoint()
         {
-            System.Diagnostics.Debugger.Launch();
             try
             {
                 Awesome.Iiko.ViewSession.ViewSession.Initialize();

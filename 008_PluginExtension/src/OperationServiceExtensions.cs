@@ -6,12 +6,12 @@ namespace Plugin.Extension
     public static class OperationServiceExtensions
     {
         /// <summary>
-        /// nameof(Consts.ProjectName) passes the literal "ProjectName", not the constant's value;
+        /// The notice is titled with the project's name (Consts.ProjectName);
         /// every notice defaults to a five-second timeout when none is given.
         /// </summary>
         public static void AddNotificationMessage(this IOperationService operationService, string message,
             TimeSpan? timeout = null) =>
-            operationService.AddNotificationMessage(message, nameof(Consts.ProjectName), timeout ?? TimeSpan.FromSeconds(5));
+            operationService.AddNotificationMessage(message, Consts.ProjectName, timeout ?? TimeSpan.FromSeconds(5));
 
         /// <summary>
         /// Same title and five-second default as the notification overload; only the severity shown
@@ -19,13 +19,13 @@ namespace Plugin.Extension
         /// </summary>
         public static void AddErrorMessage(this IOperationService operationService, string message,
             TimeSpan? timeout = null) =>
-            operationService.AddErrorMessage(message, nameof(Consts.ProjectName), timeout ?? TimeSpan.FromSeconds(5));
+            operationService.AddErrorMessage(message, Consts.ProjectName, timeout ?? TimeSpan.FromSeconds(5));
 
         /// <summary>
         /// Warning variant with the same title and default timeout.
         /// </summary>
         public static void AddWarningMessage(this IOperationService operationService, string message,
             TimeSpan? timeout = null) =>
-            operationService.AddWarningMessage(message, nameof(Consts.ProjectName), timeout ?? TimeSpan.FromSeconds(5));
+            operationService.AddWarningMessage(message, Consts.ProjectName, timeout ?? TimeSpan.FromSeconds(5));
     }
 }

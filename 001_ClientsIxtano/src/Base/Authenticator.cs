@@ -11,6 +11,11 @@ namespace Clients.Ixtano.Base
         private readonly string _token;
         private readonly ILogger _logger;
 
+        /// <summary>
+        /// Part of the cache key in RestClientExtensions.CachedExecute.
+        /// </summary>
+        internal string Token => _token;
+
         public Authenticator(string token, ILogger logger)
         {
             _token = token;

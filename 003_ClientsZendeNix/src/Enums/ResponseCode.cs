@@ -10,5 +10,9 @@ namespace Clients.ZendeNix.Enums
         /// </summary>
         Error = 0,
         Ok = 1,
+        /// <summary>
+        /// Set by the plug-in itself when the service could not be reached; never sent by the server.
+        /// </summary>
+        NotConnect = -1,
     }
 }

@@ -107,9 +107,9 @@ namespace Clients.SailPlay.Extensions
                 throw new ArgumentNullException(nameof(request));
             }
 
-            // Unspecified is omitted; other values are sent as their numeric enum value rather
+            // None is omitted; other values are sent as their numeric enum value rather
             // than the name.
-            return value == Gender.Unspecified ? request : request.AddParameter(name, ((int)value).ToString());
+            return value == Gender.None ? request : request.AddParameter(name, ((int)value).ToString());
         }
     }
 }

@@ -61,17 +61,14 @@ namespace Plugin.Ixtano.App.Extensions
         }
         
         /// <summary>
-        /// Returns an int despite the name. Null or non-numeric text gives 0, because TryParse
-        /// leaves the result at 0 when it fails.
+        /// Returns an int despite the name, rounded like Convert. Null or an unconvertible value
+        /// gives 0.
         /// </summary>
         public static int TryToUInt32Parse(this object src)
         {
             try
             {
-                if (src == null)
-                    return 0;
-                int.TryParse(src.ToString(), out var result);
-                return result;
+                return src == null ? 0 : Convert.ToInt32(src);
             }
             catch
             {

@@ -5,6 +5,7 @@ namespace Plugin.Ixtano.App.Workers
     using System.Linq;
     using Awesome.Iiko.ViewSession.Extensions;
     using Awesome.Worker.Base;
+    using Plugin.Ixtano.App.Extensions;
     using Plugin.Ixtano.App.Extensions.Click;
     using Plugin.Ixtano.App.Extensions.Order;
     using Plugin.Ixtano.App.Extensions.PayMe;

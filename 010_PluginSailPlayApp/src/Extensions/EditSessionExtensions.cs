@@ -3,6 +3,7 @@ namespace Plugin.SailPlay.App.Extensions;
 using System.Linq;
 
 using Resto.Front.Api;
+using PluginContext = Plugin.SailPlay.PluginContext;
 using Resto.Front.Api.Data.Orders;
 
 public static class EditSessionExtensions

@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 
 using Resto.Front.Api;
+using PluginContext = Plugin.SailPlay.PluginContext;
 
 using Serilog;
 

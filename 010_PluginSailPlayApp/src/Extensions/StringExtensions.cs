@@ -39,5 +39,13 @@ namespace Plugin.SailPlay.App.Extensions
                 }
             }
         }
+
+        /// <summary>
+        /// Null for a null, empty or blank string, else the string itself.
+        /// </summary>
+        public static string NullIfWhiteSpace(this string value)
+        {
+            return string.IsNullOrWhiteSpace(value) ? null : value;
+        }
     }
 }

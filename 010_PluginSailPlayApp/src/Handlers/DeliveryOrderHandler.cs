@@ -36,7 +36,7 @@ namespace Plugin.SailPlay.App.Handlers
 				.Operations
 				.GetOrders(false, false)
 				.Where(item => (item is IDeliveryOrder))
-				.Select(item => item.Id)
+				.Select(item => ((IDeliveryOrder)item).DeliveryId)
 				.ToList();
 
 			_closedOrderIds = PluginContext
@@ -44,13 +44,12 @@ namespace Plugin.SailPlay.App.Handlers
 				.GetOrders(false, false)
 				.Where(item => (item is IDeliveryOrder))
 				.Where(item => item.Status == OrderStatus.Closed)
-				.Select(item => item.Id)
+				.Select(item => ((IDeliveryOrder)item).DeliveryId)
 				.ToList();
 
 			var compositeDisposable = new CompositeDisposable();
 
-			// The filter checks DeliveryId, but the lists are seeded with order Id. An order from
-			// startup therefore matches the filter only if the two values are equal.
+			// The lists hold DeliveryId, so orders present at start-up are not taken for new.
 			compositeDisposable.Add(PluginContext.Notifications.DeliveryOrderChanged
 				.Where(item => !_createdOrderIds.Contains(item.Entity.DeliveryId))
 				.Subscribe(DeliveryOrderChangedHandle));

@@ -10,6 +10,7 @@ using Extensions.Order.SailPlay;
 using Helpers;
 
 using Resto.Front.Api;
+using PluginContext = Plugin.SailPlay.PluginContext;
 
 using Serilog;
 

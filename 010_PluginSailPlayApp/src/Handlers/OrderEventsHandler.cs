@@ -9,6 +9,7 @@ using Extensions.Order.Mts;
 using Extensions.Order.SailPlay;
 
 using Resto.Front.Api;
+using PluginContext = Plugin.SailPlay.PluginContext;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Security;

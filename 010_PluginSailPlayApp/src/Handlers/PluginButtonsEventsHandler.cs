@@ -6,10 +6,9 @@ using System.Reactive.Disposables;
 using Extensions;
 
 using Resto.Front.Api;
+using PluginContext = Plugin.SailPlay.PluginContext;
 
 using Serilog;
-
-using Xceed.Wpf.Toolkit;
 
 /// <summary>
 /// Adds the loyalty button to the order editor and, when enabled in the config, a premium

@@ -8,6 +8,7 @@ namespace Plugin.SailPlay.App.Helpers
     using Plugin.SailPlay.App.Validators;
     using Plugin.SailPlay.App.Wpf.Views;
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.UI;
     using System;
@@ -77,6 +78,9 @@ namespace Plugin.SailPlay.App.Helpers
 
             if (status == Clients.MtsPremium.Enum.PremiumStatus.Success)
             {
+                // The link's id is the premium card that SendToMts reports the closed order for.
+                order.SetPremiumClientId(BonusLinkHelper.GetGuidFromLink(link), os);
+
                 if (vm == null)
                 {
                     PluginContext.Operations.AddWarningMessage(CultureHelper.GetCultureString("string_mts_bonus_applied"), TimeSpan.FromSeconds(6));

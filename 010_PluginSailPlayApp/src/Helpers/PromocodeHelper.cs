@@ -15,7 +15,7 @@ namespace Plugin.SailPlay.App.Helpers
         /// </summary>
         /// <param name="promocodeString">Номер промо-кода</param>
         /// <param name="phone">Номер телефона гостя</param>
-        public static PromocodeStatus CheckPromocode(string promocodeString, string phone = null)
+        public static PromocodeStatus CheckPromocode(this string promocodeString, string phone = null)
         {
             var promocodesResult = PluginContext.PromocodeClient.SearchPromocode(promocodeString, new KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.Phone, phone));
             if (promocodesResult == null || promocodesResult.StatusCode == 0)

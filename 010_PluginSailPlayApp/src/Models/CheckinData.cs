@@ -57,7 +57,7 @@ namespace Plugin.SailPlay.App.Models
                     .GetUserTags(new KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.Phone, UserPhone))
                     .Data;
                 // Only flag events that belong to both chains and campaigns count as guest tags.
-                if (guestTags?.Status == ResponceStatus.ok)
+                if (guestTags?.Status == ResponceStatus.Ok)
                     return guestTags
                         .Events
                         .Where(item => item.Kind == "flag" && item.IsChainsEvent && item.IsCampaignsEvent)
@@ -79,8 +79,8 @@ namespace Plugin.SailPlay.App.Models
                 var marketingActionsResponceContent = PluginContext.UserClient.GetMarketingActions(UserPhone)?.Data;
                 var guestTags = PluginContext.UserClient.GetUserTags(UserPhone)?.Data;
                 if (marketingActionsResponceContent != null
-                    && marketingActionsResponceContent.Status == ResponceStatus.ok
-                    && guestTags?.Status == ResponceStatus.ok)
+                    && marketingActionsResponceContent.Status == ResponceStatus.Ok
+                    && guestTags?.Status == ResponceStatus.Ok)
                     return marketingActionsResponceContent
                         .MarketingActions
                         .Where(item => item.Attributes.ContainsKey("type"))
@@ -106,7 +106,7 @@ namespace Plugin.SailPlay.App.Models
                     .UserClient
                     .GetUserActionsBalance(new KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.Phone, UserPhone))
                     .Data;
-                if (actionsBalanceResponceContent?.Status == ResponceStatus.ok)
+                if (actionsBalanceResponceContent?.Status == ResponceStatus.Ok)
                 {
                     return actionsBalanceResponceContent
                         .MarketingActionInfo
@@ -164,7 +164,7 @@ namespace Plugin.SailPlay.App.Models
             {
                 var guestData = GetSailPlayUserData();
                 // History is returned only for an ok response, and otherwise an empty list.
-                if (guestData?.Status == ResponceStatus.ok)
+                if (guestData?.Status == ResponceStatus.Ok)
                 {
                     return guestData.History;
                 }
@@ -334,7 +334,7 @@ namespace Plugin.SailPlay.App.Models
             try
             {
                 var result = PluginContext.UserClient.GetMarketingActions(UserPhone).Data;
-                if (result?.Status == ResponceStatus.ok)
+                if (result?.Status == ResponceStatus.Ok)
                 {
                     return result
                         .MarketingActions
@@ -404,7 +404,7 @@ namespace Plugin.SailPlay.App.Models
             try
             {
                 var userAttributes = PluginContext.UserClient.GetUserAttributes(UserPhone)?.Data;
-                if (userAttributes?.Status != ResponceStatus.ok)
+                if (userAttributes?.Status != ResponceStatus.Ok)
                     return Enumerable.Empty<Product>();
                 if (userAttributes.Result == null)
                     return Enumerable.Empty<Product>();

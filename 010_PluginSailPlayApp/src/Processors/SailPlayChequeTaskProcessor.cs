@@ -13,7 +13,6 @@ using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Print;
 using Resto.Front.Api.Data.Security;
-using Resto.Front.Api.Devices;
 using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 using Serilog;
@@ -165,7 +164,7 @@ namespace Plugin.SailPlay.App.Processors
                     device);
                 // Cheque tasks that are not tied to an order get the default result, so nothing is
                 // added to the receipt.
-                if (chequeTask?.OrderId == default)
+                if (chequeTask == null || chequeTask.OrderId == Guid.Empty)
                     return default;
 
                 var order = PluginContext.Operations.GetOrderById(chequeTask.OrderId);

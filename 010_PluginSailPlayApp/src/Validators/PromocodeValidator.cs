@@ -20,8 +20,10 @@ namespace Plugin.SailPlay.App.Validators
             _phone = phone;
 
             // The string must be 3 to 10 characters long and not empty, and only then is it
-            // checked against the programme; only an Applied status counts as valid.
+            // checked against the programme (the rule stops at the first failure); only an
+            // Applied status counts as valid.
             RuleFor(item => item)
+                .Cascade(CascadeMode.Stop)
                 .Length(3, 10)
                 .NotEmpty()
                 .NotNull()

@@ -76,7 +76,7 @@ namespace Plugin.Ixtano.App.Extensions.Click
                 if (product is null)
                 {
                     var productResto = PluginContext.Operations.GetProductById(productId);
-                    PluginContext.Operations.AddErrorMessage("Не удалось найти данные по товару {ProductName}", productResto.Name);
+                    PluginContext.Operations.AddErrorMessage($"Не удалось найти данные по товару {productResto.Name}");
                     throw new FiscalizationException();
                 }
 

@@ -83,10 +83,11 @@ namespace Plugin.Ixtano.App.Extensions.Order
                         }
                         case Resto.Front.Api.Data.Kitchen.IKitchenOrderCompoundItem compoundItem:
                         {
-                            var modifiers = compoundItem.CommonModifiers?
-                                .SelectMany(сommonModifier => compoundItem.PrimaryComponent?.Modifiers
+                            var modifiers = (compoundItem.CommonModifiers
                                     ?? new List<Resto.Front.Api.Data.Kitchen.IKitchenOrderModifierItem>())
-                                .SelectMany(сommonModifier => compoundItem.SecondaryComponent?.Modifiers
+                                .Concat(compoundItem.PrimaryComponent?.Modifiers
+                                    ?? new List<Resto.Front.Api.Data.Kitchen.IKitchenOrderModifierItem>())
+                                .Concat(compoundItem.SecondaryComponent?.Modifiers
                                     ?? new List<Resto.Front.Api.Data.Kitchen.IKitchenOrderModifierItem>());
                             return modifiers;
                         }

@@ -22,7 +22,7 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
         {
             try
             {
-                order.ToDetail(Clients.PayMe.Enums.ReceiptType.Sale);
+                order.ToDetail(Clients.PayMe.Enums.ReceiptType.Pay);
                 return true;
             }
             catch (FiscalizationException)
@@ -36,7 +36,7 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
             }
         }
 
-        public static ReceiptDetail ToDetail(this IOrder order, Clients.PayMe.Enums.ReceiptType receiptType)
+        public static ReceiptDetail ToDetail(this IOrder order, Clients.PayMe.Enums.ReceiptType receiptType = Clients.PayMe.Enums.ReceiptType.Pay)
         {
             // ToList forces the lazy item projections to run here, so a FiscalizationException
             // from a missing product surfaces from this call.
@@ -66,7 +66,7 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
                     var productResto = PluginContext.Operations.GetProductById(productId);
                     // GetProductById is used only to get a display name for the error shown to the
                     // cashier.
-                    PluginContext.Operations.AddErrorMessage("Не удалось найти данные по товару {ProductName}", productResto.Name);
+                    PluginContext.Operations.AddErrorMessage($"Не удалось найти данные по товару {productResto.Name}");
                     throw new FiscalizationException();
                 }
 

@@ -9,12 +9,13 @@ namespace Plugin.Ixtano.App.Helpers.Config
         private const string ConfigFileName = "ixtano_config.xml";
 
         /// <summary>
-        /// Never reads the file. It always writes the defaults over any existing file and returns
-        /// them.
+        /// Reads the file when it exists; otherwise writes the defaults to it and returns them.
         /// </summary>
         public static IxtanoConfig Load()
         {
             var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            if (File.Exists(filePath))
+                return File.ReadAllText(filePath).FromXml<IxtanoConfig>();
             var defaultConfig = IxtanoConfig.Default;
 
             Save(defaultConfig);

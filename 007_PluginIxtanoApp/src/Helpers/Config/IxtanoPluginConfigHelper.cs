@@ -14,6 +14,8 @@ namespace Plugin.Ixtano.App.Helpers.Config
         public static IxtanoPluginConfig Load()
         {
             var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            if (File.Exists(filePath))
+                return File.ReadAllText(filePath).FromXml<IxtanoPluginConfig>();
             var config = IxtanoPluginConfig.Default;
             Save(config);
             return config;

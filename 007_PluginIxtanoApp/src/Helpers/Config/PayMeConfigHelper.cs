@@ -14,6 +14,8 @@ namespace Plugin.Ixtano.App.Helpers.Config
         public static PayMeConfig Load()
         {
             var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
+            if (File.Exists(filePath))
+                return File.ReadAllText(filePath).FromXml<PayMeConfig>();
             var config = PayMeConfig.Default;
             Save(config);
             return config;

@@ -6,6 +6,7 @@ namespace Plugin.Ixtano.App.Processors.PayMe
     using Plugin.Ixtano.App.Extensions.Order;
     using Plugin.Ixtano.App.Extensions.PayMe;
     using Plugin.Ixtano.App.Processors.Base;
+    using Polly;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Data.Payments;
     using Resto.Front.Api.Exceptions;

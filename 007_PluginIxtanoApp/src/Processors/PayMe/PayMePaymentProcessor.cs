@@ -277,8 +277,8 @@ namespace Plugin.Ixtano.App.Processors.PayMe
                 if (refundResponse?.Data?.Result?.Receipt is { } receipt)
                 {
                     // The refund counts as done only when the cancelled receipt comes back in the
-                    // Failed state; any other state fails the return.
-                    if (receipt.State == ReceiptState.Failed)
+                    // Canceled state; any other state fails the return.
+                    if (receipt.State == ReceiptState.Canceled)
                     {
                         return;
                     }

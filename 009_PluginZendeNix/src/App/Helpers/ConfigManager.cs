@@ -112,9 +112,10 @@ namespace Plugin.ZendeNix.App.Helpers
                 return zendeNixConfig;
             }
 
-            // Defaults used only when config.json is absent. PosKey is not loaded in this case.
+            // Defaults used only when config.json is absent; the saved register key is still read.
             return new ZendeNixConfig
             {
+                PosKey = PosKeyLoad(),
                 MachineToken = "",
                 Server = "https://tester.example/",
                 ApiKey = "YOUR_API_KEY",

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Awesome.Iiko.ViewSession.Helpers;
+using Clients.ZendeNix.Enums;
 using Clients.ZendeNix.Models;
 using Clients.ZendeNix.Payment;
 using Resto.Front.Api;
@@ -102,9 +103,7 @@ namespace Plugin.ZendeNix.App.Processors
                         var screen = ScreenHelper.GetScreen(item => !item.Primary);
                         if (screen != null)
                         {
-                            PluginContext.ViewControllerSecond.ShowView(() =>
-                                BlackGuestPopupView.Generator()
-                            );
+                            PluginContext.ViewControllerSecond.ShowView(BlackGuestPopupView.Generator);
                         }
                     }
                     catch (Exception ex)
@@ -198,11 +197,11 @@ namespace Plugin.ZendeNix.App.Processors
                 result = PluginContext.PaymentClient.Return(requestMachine.SaleToken);
                 if (result is null)
                     throw new PaymentActionFailedException("Нет доступа к ZendeNix. Возврат средств неудается выполнить.");
-                if (result.Code != ResponseCode.Successfully)
+                if (result.Code != ResponseCode.Ok)
                 {
                     // A transaction that is already refunded counts as success, so repeating a
                     // refund does not block the cancellation.
-                    if (result.CodeError == ResponseCodeError.TrxAlreadyInStateStatusRefund)
+                    if (result.CodeError == ResponseCodeError.OperationInReturnStatus)
                     {
                         Log.Information("Операция уже в статусе возврата.");
                         try
@@ -218,7 +217,7 @@ namespace Plugin.ZendeNix.App.Processors
 
                     // A transaction the service does not know is also treated as done. Manual
                     // payments may have no record there.
-                    if (result.CodeError == ResponseCodeError.TrxNotFound)
+                    if (result.CodeError == ResponseCodeError.OperationNotFound)
                     {
                         Log.Information("Операция не найдена.");
                         try

@@ -56,19 +56,8 @@ namespace Plugin.SailPlay.App.DependencyInjection.Modules
         {
             Kernel.Bind<IPluginConfig>().ToMethod(context =>
             {
-                // The configuration is fixed in code here, not read from a file, and is built once
-                // on first resolve.
-                PluginConfig pluginConfig = new PluginConfig
-                {
-                    IsEnabledExtendedLogging = true,
-                    UpdateServer = "https://plugin.update.example",
-                    EnabledMtsPremium = true,
-                    EnabledBonusWriteOff = false,
-                    SailPlayServer = "http://sailplay.ru",
-                    PinCode = 5449,
-                    StoreDepartmentId = 76234,
-                    StoreDepartmentKey = 93957247
-                };
+                // The configuration is read from the plug-in's settings files, once on first resolve.
+                PluginConfig pluginConfig = PluginConfigHelper.Load();
 
                 try
                 {
@@ -98,14 +87,9 @@ namespace Plugin.SailPlay.App.DependencyInjection.Modules
 
         private void MtsClientsLoad()
         {
-            IMtsConfig mtsConfig = new MtsConfig
-            {
-                Server = "https://api.mts.ru",
-                AuthorizationToken = "<MTS_AUTHORIZATION_TOKEN>"
-            };
-            // The MTS config object is created while the module loads, and every resolve returns
-            // that same instance.
-            Kernel.Bind<IMtsConfig>().ToMethod(context => mtsConfig).InSingletonScope();
+            // The MTS config is read from its settings file on first resolve (the configurator saves
+            // it there), and every resolve returns that same instance.
+            Kernel.Bind<IMtsConfig>().ToMethod(context => MtsConfigHelper.Load()).InSingletonScope();
             Kernel.Bind<IPremiumClient>().ToMethod(context => new PremiumClient(PluginContext.MtsConfig, PluginContext.AppCache)).InSingletonScope();
         }
 

@@ -9,7 +9,7 @@ namespace Plugin.SailPlay.App.Helpers.Config
 		/// The numeric and id settings are turned into strings because the client config holds only
 		/// text.
 		/// </summary>
-		public static SailPlayConfig ToSailPlayConfig(IPluginConfig config)
+		public static SailPlayConfig ToSailPlayConfig(this IPluginConfig config)
 		{
 			return new SailPlayConfig
 			{

@@ -2,6 +2,7 @@ using Plugin.SailPlay;
 using Plugin.SailPlay.App.DependencyInjection.Controllers;
 using Plugin.SailPlay.App.Helpers;
 using Resto.Front.Api;
+using PluginContext = Plugin.SailPlay.PluginContext;
 using Resto.Front.Api.Attributes.JetBrains;
 using Resto.Front.Api.Data.Organization;
 using Resto.Front.Api.Data.Orders;

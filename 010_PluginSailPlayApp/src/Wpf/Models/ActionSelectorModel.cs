@@ -5,10 +5,11 @@ namespace Plugin.SailPlay.App.Wpf.Models
 
     // Project.
     using Base;
-    using Extensions;
-    using Extensions.Order.SailPlay;
-    using Helpers;
+    using Plugin.SailPlay.App.Extensions;
+    using Plugin.SailPlay.App.Extensions.Order.SailPlay;
+    using Plugin.SailPlay.App.Helpers;
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.UI;
     using Views;
 

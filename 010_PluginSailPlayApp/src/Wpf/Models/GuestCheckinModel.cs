@@ -10,10 +10,11 @@ namespace Plugin.SailPlay.App.Wpf.Models
     // Project.
     using Base;
     using Clients.SailPlay.Enums;
-    using Extensions;
-    using Extensions.Order.SailPlay;
-    using Helpers;
+    using Plugin.SailPlay.App.Extensions;
+    using Plugin.SailPlay.App.Extensions.Order.SailPlay;
+    using Plugin.SailPlay.App.Helpers;
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.UI;
     using Validators;
@@ -351,7 +352,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 var userData = PluginContext.UserClient?.GetUserInfo(new KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.Phone, Phone))?.Data;
 
                 // Проверка на корректность полученного ответа.
-                if (userData == null || userData.Status != SailPlayResponceStatus.OK)
+                if (userData == null || userData.Status != ResponceStatus.Ok)
                 {
                     // Выводит сообщение об ошибке.
                     PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_phone_number_info"), Phone));
@@ -370,7 +371,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 var userData = PluginContext.UserClient?.GetUserInfo(new KeyValuePair<Clients.SailPlay.Params.UserIdParam, object>(Clients.SailPlay.Params.UserIdParam.Card, CardNumber))?.Data;
 
                 // Проверка на корректность полученного ответа.
-                if (userData == null || userData.Status != SailPlayResponceStatus.OK)
+                if (userData == null || userData.Status != ResponceStatus.Ok)
                 {
                     // Выводит сообщение об ошибке.
                     PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_get_user_card_number_info"), CardNumber));

@@ -12,10 +12,11 @@ namespace Plugin.SailPlay.App.Wpf.Models
     // Project.
     using Base;
     using Clients.SailPlay.Models;
-    using Extensions;
-    using Extensions.Order.SailPlay;
+    using Plugin.SailPlay.App.Extensions;
+    using Plugin.SailPlay.App.Extensions.Order.SailPlay;
     using global::Plugin.SailPlay.App.Helpers;
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.UI;
     using Clients.SailPlay.Params;
 
@@ -321,7 +322,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             var userData = PluginContext.UserClient?.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone))?.Data;
 
             // Проверка на корректность полученного ответа.
-            if (userData == null || userData.Status != SailPlayResponceStatus.OK)
+            if (userData == null || userData.Status != ResponceStatus.Ok)
             {
                 // Выводит сообщение об ошибке.
                 PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_failed_to_get_information_about_user_number"), _phone));
@@ -329,7 +330,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             }
 
             // Убирает не определенный пол.
-            Gender = userData.Sex == Gender.Undef ? Gender.Female : userData.Sex;
+            Gender = userData.Sex == Gender.None ? Gender.Female : userData.Sex;
 
             // Сохраняeм данные о пользователе.
             FirstName = userData.FirstName;
@@ -363,7 +364,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     })?.Data;
 
             // Проверка на корректность полученного ответа.
-            if (userData == null || userData.Status != SailPlayResponceStatus.OK)
+            if (userData == null || userData.Status != ResponceStatus.Ok)
             {
                 // Выводит сообщение об ошибке.
                 PluginContext.Operations.AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_save_user_data"));

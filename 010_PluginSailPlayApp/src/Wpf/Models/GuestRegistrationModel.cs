@@ -10,6 +10,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
     using Clients.SailPlay.Params;
 
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.UI;
 
     using Plugin.SailPlay.App.Extensions;
@@ -371,7 +372,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     // Reaching this line means the request itself succeeded. Only a response
                     // status of Success counts as an existing guest, so null data or any other
                     // status is treated as "not found".
-                    bool isUserFound = content?.Status == ResponceStatus.Success;
+                    bool isUserFound = content?.Status == ResponceStatus.Ok;
 
                     // A card number that fails validation, including an empty one, means "no
                     // card". The branches below cover the four found/card combinations.
@@ -390,7 +391,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                                     { UserIdParam.Phone, _phone }
                                 }).Data;
 
-                        if (content?.Status != ResponceStatus.Success)
+                        if (content?.Status != ResponceStatus.Ok)
                         {
                             PluginContext.Operations
                                 .AddErrorMessage(
@@ -414,7 +415,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                                 { UserIdParam.PhoneOrCard, _cardNumber }
                             }).Data;
 
-                        if (content?.Status == ResponceStatus.Success)
+                        if (content?.Status == ResponceStatus.Ok)
                             PluginContext.Operations
                                 .AddNotificationMessage(
                                     CultureHelper.GetCultureString("string_guest_registered_successfully"));
@@ -436,7 +437,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                                     { UserIdParam.PhoneOrCard, _cardNumber }
                                 }).Data;
 
-                        if (mergingNewGuest?.Status != ResponceStatus.Success)
+                        if (mergingNewGuest?.Status != ResponceStatus.Ok)
                         {
                             PluginContext.Operations
                                 .AddErrorMessage(CultureHelper.GetCultureString("string_account_has_not_been_created"));
@@ -449,7 +450,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                             new KeyValuePair<FromUserParam, object>(FromUserParam.Card, _cardNumber),
                             new KeyValuePair<ToUserParam, object>(ToUserParam.Phone, _phone)).Data;
 
-                        if (content?.Status != ResponceStatus.Success)
+                        if (content?.Status != ResponceStatus.Ok)
                         {
                             PluginContext.Operations
                                 .AddErrorMessage(

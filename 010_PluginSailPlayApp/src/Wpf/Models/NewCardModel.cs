@@ -10,6 +10,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
     using Clients.SailPlay.Params;
 
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.UI;
     using Resto.Front.Api.Data.Orders;
 
@@ -354,7 +355,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
 
                     Clients.SailPlay.Models.UserData content = user.Data;
 
-                    bool isUserFound = content?.Status == ResponceStatus.Success;
+                    bool isUserFound = content?.Status == ResponceStatus.Ok;
 
                     // A card can only be issued to a guest who already has an account for this
                     // phone.
@@ -377,7 +378,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                             { UserIdParam.PhoneOrCard, _cardNumber }
                         }).Data;
 
-                    if (content?.Status != ResponceStatus.Success)
+                    if (content?.Status != ResponceStatus.Ok)
                     {
                         PluginContext.Operations
                             .AddErrorMessage(string.Format(
@@ -392,7 +393,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         new KeyValuePair<FromUserParam, object>(FromUserParam.Card, _cardNumber),
                         new KeyValuePair<ToUserParam, object>(ToUserParam.Phone, _phone)).Data;
 
-                    if (content?.Status != ResponceStatus.Success)
+                    if (content?.Status != ResponceStatus.Ok)
                     {
                         PluginContext.Operations
                             .AddErrorMessage(
@@ -412,7 +413,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                             new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone));
                         content = user.Data;
 
-                        if (content?.Status != ResponceStatus.Success)
+                        if (content?.Status != ResponceStatus.Ok)
                         {
                             PluginContext.Operations
                                 .AddErrorMessage(string.Format(

@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
-using Plugin.SailPlay.App.Extensions.Order.SailPlay.CalcData;
 using Plugin.SailPlay.App.Helpers;
-using Plugin.SailPlay.App.Helpers.ContextHelper;
 using Plugin.SailPlay.App.Models;
 using Plugin.SailPlay.App.Wpf.Base;
 using Plugin.SailPlay.App.Wpf.Extensions;
@@ -1219,19 +1217,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         return;
                     }
 
-                    // First throws when no product has this number; the catch below logs it and
-                    // leaves the collection unchanged.
-                    var product = PluginContext.Operations.GetAllProducts().First(item => item.Number == "545454");
-
-                    FavoriteProductCollection = new ObservableCollection<Product>(new List<Product> 
-                        { 
-                            new Product() 
-                            {
-                                Id = product.Id.ToString(),
-                                Name = product.Name, 
-                                Price  = product.Price
-                            } 
-                        });
+                    FavoriteProductCollection = new ObservableCollection<Product>(CheckinData.GetFavoriteProducts());
 
                 }
                 catch (Exception ex)

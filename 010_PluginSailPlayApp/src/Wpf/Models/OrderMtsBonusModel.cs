@@ -1,4 +1,3 @@
-using Clients.SailPlay.Responses.Models;
 using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Wpf.Base;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
@@ -72,10 +71,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         // The helper is passed the current order state looked up by id, not a
                         // cached instance, so edits made elsewhere are seen.
                         var isSuccess = BarcodeScannedHelper.OnBonusLinkScanned(
-                            value: value,
+                            link: value,
                             order: PluginContext.Operations.GetOrderById(_orderId),
-                            operationService: _operationService,
-                            isPayment: null);
+                            os: _operationService,
+                            vm: null);
                         
                         if (isSuccess)
                         {

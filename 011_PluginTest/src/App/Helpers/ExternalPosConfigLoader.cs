@@ -17,7 +17,7 @@ namespace Plugin.Test.App.Helpers
                        {
                            Login = "<login>",
                            Password = "<password>",
-                           Port = 7001,
+                           Port = 5080,
                            Server = "127.0.0.1"
                        };
 	    } 

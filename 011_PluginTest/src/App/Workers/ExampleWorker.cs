@@ -1,4 +1,5 @@
 using System;
+using Awesome.Worker.Base;
 using Serilog;
 
 namespace Plugin.Test.App.Workers

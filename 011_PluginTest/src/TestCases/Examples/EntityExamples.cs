@@ -176,7 +176,7 @@ namespace Plugin.Test.TestCases.Examples
                 // The file name is the stage text as it stands, and a second save under the same
                 // name overwrites the earlier file. Characters that are invalid in file names end
                 // up in the catch.
-                File.WriteAllText($"{path}\\{name}.json", JsonConvert.SerializeObject(obj, settings));
+                File.WriteAllText(Path.Combine(path, $"{name}.json"), JsonConvert.SerializeObject(obj, settings));
             }
             catch (Exception ex)
             {

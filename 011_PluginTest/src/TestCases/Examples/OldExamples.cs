@@ -79,7 +79,7 @@ namespace Plugin.Test.TestCases.Examples
                     // Only users of type Position are exported.
                     var usersList = PluginContext.Operations.GetUsers().Where(item => item.Type == UserType.Position);
                     // Each export overwrites the previous file of the same name.
-                    File.WriteAllText($@"{dataPath}\Список сотрудников.json", JsonConvert.SerializeObject(usersList, setting));
+                    File.WriteAllText(Path.Combine(dataPath, "Список сотрудников.json"), JsonConvert.SerializeObject(usersList, setting));
                     PluginContext.Operations.AddNotificationMessage("Список офиков выгружен", "Sample", TimeSpan.FromSeconds(2));
                 }
                 catch (Exception e)
@@ -92,7 +92,7 @@ namespace Plugin.Test.TestCases.Examples
                 try
                 {
                     var productsList = PluginContext.Operations.GetAllProducts();
-                    File.WriteAllText($@"{dataPath}\Список блюд.json", JsonConvert.SerializeObject(productsList, setting));
+                    File.WriteAllText(Path.Combine(dataPath, "Список блюд.json"), JsonConvert.SerializeObject(productsList, setting));
                     PluginContext.Operations.AddNotificationMessage("Список блюд выгружен", "Sample", TimeSpan.FromSeconds(2));
                 }
                 catch (Exception e)

@@ -1,6 +1,5 @@
 using Plugin.Ixtano.App.Wpf.Base;
 using QRCoder;
-using QRCoder.Xaml;
 using System.Windows.Media;
 
 namespace Plugin.Ixtano.App.Wpf.Models.GuestScreen

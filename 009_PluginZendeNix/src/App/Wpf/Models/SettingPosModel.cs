@@ -155,7 +155,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 if(result == null)
                     throw new Exception("Некорректный ответ");
 
-                if (result?.CodeError == ResponseCodeError.OK)
+                if (result?.CodeError == ResponseCodeError.None)
                 {
                     // Copied before the dispatcher work clears NameNewPos, so the notification
                     // shows the name that was created.

@@ -262,7 +262,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 return;
             }
 
-            if (response.Code == ResponseCode.Success)
+            if (response.Code == ResponseCode.Ok)
             {
                 // IsCreated marks that a remote payment exists; only then does a cancel send the
                 // cancel and refund requests.
@@ -282,9 +282,9 @@ namespace Plugin.ZendeNix.App.Wpf.Models
 
                 Log.Information("[OS version] minor: {minor}, major: {major}", windowsVersion.Minor, windowsVersion.Major);
 
-                // When the reported OS version fails this test, no polling is started and the
-                // payment can only be confirmed with the manual check button.
-                if (windowsVersion.Major < 6 || windowsVersion.Major >= 6 && windowsVersion.Minor < 2)
+                // On systems older than 6.2 no polling is started and the payment can only be
+                // confirmed with the manual check button.
+                if (windowsVersion.Major < 6 || (windowsVersion.Major == 6 && windowsVersion.Minor < 2))
                 {
                     PopupText = "Автоматическая проверка платежа недоступна, используйте\n кнопку \"Проверить статус оплаты\"";
                 }
@@ -344,7 +344,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                                         return new CheckPaymentResponse()
                                         {
                                             Code = ResponseCode.NotConnect,
-                                            CodeError = ResponseCodeError.NoError,
+                                            CodeError = ResponseCodeError.None,
                                             Error = ex.Message,
                                             Result = false
                                         };
@@ -355,7 +355,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 }
                 ShowGuestPaymentView();
             }
-            else if (response.CodeError != ResponseCodeError.NoError)
+            else if (response.CodeError != ResponseCodeError.None)
             {
                 Log.Information("Ошибка ZendeNix: [{RespCodeError}] {RespError}", (int)response.CodeError, response.Error);
 

@@ -5,6 +5,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
     using System.Runtime.Remoting;
     using Clients.SailPlay.Models;
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Data.Payments;
     using Resto.Front.Api.Editors;
@@ -75,7 +76,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
                 var calcData = order.GetMarketingActionCalcData();
                 operationService = operationService ?? PluginContext.Operations;
 
-                if (!(calcData?.Status == Clients.SailPlay.Enums.ResponceStatus.OK))
+                if (!(calcData?.Status == Clients.SailPlay.Enums.ResponceStatus.Ok))
                 {
                     return order;
                 }

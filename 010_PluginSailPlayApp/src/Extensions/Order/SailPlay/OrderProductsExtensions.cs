@@ -5,6 +5,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
     using System.Windows.Threading;
     using Helpers;
     using Resto.Front.Api;
+    using PluginContext = Plugin.SailPlay.PluginContext;
     using Resto.Front.Api.Data.Assortment;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Editors.Stubs;

@@ -71,7 +71,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 // The order is flagged only on an OK status; any other status or a null response
                 // leaves it unflagged, so a later call sends it again.
-                if (respponce?.Data?.Status == ResponceStatus.OK)
+                if (respponce?.Data?.Status == ResponceStatus.Ok)
                 {
                     order.AsSendedToSailPlay();
                 }
@@ -164,7 +164,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 // Same rule as the other overload: only an OK status marks the order, so failed
                 // sends are retried on the next close event.
-                if (responce?.Data?.Status == ResponceStatus.OK)
+                if (responce?.Data?.Status == ResponceStatus.Ok)
                 {
                     order.AsSendedToSailPlay();
                 }
