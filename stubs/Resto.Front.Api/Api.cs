@@ -407,7 +407,7 @@ namespace Resto.Front.Api.Exceptions
     public class EntityModifiedException : Exception { }
     public class EntityNotFoundException : Exception { }
     public class ConstraintViolationException : Exception { }
-    public class LicenseRestrictionException : Exception { }
+    public class LicenseRestrictionException : Exception { public LicenseRestrictionException() { } public LicenseRestrictionException(string message) : base(message) { } }
     public class PaymentActionCancelledException : Exception { public PaymentActionCancelledException() { } public PaymentActionCancelledException(string message) : base(message) { } }
     public class PaymentActionFailedException : Exception { public PaymentActionFailedException() { } public PaymentActionFailedException(string message) : base(message) { } }
     public class AuthenticationException : Exception { public AuthenticationException(string message) : base(message) { } }

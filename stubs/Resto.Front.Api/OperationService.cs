@@ -60,7 +60,7 @@ namespace Resto.Front.Api.Stand
         private IDisposable RefuseLicence(string what)
         {
             _terminal.Show($"[licence] регистрация {what}: сервер лицензий отказал");
-            throw new LicenseRestrictionException();
+            throw new LicenseRestrictionException($"Регистрация {what}: сервер лицензий отказал");
         }
 
         // ---- UI hooks ----

@@ -10,7 +10,7 @@
 // ixtano/    (001 Ixtano; settings MenuUrl = OrganizationUrl = {BaseUrl}ixtano/)
 //   GET  api/v1/products        "Authorization: Bearer ixtano-menu-token"         → {success, products[{productId, classCode, name, barcode, units}]}
 //   GET  api/v1/organizations   "Authorization: Bearer ixtano-organization-token" → {success, organizations[{id, inn, name}]}; bad token → 401 {success:false}
-//   seeded: products 7b3d4a10-0000-4000-8000-00000000000{1,2,3} (Плов, Чай, Лепёшка); organisation 5e2f6c20-0000-4000-8000-000000000001 (inn 301234567)
+//   seeded: products d0000000-0000-0000-0000-00000000000{1,2,3} (the terminal's products 1001–1003); organisation 5e2f6c20-0000-4000-8000-000000000001 (inn 301234567)
 // bravenia/  (002 BraveNia; connect URL {BaseUrl}bravenia/connect, ApiUrl {BaseUrl}bravenia/)
 //   POST connect                {registration_token:"bravenia-registration-token", terminal_id} → {access_token (new), api_url}; else 422 {registration_token|terminal:{type,key,message}}
 //   GET  orders/{iiko id}       "Authorization: Bearer bravenia-access-token" (or one from connect) → the order; unknown id → 404; bad token → 401
@@ -33,6 +33,7 @@
 //   POST api/v2/users/{add,info,update,merge,tags/list,attributes/get-values-by-user,custom-vars/add}, api/v2/marketing-actions/{list,balance,calc/light},
 //        api/v2/purchases/new, api/v1/purchases/delete ("Purchase not found"), api/v2/sender/messages/send/sms-code → {status, sms_code}
 //   GET  api/v2/promocodes/{info,search,list-for-user}?number=&user_phone= (no token)
+//   seeded departments: 1001 / sailplay-department-key, 1002 / 10021002 (the plug-in's numeric key)
 //   seeded: guest 79000000001 / card 1000000001 (500 points, tag and subscription, favourite dishes), card-only guest 1000000002 (100 points),
 //        promocodes PROMO10 (10 %) and OLDCODE (can not be applied), calc 700001; earn 5 % of the price paid, spend up to 50 % of a cart
 // click/     (012 Click; Server {BaseUrl}click/) HTTP basic "301:click-secret-key" (merchant user id : secret key), service_id 101, merchant_id 201

@@ -13,6 +13,7 @@ using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Data.Print;
 using Resto.Front.Api.Data.Security;
+using Resto.Front.Api.Devices;
 using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 using Serilog;

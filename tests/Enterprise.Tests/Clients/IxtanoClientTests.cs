@@ -10,7 +10,7 @@ namespace Enterprise.Tests.Clients
 {
     public class IxtanoClientTests
     {
-        private static readonly Guid Pilaf = Guid.Parse("7b3d4a10-0000-4000-8000-000000000001");
+        private static readonly Guid MangoShake = Guid.Parse("d0000000-0000-0000-0000-000000000001");
 
         [Fact]
         public void MenuAndOrganisationComeWithTheirOwnTokens()
@@ -26,8 +26,8 @@ namespace Enterprise.Tests.Clients
             var menu = new MenuItemsClient(config, Serilog.Core.Logger.None);
 
             Assert.Equal(3, menu.GetMenuItems().Count());
-            Assert.Equal("10202001001000000", menu.GetProduct(Pilaf).Ikpu);
-            Assert.Single(menu.GetProduct(new List<Guid> { Pilaf, Guid.NewGuid() }));
+            Assert.Equal("10202001001000000", menu.GetProduct(MangoShake).Ikpu);
+            Assert.Single(menu.GetProduct(new List<Guid> { MangoShake, Guid.NewGuid() }));
             Assert.Equal("301234567", new OrganizationClient(config, Serilog.Core.Logger.None).GetOrganization().Inn);
 
             // Each service takes only its own token; a refused request gives an empty result.

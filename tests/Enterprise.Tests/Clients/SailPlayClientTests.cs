@@ -60,7 +60,7 @@ namespace Enterprise.Tests.Clients
             using var host = ServicesHost.Start();
             var purchases = new PurchaseClient(Config(host));
             var users = new UserClient(Config(host));
-            var cart = new Dictionary<int, Product> { { 1, new Product { Sku = "7b3d4a10-0000-4000-8000-000000000001", Price = 200, Quantity = 1 } } };
+            var cart = new Dictionary<int, Product> { { 1, new Product { Sku = "d0000000-0000-0000-0000-000000000001", Price = 200, Quantity = 1 } } };
 
             var calc = purchases.Calc(new Dictionary<CalcParam, object> { { CalcParam.Cart, cart }, { CalcParam.PromoCode, new[] { "PROMO10" } }, { CalcParam.Verbose, 1 } }, ByPhone).Data.Cart;
             Assert.Equal(180, calc.Positions.Single().NewPrice);

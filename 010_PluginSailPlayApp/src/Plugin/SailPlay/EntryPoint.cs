@@ -21,7 +21,6 @@ namespace Plugin.SailPlay
             try
             {
                 Log.Logger = new LoggerConfiguration()
-                    .MinimumLevel.Debug()
                     .WriteTo.Sink(new IikoSink(null))
                     .CreateLogger();
 

@@ -6,6 +6,7 @@ using Plugin.SailPlay.App.DependencyInjection.Modules;
 using Plugin.SailPlay.App.Interfaces;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Security;
+using Resto.Front.Api.Extensions;
 using System;
 using Awesome.Iiko.ViewSession;
 using Clients.BraveNia.Interfaces;
