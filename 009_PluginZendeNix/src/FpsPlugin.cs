@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Plugin.ZendeNix.App.Helpers;
+using Plugin.Extension.LogEventSinks;
 using Resto.Front.Api;
 using Serilog;
 

@@ -34,10 +34,13 @@
 //   bool DeleteOrder(Guid orderId)            fires BeforeDeleteOrder (cancel by throwing → false), status Deleted
 //   void OpenOrder(Guid orderId)              opens the order in the editor (ScreenChanged with IOrderEditScreen)
 //   void CloseOrderEditor()                   leaves the editor (ScreenChanged with a non-order screen)
-//   void PressButton(string caption)          a plug-ins menu button, or an order-edit button (needs an open order)
+//   void PressButton(string caption, int occurrence = 1)   a plug-ins menu button, or an order-edit button (needs an open
+//                                              order); occurrence picks among buttons of one caption (menu ones first)
 //   bool ScanBarcode(string barcode)          barcode scanned in the order editor (needs an open order); true = a plug-in handled it
 //   void OpenCafeSession() / CloseCafeSession()   fire CafeSessionOpening / CafeSessionClosing
 //   IDeliveryOrder AddDeliveryOrder(string phone, params string[] productNumbers)   fires DeliveryOrderChanged and OrderChanged
+//   IDeliveryOrder AddDeliveryOrder(string phone, string[] productNumbers, string originName, Guid? deliveryId = null)
+//                                              the same with its origin (null = "Call-центр") and delivery id (null = a new one)
 //   void ChangeCulture(string cultureName)    fires CurrentCultureChanged
 //   IOrder GetOrder(Guid orderId); IOrder LastOrder   snapshots (LastOrder = the order created last, null = none)
 //   string ShowOrder(Guid orderId)            the order as text
@@ -306,12 +309,14 @@ namespace Resto.Front.Api.Stand
                 RecordPrint(print.Kind, print.OrderId, print.Text);
         }
 
-        /// Pays the order with its payments (all processed), prints the items not yet printed, status Closed.
+        /// Pays the order with its payments (all processed; what they leave to pay is paid in cash, as the
+        /// test plug-in's example expects of PayOrder after part prepayments), prints the items not yet printed, status Closed.
         internal void CloseCore(Order order)
         {
             RequireNew(order);
-            if (order.PaymentsSum < order.ResultSum)
-                throw new ConstraintViolationException();
+            var left = order.ResultSum - order.PaymentsSum;
+            if (left > 0)
+                order.PaymentItems.Add(new PaymentItem { Id = Guid.NewGuid(), Sum = left, Type = Data.PaymentTypes.First(p => p.Kind == PaymentTypeKind.Cash) });
             PrintToKitchen(order, order.ProductItems.Select(i => i.Id).ToList());
             foreach (var payment in order.PaymentItems)
                 payment.IsProcessed = true;

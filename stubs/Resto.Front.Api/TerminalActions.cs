@@ -91,15 +91,7 @@ namespace Resto.Front.Api.Stand
 
         public IOrder CloseOrder(Guid orderId)
         {
-            var cash = Data.PaymentTypes.First(p => p.Kind == PaymentTypeKind.Cash);
-            var closed = ChangeOrder(orderId, true, order =>
-            {
-                RequireNew(order);
-                var left = order.ResultSum - order.PaymentsSum;
-                if (left > 0)
-                    order.PaymentItems.Add(new PaymentItem { Id = Guid.NewGuid(), Sum = left, Type = cash });
-                CloseCore(order);
-            });
+            var closed = ChangeOrder(orderId, true, CloseCore);
             Show($"[order] заказ №{closed.Number} закрыт");
             if (CurrentOrderId == orderId)
                 CloseOrderEditor();
@@ -162,22 +154,26 @@ namespace Resto.Front.Api.Stand
             Notifications.ScreenChangedSubject.Fire(new OtherScreen { Name = "Orders" });
         }
 
-        public void PressButton(string caption)
+        /// Presses the plug-in button with this caption (the occurrence-th one when several share it; plug-ins menu
+        /// buttons first, then order-edit buttons, each in the order they were added).
+        public void PressButton(string caption, int occurrence = 1)
         {
-            Action<(UI.IViewManager vm, IReceiptPrinter printer)> menuCallback;
-            Action<(IOrder order, IOperationService os, UI.IViewManager vm)> editCallback;
+            Action<(UI.IViewManager vm, IReceiptPrinter printer)> menuCallback = null;
+            Action<(IOrder order, IOperationService os, UI.IViewManager vm)> editCallback = null;
             lock (Sync)
             {
-                menuCallback = MenuButtons.FirstOrDefault(b => b.Caption == caption).Callback;
-                editCallback = EditButtons.FirstOrDefault(b => b.Caption == caption).Callback;
+                var menu = MenuButtons.Where(b => b.Caption == caption).Select(b => b.Callback).ToList();
+                var edit = EditButtons.Where(b => b.Caption == caption).Select(b => b.Callback).ToList();
+                if (occurrence >= 1 && occurrence <= menu.Count) menuCallback = menu[occurrence - 1];
+                else if (occurrence > menu.Count && occurrence <= menu.Count + edit.Count) editCallback = edit[occurrence - menu.Count - 1];
             }
-            Show($"[button] нажата: {caption}");
+            Show($"[button] нажата: {caption}" + (occurrence == 1 ? "" : $" #{occurrence}"));
             if (menuCallback != null)
                 menuCallback((ViewManager, ReceiptPrinter));
             else if (editCallback != null)
                 editCallback((GetOrder(CurrentOrderId ?? throw new InvalidOperationException("Кнопка экрана заказа: нет открытого заказа")), EditorOperations, ViewManager));
             else
-                throw new ArgumentException($"Нет кнопки «{caption}». Кнопки: {string.Join("; ", PluginMenuButtons.Concat(OrderEditButtons))}");
+                throw new ArgumentException($"Нет кнопки «{caption}» #{occurrence}. Кнопки: {string.Join("; ", PluginMenuButtons.Concat(OrderEditButtons))}");
         }
 
         public bool ScanBarcode(string barcode)
@@ -204,7 +200,9 @@ namespace Resto.Front.Api.Stand
             Show("[session] кассовая смена закрыта");
         }
 
-        public IDeliveryOrder AddDeliveryOrder(string phone, params string[] productNumbers)
+        public IDeliveryOrder AddDeliveryOrder(string phone, params string[] productNumbers) => AddDeliveryOrder(phone, productNumbers, null);
+
+        public IDeliveryOrder AddDeliveryOrder(string phone, string[] productNumbers, string originName, Guid? deliveryId = null)
         {
             var products = (productNumbers ?? new string[0]).Select(Data.FindProductByNumber).ToList();
             DeliveryOrder order;
@@ -213,12 +211,12 @@ namespace Resto.Front.Api.Stand
                 order = (DeliveryOrder)NewOrder(new DeliveryOrder
                 {
                     Id = Guid.NewGuid(),
-                    DeliveryId = Guid.NewGuid(),
+                    DeliveryId = deliveryId ?? Guid.NewGuid(),
                     ExpectedDeliverTime = DateTime.Now.AddHours(1),
                     Phone = phone,
                     OrderType = new OrderType { OrderServiceType = OrderServiceType.DeliveryByCourier },
                     Client = Data.Clients.FirstOrDefault(c => c.Phones.Any(p => p.Value == phone)),
-                    OriginName = "Call-центр",
+                    OriginName = originName ?? "Call-центр",
                 }, null);
                 order.GuestItems.Add(new GuestItem { Id = Guid.NewGuid(), Name = "Гость 1" });
                 if (order.Client != null) order.Customers.Add(order.Client.Id);

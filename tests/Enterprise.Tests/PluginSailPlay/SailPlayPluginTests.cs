@@ -144,6 +144,41 @@ namespace Enterprise.Tests.PluginSailPlay
         }
 
         [Fact]
+        public void BraveNiaDeliveryIsSentOnCloseWithItsCheckinId()
+        {
+            var order = _terminal.AddDeliveryOrder(Guest, new[] { "1001" }, "EVO", new Guid("9c1e8b30-0000-4000-8000-000000000001"));
+            WaitFor(() => Get(order.Id).GetCalcIdData() == 700001);
+            Assert.Equal(700001UL, Get(order.Id).GetCalcIdData());
+
+            _terminal.CloseOrder(order.Id);
+            WaitFor(() => Get(order.Id).IsSendedToSailPlay());
+
+            // The calc's 300 earn the calc's guest 5 %.
+            Assert.Equal(500 + 15, Guests(Guest).Points.Confirmed);
+        }
+
+        [Fact]
+        public void DeletingABraveNiaDeliveryDeletesItsPurchaseAndIsRefusedWithoutSailPlay()
+        {
+            var order = _terminal.AddDeliveryOrder(Guest, new[] { "1001" }, "EVO");
+            // The stand-in deletes only open orders, so the purchase the close would send is sent here.
+            Get(order.Id).SendToSailPlay(700001, Guest);
+            Assert.Equal(500 + 15, Guests(Guest).Points.Confirmed);
+
+            Assert.True(_terminal.DeleteOrder(order.Id));
+            Assert.Equal(500, Guests(Guest).Points.Confirmed);
+
+            order = _terminal.AddDeliveryOrder(Guest, new[] { "1001" }, "EVO");
+            _services.Dispose();
+            // The client retries 25 times 25 s apart; the waits are skipped. The refusal's popup
+            // text needs WPF under Mono, so the refusal reaches here as that error.
+            Polly.Utilities.SystemClock.Sleep = (time, token) => { };
+            try { Record.Exception(() => _terminal.DeleteOrder(order.Id)); }
+            finally { Polly.Utilities.SystemClock.Reset(); }
+            Assert.Equal(OrderStatus.New, Get(order.Id).Status);
+        }
+
+        [Fact]
         public void ScannedBonusLinkSetsTheMtsStatusAndCard()
         {
             var order = NewOrder("1001");

@@ -17,7 +17,7 @@ namespace Plugin.Test.App.Helpers
                        {
                            Login = "<login>",
                            Password = "<password>",
-                           Port = 5080,
+                           Port = 7001,
                            Server = "127.0.0.1"
                        };
 	    } 
