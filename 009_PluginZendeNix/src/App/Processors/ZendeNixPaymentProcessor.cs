@@ -103,7 +103,9 @@ namespace Plugin.ZendeNix.App.Processors
                         var screen = ScreenHelper.GetScreen(item => !item.Primary);
                         if (screen != null)
                         {
-                            PluginContext.ViewControllerSecond.ShowView(BlackGuestPopupView.Generator);
+                            PluginContext.ViewControllerSecond.ShowView(() =>
+                                BlackGuestPopupView.Generator()
+                            );
                         }
                     }
                     catch (Exception ex)
