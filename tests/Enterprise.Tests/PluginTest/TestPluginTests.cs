@@ -83,9 +83,14 @@ namespace Enterprise.Tests.PluginTest
             Assert.Contains(T.Popups, p => p.Contains("данные в заказе: инфа"));
 
             Choose(order);
+            T.EnqueueAnswer("Мария");
+            T.PressButton("Добавить гостя", 2);
+            Assert.Contains(T.GetOrder(order.Id).Guests, g => g.Name == "Мария");
+
+            Choose(order);
             T.EnqueueAnswer(0);
             T.PressButton("Удалить гостя");
-            Assert.Empty(T.GetOrder(order.Id).Guests);
+            Assert.Single(T.GetOrder(order.Id).Guests);
 
             T.PressButton("Выгрузить список офиков");
             T.PressButton("Выгрузить список блюд");
@@ -101,6 +106,9 @@ namespace Enterprise.Tests.PluginTest
             T.OpenOrder(order.Id);
             T.PressButton("Добавить рандомное блюдо");
             WaitFor(() => T.ShowOrder(order.Id).Contains("Манго Шейк"));
+            T.PressButton("Добавить гостя", 3);
+            var client = T.Operations.TryGetClientByPhone(T.Credentials, "70000000000");
+            WaitFor(() => ((Resto.Front.Api.Stand.Entities.Order)T.GetOrder(order.Id)).CustomerIds.Contains(client.Id));
             T.PressButton("Добавить рандомный параметр");
             WaitFor(() => T.Operations.TryGetOrderExternalDataByKey(order, "key") != null);
             T.PressButton("Посмотреть рандомный параметр");
