@@ -147,6 +147,25 @@ namespace Enterprise.Tests.PluginZendeNix
             Assert.Equal(key, PluginContext.ZendeNixConfig.PosKey);
         }
 
+        [Fact]
+        public void WaitPaymentCreatesThePaymentAndPollsIt()
+        {
+            // Confirming (OnPaymentCompleted) calls Dispatcher.Invoke(Action), which Mono's WindowsBase lacks: built, not run.
+            using (new FpsPlugin())
+            {
+                var order = _terminal.AddProduct(_terminal.CreateOrder().Id, "1003");
+                var model = new WaitPaymentPopupModel(order, 450m, _terminal.PointOfSale, _terminal.Operations, _terminal.ViewManager, null, null, null);
+                Assert.True(model.IsCreated);
+                // Under Mono the OS version is the kernel's: below 6.2 the model leaves the check to the cashier's button.
+                var version = Environment.OSVersion.Version;
+                if (version.Major < 6 || (version.Major == 6 && version.Minor < 2))
+                    Assert.StartsWith("Автоматическая проверка платежа недоступна", model.PopupText);
+                else
+                    WaitFor(() => _terminal.LogLines.Any(line => line.Message.StartsWith("Автоматически подтвердить оплату не удалось")));
+                model.OnClose();
+            }
+        }
+
         private string PaidByGuest(decimal sum)
         {
             var created = PluginContext.PaymentClient.Create(sum, new List<OrderItem>());
