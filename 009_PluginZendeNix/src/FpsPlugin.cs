@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Plugin.Extension.LogEventSinks;
+using Plugin.Extension.Extensions;
 using Resto.Front.Api;
 using Serilog;
 
@@ -21,7 +21,7 @@ namespace Plugin.ZendeNix
             {
                 Log.Logger = new LoggerConfiguration()
                     .MinimumLevel.Information()
-                    .WriteTo.Sink(new IikoSink(null))
+                    .WriteTo.IikoSink()
                     .CreateLogger();
 
                 Awesome.Iiko.ViewSession.ViewSession.Initialize();

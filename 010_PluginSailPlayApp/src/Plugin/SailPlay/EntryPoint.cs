@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using Plugin.Extension.LogEventSinks;
+using Plugin.Extension.Extensions;
 using Resto.Front.Api;
 using Serilog;
 
@@ -21,7 +21,7 @@ namespace Plugin.SailPlay
             try
             {
                 Log.Logger = new LoggerConfiguration()
-                    .WriteTo.Sink(new IikoSink(null))
+                    .WriteTo.IikoSink()
                     .CreateLogger();
 
                 PluginContext.Initialize();
