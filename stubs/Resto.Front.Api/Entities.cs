@@ -198,7 +198,7 @@ namespace Resto.Front.Api.Stand.Entities
         public IProduct Product { get; set; }
         public decimal Amount { get; set; }
         public decimal Price { get; set; }
-        public decimal ResultSum => Deleted ? 0m : Amount * Price + Modifiers.Sum(m => m.ResultSum);
+        public decimal ResultSum => Deleted ? 0m : Amount * Price;
         public List<ModifierItem> Modifiers { get; set; } = new List<ModifierItem>();
         public IReadOnlyList<IOrderModifierItem> AssignedModifiers => Modifiers.Where(m => !m.Deleted).ToList();
 
@@ -234,7 +234,7 @@ namespace Resto.Front.Api.Stand.Entities
         public IReadOnlyList<IOrderGuestItem> Guests => GuestItems.ToList();
         public IReadOnlyList<IOrderRootItem> Items => ProductItems.Where(i => !i.Deleted).ToList();
         public IReadOnlyList<IPaymentItem> Payments => PaymentItems.ToList();
-        public decimal ResultSum => ProductItems.Sum(i => i.ResultSum);
+        public decimal ResultSum => ProductItems.Where(i => !i.Deleted).Sum(i => i.ResultSum + i.Modifiers.Sum(m => m.ResultSum));
         public decimal ProcessedPaymentsSum => PaymentItems.Where(p => p.IsProcessed).Sum(p => p.Sum);
         public decimal PaymentsSum => PaymentItems.Sum(p => p.Sum);
 

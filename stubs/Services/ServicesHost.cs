@@ -19,7 +19,9 @@
 //            errors come as HTTP 200 {code:0, CodeError} (the client retries a return 25×25 s on an HTTP error)
 //   GET  api/s1/accounts         → [{name, key, active}] (seeded POS key "zendenix-pos-key", limit 3 POS)
 //   POST api/s1/account/create   {name} → {code:1, name, key, active}; over the limit → {code:0, CodeError:412}
-//   POST api/s1/operation/create {cost, expire_in, items, pos_key} → {code:1, qrKey (the guest's pay URL), sale_token}; unknown POS → CodeError 411
+//   POST api/s1/operation/create {cost, expire_in, items, pos_key} → {code:1, qrKey (the guest's pay URL), sale_token,
+//        data_socket {socket_server, web_socket_server, access_token}}; unknown POS → CodeError 411
+//   websocket web_socket_server (ws://127.0.0.1:{own port}/): send {sale_token} → {sale_token, result, data_pay} once that operation is paid (at once if it is)
 //   GET  operation/result?sale_token= → {code:1, status 0 pending|1 paid|2 canceled|3 returned, result null|true|false, data_pay}; unknown → 101; expired → 102
 //   POST api/s1/operation/cancel {pos_key} → cancels that POS's last operation if pending, else CodeError 101
 //   POST api/s1/operation/return {sale_token} → paid → returned; returned already → 103; unknown → 101; not paid → 102
@@ -144,6 +146,11 @@ public sealed class ServicesHost : IDisposable
         }
         catch (ObjectDisposedException)
         {
+        }
+
+        foreach (var service in _services.Values.OfType<IDisposable>())
+        {
+            service.Dispose();
         }
     }
 

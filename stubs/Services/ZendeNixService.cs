@@ -1,24 +1,42 @@
 // Stands in for the ZendeNix fast-payment service (client 003_ClientsZendeNix): accounts with their cash registers
-// (POS), payment operations, and the page the guest's phone opens from the QR code to pay.
+// (POS), payment operations, the page the guest's phone opens from the QR code to pay, and the pay-callback
+// websocket on 127.0.0.1 (a raw handshake over a TcpListener: Mono's HttpListener accepts no websockets).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace Services;
 
-public sealed class ZendeNixService : Service
+public sealed class ZendeNixService : Service, IDisposable
 {
     // status of an operation
     private const int Pending = 0, Paid = 1, Canceled = 2, Returned = 3;
 
     private readonly List<Account> _accounts;
-    private readonly Dictionary<string, Operation> _operations = new Dictionary<string, Operation>();
+    private readonly ConcurrentDictionary<string, Operation> _operations = new ConcurrentDictionary<string, Operation>();
+    private readonly TcpListener _socketListener = new TcpListener(IPAddress.Loopback, 0);
+    // sale token → the sockets subscribed to its pay notice; also the lock of every socket write
+    private readonly Dictionary<string, List<Stream>> _subscribers = new Dictionary<string, List<Stream>>();
+    private readonly List<TcpClient> _connections = new List<TcpClient>();
 
     public ZendeNixService(JToken data)
     {
         _accounts = data["accounts"].ToObject<List<Account>>();
+        _socketListener.Start();
+        new Thread(AcceptSockets) { IsBackground = true }.Start();
     }
+
+    private int SocketPort => ((IPEndPoint)_socketListener.LocalEndpoint).Port;
 
     public override string Prefix => "zendenix";
 
@@ -70,7 +88,8 @@ public sealed class ZendeNixService : Service
                 Expires = DateTime.UtcNow.AddSeconds((int?)request.Json["expire_in"] is int seconds && seconds > 0 ? seconds : 300)
             };
             _operations[operation.SaleToken] = operation;
-            return Json(new { code = 1, CodeError = 0, qrKey = ServiceUrl + "pay/" + operation.SaleToken, sale_token = operation.SaleToken });
+            var dataSocket = new { socket_server = $"http://127.0.0.1:{SocketPort}/", web_socket_server = $"ws://127.0.0.1:{SocketPort}/", access_token = Guid.NewGuid().ToString("N") };
+            return Json(new { code = 1, CodeError = 0, qrKey = ServiceUrl + "pay/" + operation.SaleToken, sale_token = operation.SaleToken, data_socket = dataSocket });
         }
 
         if (request.Is("GET", "operation/result"))
@@ -85,16 +104,7 @@ public sealed class ZendeNixService : Service
                 sale_token = operation.SaleToken,
                 status = operation.Status,
                 result = operation.Status == Pending ? (bool?)null : operation.Status == Paid,
-                data_pay = operation.Status == Pending ? null : new
-                {
-                    start_cost = operation.Cost,
-                    cost = operation.Cost,
-                    tips = 0,
-                    cashback_spend = 0,
-                    cashback_client = 0,
-                    eqv = operation.Cost,
-                    total_cost = operation.Cost
-                }
+                data_pay = operation.Status == Pending ? null : DataPay(operation)
             });
         }
 
@@ -127,7 +137,140 @@ public sealed class ZendeNixService : Service
         if (operation.Status != Pending || operation.Expires < DateTime.UtcNow) return Text("Operation can not be paid", 409);
 
         operation.Status = Paid;
+        lock (_subscribers)
+        {
+            if (_subscribers.TryGetValue(saleToken, out var sockets))
+            {
+                _subscribers.Remove(saleToken);
+                sockets.ForEach(socket => SendNotice(socket, operation));
+            }
+        }
+
         return Text($"Paid {operation.Cost}");
+    }
+
+    public void Dispose()
+    {
+        _socketListener.Stop();
+        lock (_subscribers)
+        {
+            _connections.ForEach(connection => connection.Close());
+        }
+    }
+
+    private static object DataPay(Operation operation) => new
+    {
+        start_cost = operation.Cost,
+        cost = operation.Cost,
+        tips = 0,
+        cashback_spend = 0,
+        cashback_client = 0,
+        eqv = operation.Cost,
+        total_cost = operation.Cost
+    };
+
+    private void AcceptSockets()
+    {
+        try
+        {
+            while (true)
+            {
+                var connection = _socketListener.AcceptTcpClient();
+                lock (_subscribers) _connections.Add(connection);
+                new Thread(() => Serve(connection)) { IsBackground = true }.Start();
+            }
+        }
+        catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException)
+        {
+        }
+    }
+
+    /// <summary>The websocket handshake, then each {"sale_token"} text message subscribes the socket to that operation's pay notice.</summary>
+    private void Serve(TcpClient connection)
+    {
+        try
+        {
+            var stream = connection.GetStream();
+            var head = new StringBuilder();
+            while (!head.ToString().EndsWith("\r\n\r\n"))
+            {
+                var next = stream.ReadByte();
+                if (next < 0) return;
+                head.Append((char)next);
+            }
+
+            var key = Regex.Match(head.ToString(), @"Sec-WebSocket-Key:\s*(\S+)", RegexOptions.IgnoreCase).Groups[1].Value;
+            var accept = Convert.ToBase64String(SHA1.Create().ComputeHash(Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+            var answer = Encoding.ASCII.GetBytes($"HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: {accept}\r\n\r\n");
+            lock (_subscribers) stream.Write(answer, 0, answer.Length);
+
+            while (true)
+            {
+                // A client frame: FIN/opcode, mask bit and length (7 bits, or 16/64 bits after it), the mask, the masked payload.
+                var opcode = ReadExactly(stream, 1)[0] & 0x0F;
+                var length = (long)(ReadExactly(stream, 1)[0] & 0x7F);
+                if (length >= 126)
+                {
+                    length = ReadExactly(stream, length == 126 ? 2 : 8).Aggregate(0L, (value, item) => value << 8 | item);
+                }
+
+                var mask = ReadExactly(stream, 4);
+                var payload = ReadExactly(stream, (int)length).Select((item, index) => (byte)(item ^ mask[index % 4])).ToArray();
+                if (opcode == 8) return;
+                if (opcode != 1) continue;
+
+                var saleToken = (string)JObject.Parse(Encoding.UTF8.GetString(payload))["sale_token"] ?? string.Empty;
+                lock (_subscribers)
+                {
+                    if (_operations.TryGetValue(saleToken, out var operation) && operation.Status == Paid)
+                    {
+                        SendNotice(stream, operation);
+                    }
+                    else
+                    {
+                        (_subscribers.TryGetValue(saleToken, out var sockets) ? sockets : _subscribers[saleToken] = new List<Stream>()).Add(stream);
+                    }
+                }
+            }
+        }
+        catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is JsonException)
+        {
+        }
+        finally
+        {
+            lock (_subscribers)
+            {
+                _connections.Remove(connection);
+                connection.Close();
+            }
+        }
+    }
+
+    private static byte[] ReadExactly(Stream stream, int count)
+    {
+        var buffer = new byte[count];
+        for (var read = 0; read < count;)
+        {
+            var got = stream.Read(buffer, read, count - read);
+            if (got == 0) throw new IOException("The socket closed");
+            read += got;
+        }
+
+        return buffer;
+    }
+
+    /// <summary>An unmasked text frame with the pay notice; called under the _subscribers lock.</summary>
+    private static void SendNotice(Stream stream, Operation operation)
+    {
+        var text = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { sale_token = operation.SaleToken, result = operation.Status == Paid, data_pay = DataPay(operation) }));
+        var head = text.Length < 126 ? new byte[] { 0x81, (byte)text.Length } : new byte[] { 0x81, 126, (byte)(text.Length >> 8), (byte)text.Length };
+        try
+        {
+            stream.Write(head.Concat(text).ToArray(), 0, head.Length + text.Length);
+        }
+        catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+        {
+        }
     }
 
     private bool TryGet(Account account, string saleToken, out Operation operation)

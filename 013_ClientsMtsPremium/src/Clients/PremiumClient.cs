@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Clients.MtsPremium.Extensions;
 using Clients.MtsPremium.Interfaces;
 using Clients.MtsPremium.Models;
@@ -36,7 +37,7 @@ namespace Clients.MtsPremium.Clients
 
             RestClient = new RestClient(options)
             {
-                Authenticator = new JwtAuthenticator(MtsConfig.AuthorizationToken ?? string.Empty)
+                Authenticator = new ConfigTokenAuthenticator(MtsConfig)
             };
             RestClient.UseNewtonsoftJson();
         }
@@ -72,6 +73,17 @@ namespace Clients.MtsPremium.Clients
         {
             var request = new RestRequest(LocationPath).AddUrlSegment("locationId", locationId ?? string.Empty);
             return RestClient.Execute<LocationData>(request, Logger);
+        }
+
+        /// <summary>Bearer token read from the config on every request, so a token that the configurator sets applies at once.</summary>
+        private sealed class ConfigTokenAuthenticator : IAuthenticator
+        {
+            private readonly IMtsConfig _mtsConfig;
+
+            public ConfigTokenAuthenticator(IMtsConfig mtsConfig) => _mtsConfig = mtsConfig;
+
+            public ValueTask Authenticate(RestClient client, RestRequest request) =>
+                new JwtAuthenticator(_mtsConfig.AuthorizationToken ?? string.Empty).Authenticate(client, request);
         }
     }
 }

@@ -28,7 +28,9 @@ namespace Enterprise.Tests.Clients
             Assert.Equal(HttpStatusCode.NotFound, client.SetHistoryItem(Guid.NewGuid(), config.LocationId, Guid.NewGuid(), DateTime.Now, Array.Empty<Preference>()).StatusCode);
 
             config.AuthorizationToken = "wrong";
-            Assert.Equal(HttpStatusCode.Unauthorized, new PremiumClient(config, null).GetLocationData("mts-location-1").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, client.GetLocationData("mts-location-1").StatusCode);
+            config.AuthorizationToken = "mts-token";
+            Assert.True(client.GetLocationData("mts-location-1").IsSuccessful);
         }
     }
 }

@@ -1,6 +1,8 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using Clients.ZendeNix.Enums;
 using Clients.ZendeNix.Models;
 using Clients.ZendeNix.Payment;
@@ -54,6 +56,23 @@ namespace Enterprise.Tests.Clients
             var canceled = payment.Create(20, items);
             Assert.Equal(ResponseCode.Ok, payment.Cancel().Code);
             Assert.False(payment.CheckPayment(canceled.SaleToken).Result);
+        }
+
+        [Fact]
+        public void PayCallbackArrivesWhenTheGuestPays()
+        {
+            using var host = ServicesHost.Start();
+            var payment = new PaymentClient(Serilog.Core.Logger.None, Settings(host));
+            var created = payment.Create(25, new List<OrderItem> { new OrderItem { Title = "Чай", Amount = 1, Price = 25 } });
+            using var arrived = new BlockingCollection<OnPayCallbackResponce>();
+
+            payment.SubscrubeOnPayCallback(created.DataSocket.WebWocketServer, created.SaleToken, arrived.Add);
+            Thread.Sleep(1000);
+            new WebClient().DownloadString(created.QrKey);
+
+            Assert.True(arrived.TryTake(out var notice, 10000));
+            Assert.True(notice.Result);
+            Assert.Equal(25, notice.DataPay.TotalCost);
         }
     }
 }

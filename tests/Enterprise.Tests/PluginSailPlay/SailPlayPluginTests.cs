@@ -268,6 +268,7 @@ namespace Enterprise.Tests.PluginSailPlay
             Assert.True(sauce.IsModifer);
             Assert.Equal(50m, sauce.Price);
             Assert.Equal("d0000000-0000-0000-0000-000000000003", cart[sauce.ParentPositionNum.Value].Sku);
+            Assert.Equal(450m, cart[sauce.ParentPositionNum.Value].Price);
         }
 
         [Fact]
