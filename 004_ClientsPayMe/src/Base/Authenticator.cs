@@ -47,7 +47,7 @@ namespace Clients.PayMe.Base
             }
             catch (Exception e)
             {
-                _logger.Error(e, e.Message);
+                _logger?.Error(e, e.Message);
                 return default;
             }
         }

@@ -166,7 +166,7 @@ namespace Clients.PayMe.Extensions
                     retryCount,
                     item => TimeSpan.FromSeconds(sleepSeconds),
                     (restResponse, timeSpan, retryNumber, context) =>
-                        logger.Information(
+                        logger?.Information(
                             "Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
                             restResponse.Result.StatusCode, timeSpan, retryNumber, restResponse.Result.ResponseUri, restResponse.Result.Content));
 

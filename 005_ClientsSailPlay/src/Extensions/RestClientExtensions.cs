@@ -155,9 +155,7 @@ namespace Clients.SailPlay.Extensions
             .OrResult(item => item.ErrorException != null)
             .WaitAndRetry(retryCount, item => TimeSpan.FromSeconds(sleepSeconds), (restResponse, timeSpan, retryNumber, context) =>
             {
-                // Throws NullReferenceException on a retry if logger is null, unlike the
-                // null-tolerant logging in ExecuteToLog.
-                logger.Information("Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
+                logger?.Information("Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
                     restResponse.Result.StatusCode, timeSpan, retryNumber, restResponse.Result.ResponseUri, restResponse.Result.Content);
             });
 
@@ -176,7 +174,7 @@ namespace Clients.SailPlay.Extensions
             .OrResult(item => item.ErrorException != null)
             .WaitAndRetry(retryCount, item => TimeSpan.FromSeconds(sleepSeconds), (restResponse, timeSpan, retryNumber, context) =>
             {
-                logger.Information("Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
+                logger?.Information("Request failed. HttpStatusCode={StatusCode}. Waiting {TimeSpan} before retrying. Attempt number {RetryNumber}. Uri={ResponseUri}; RequestResponse={Content}",
                     restResponse.Result.StatusCode, timeSpan, retryNumber, restResponse.Result.ResponseUri, restResponse.Result.Content);
             });
 
@@ -194,18 +192,17 @@ namespace Clients.SailPlay.Extensions
                 throw new ArgumentNullException(nameof(client));
             }
 
-            // Key is the resource plus the sum of parameter value hashes. Summing ignores order
-            // and names, so different parameter sets can share a key; hashes of strings also vary
-            // between processes.
-            var cacheKey = $"{request.Resource}-{request.Parameters?.Sum(item => (long)item.Value.GetHashCode())}";
+            // Key is the resource plus each parameter's name and value, in order.
+            var cacheKey = $"{request.Resource}-{string.Join("&", request.Parameters?.Select(item => $"{item.Name}={item.Value}") ?? Enumerable.Empty<string>())}";
 
-            // A cached entry whose status is not Ok is still returned by the GetOrAdd below while
-            // it lives, because GetOrAdd finds the existing key.
             if (appCache.Get<RestResponse<T>>(cacheKey) is RestResponse<T> restResponse && restResponse.Data?.Status == ResponceStatus.Ok)
             {
                 logger?.Information("Resource: {Resource} responce get from cache.", request.Resource);
                 return restResponse;
             }
+
+            // A cached entry whose status is not Ok is dropped, so the GetOrAdd below asks again.
+            appCache.Remove(cacheKey);
 
             // Cache for 30 seconds
             return appCache.GetOrAdd(cacheKey, () => logger == null ? client.Execute<T>(request) : client.Execute<T>(request, logger), DateTimeOffset.Now.AddSeconds(30));

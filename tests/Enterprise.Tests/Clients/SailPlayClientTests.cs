@@ -2,8 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Clients.SailPlay.Clients;
 using Clients.SailPlay.Enums;
+using Clients.SailPlay.Extensions;
 using Clients.SailPlay.Models;
 using Clients.SailPlay.Params;
+using Clients.SailPlay.ResponceContent;
+using RestSharp;
 using Services;
 using Xunit;
 
@@ -94,6 +97,26 @@ namespace Enterprise.Tests.Clients
             Assert.False(promocodes.GetPromocodeInfo("OLDCODE").Data.Promocodes.Single().CanBeApplied);
             Assert.Equal("PROMO10", promocodes.GetPromocodesForUser(ByPhone, null).Data.Promocodes.Single().Number);
             Assert.Matches("^[0-9]{4}$", new SenderClient(Config(host)).SendSmsCode(Guest).Data.SmsCode);
+        }
+
+        [Fact]
+        public void CachedReadsKeepParametersApartAndAskAgainAfterAnErrorAndRetriesNeedNoLogger()
+        {
+            using var host = ServicesHost.Start();
+            var users = new UserClient(Config(host));
+            var card = new KeyValuePair<UserIdParam, object>(UserIdParam.CardNumber, "1000000009");
+
+            // The phone's digits sent as a card number are another request.
+            Assert.Equal(ResponceStatus.Ok, users.GetUserInfo(ByPhone).Data.Status);
+            Assert.Equal(ResponceStatus.Error, users.GetUserInfo(new KeyValuePair<UserIdParam, object>(UserIdParam.CardNumber, Guest)).Data.Status);
+
+            // An error is not served again from the cache: a card issued since is found at once.
+            Assert.Equal(ResponceStatus.Error, users.GetUserInfo(card).Data.Status);
+            users.CreateUser(new Dictionary<UserIdParam, object> { { UserIdParam.PhoneOrCard, "1000000009" } });
+            Assert.Equal(ResponceStatus.Ok, users.GetUserInfo(card).Data.Status);
+
+            var unreachable = new RestClient("http://127.0.0.1:1/").SafeExecute<LoginResponceContent>(new RestRequest("login"), null, 1, 0);
+            Assert.NotNull(unreachable.ErrorException);
         }
     }
 }
