@@ -425,10 +425,10 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         order.SetCheckinData(CheckinData.Parse(content), _operationService);
                     }
 
-                    // Without an order ID, content still holds the merge result here. Only when
-                    // all three names are filled is the order guest info shown, and that path
-                    // reads _orderId.Value.
-                    if (!string.IsNullOrWhiteSpace(content.FirstName)
+                    // With an order and all three names filled, the order guest info is shown;
+                    // without an order ID, content still holds the merge result here.
+                    if (_orderId.HasValue
+                        && !string.IsNullOrWhiteSpace(content.FirstName)
                         && !string.IsNullOrWhiteSpace(content.LastName)
                         && !string.IsNullOrWhiteSpace(content.MiddleName))
                     {

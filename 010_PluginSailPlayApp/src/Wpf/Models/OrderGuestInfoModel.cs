@@ -188,10 +188,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 try
                 {
                     var historyCount = _ordersHistoryList?.Count ?? 0;
-                    // Integer division: 14 items give 14/7 = 2, so page 2 (empty) still counts as
-                    // reachable. The comparison is strict, so 13 items (pages 0 and 1) allow only
-                    // page 1 as the last.
-                    return OrdersHistoryIndexView < (historyCount / 7);
+                    // The last page index is (count - 1) / 7: 13 or 14 items give pages 0 and 1,
+                    // 15 items give page 2 as well.
+                    return OrdersHistoryIndexView < ((historyCount - 1) / 7);
                 }
                 catch (Exception ex)
                 {
@@ -225,7 +224,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 {
                     var historyCount = _pointsHistoryList?.Count ?? 0;
                     // Same 7-row page arithmetic as the orders history.
-                    return PointsHistoryIndexView < (historyCount / 7);
+                    return PointsHistoryIndexView < ((historyCount - 1) / 7);
                 }
                 catch (Exception ex)
                 {
@@ -295,7 +294,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             set
             {
                 // Three-state input handling: a value containing a newline means the code was
-                // submitted (Enter or a scanner suffix), so activation runs and the next
+                // submitted (a typed Enter), so activation runs and the next
                 // assignment is treated as the reset that follows it. The _clear flag carries that
                 // state across two setter calls and is lowered after one use.
                 if (_clear)
@@ -307,7 +306,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     {
                         // The field holds the text typed before the newline that triggered
                         // activation; removing it from the incoming value keeps only what was
-                        // added after it, and a scanner may send the whole code again.
+                        // added after it.
                         _promocode = (value ?? "").Replace(_promocode, string.Empty);
                     }
                     _clear = false;
@@ -938,7 +937,8 @@ namespace Plugin.SailPlay.App.Wpf.Models
             {
                 // Toggle: when points are already activated, pressing again writes zero to the
                 // order and deactivates. Otherwise the amount is clamped to _pointsMax before it
-                // is sent.
+                // is sent. The state is taken first, since setting Points resets the flag.
+                var activate = !IsPointsActivated;
                 if (IsPointsActivated)
                 {
                     Points = 0;
@@ -947,14 +947,13 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 {
                     PluginContext.Operations.AddErrorMessage(string.Format(CultureHelper.GetCultureString("string_it_is_not_possible_to_write_off_more_points_for_order"), _pointsMax));
                     // Example: with _pointsMax = 150 and 200 entered, the error is shown and 150
-                    // is written off. Setting Points also resets IsPointsActivated, so the toggle
-                    // that follows always moves it to true.
+                    // is written off.
                     Points = _pointsMax;
                 }
 
-                // The flag is flipped before the order is updated, so the order receives 0 when
+                // The flag is set before the order is updated, so the order receives 0 when
                 // deactivating and the clamped amount when activating.
-                IsPointsActivated = !IsPointsActivated;
+                IsPointsActivated = activate;
 
                 var order = PluginContext.Operations.GetOrderById(OrderId);
                 order.SetPointsData(Points, _operationService);
@@ -1363,9 +1362,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
             {
                 try
                 {
-                    // The scanned value goes through the Promocode setter, so a value ending in a
-                    // newline triggers activation there before the explicit call below.
-                    Promocode = value;
+                    // The trailing newline is dropped, so the setter stores the code and only the
+                    // explicit call below activates it.
+                    Promocode = value.Replace("\n", string.Empty);
                     PromocodeActivate();
                 }
                 catch (Exception ex)

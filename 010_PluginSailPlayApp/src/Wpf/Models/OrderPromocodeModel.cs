@@ -55,9 +55,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
             get => _promocode;
             set
             {
-                // A newline in the input (a scanner's trailing Enter) sets _clear and starts
+                // A newline in typed input (a trailing Enter) sets _clear and starts
                 // activation; the next assignment then strips the old code out of the new text, so
-                // a fresh scan replaces the previous code. Example: old "AB12", new "AB12XY"
+                // fresh input replaces the previous code. Example: old "AB12", new "AB12XY"
                 // leaves "XY".
                 if (_clear)
                 {
@@ -211,9 +211,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
             {
                 try
                 {
-                    // Scanned text goes through the Promocode setter, so a trailing newline
-                    // triggers activation there as well as here.
-                    Promocode = value;
+                    // The trailing newline is dropped, so the setter stores the code and only the
+                    // call below activates it.
+                    Promocode = value.Replace("\n", string.Empty);
                     PromocodeActivate();
                 }
                 catch (Exception ex)

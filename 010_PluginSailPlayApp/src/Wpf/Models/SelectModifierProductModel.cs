@@ -97,8 +97,8 @@ namespace Plugin.SailPlay.App.Wpf.Models
             {
                 new SelectedModifierItem
                 {
-                    // Start counts come from the group's default amounts, but SelectedModifiers
-                    // stays 0 until the first add or remove recomputes it.
+                    // Start counts come from the group's default amounts, and SelectedModifiers
+                    // starts as their sum.
                     Count = 0,
                     Id = Guid.NewGuid(),
                     MaxCount = 1,
@@ -159,6 +159,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         Count = s.DefaultAmount,
                         ModifierGroup = groupModifier.ProductGroup.Id
                     }).ToList());
+            SelectedModifiers = ModifiersItems.Sum(s => s.Count);
         }
 
         public void ClearModifiers(object obj)
@@ -190,9 +191,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         productGroup, 
                         _order, 
                         _product);
-                    // The window closes after the first added item, inside the loop.
-                    win.Close();
                 }
+                // The window closes once every chosen item is added, or at once when none is.
+                win.Close();
             }
         }
 

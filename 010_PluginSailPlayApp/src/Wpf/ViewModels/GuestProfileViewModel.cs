@@ -71,12 +71,12 @@ namespace Plugin.SailPlay.App.Wpf.ViewModels
         public RelayCommand MaleSelectCommand => new RelayCommand(delegate (object _)
         {
             Model?.MaleSelect();
-        }, (object _) => Gender == Gender.Male);
+        }, (object _) => Gender != Gender.Male);
 
         public RelayCommand FemaleSelectCommand => new RelayCommand(delegate (object _)
         {
             Model?.FemaleSelect();
-        }, (object _) => Gender == Gender.Female);
+        }, (object _) => Gender != Gender.Female);
 
         public RelayCommand CloseCommand => new RelayCommand(delegate (object _)
         {

@@ -51,10 +51,9 @@ namespace Plugin.SailPlay.App.Wpf.ViewModels
         }
 
         /// <summary>
-        /// Accept and Clear both need at least one selected modifier. Accept does not compare the
-        /// count with MinModifiers.
+        /// Accept needs at least MinModifiers selected; Clear needs at least one selected modifier.
         /// </summary>
-        public RelayCommand AcceptModifierToOrderCommand => new RelayCommand(Model.AcceptModifierToOrder, (obj) => Model.SelectedModifiers > 0);
+        public RelayCommand AcceptModifierToOrderCommand => new RelayCommand(Model.AcceptModifierToOrder, (obj) => Model.SelectedModifiers >= Model.MinModifiers);
         public RelayCommand ClearModifierCommand => new RelayCommand(Model.ClearModifiers, (obj) => Model.SelectedModifiers > 0);
         /// <summary>
         /// Adding stops once the selection reaches MaxModifiers. For example, with a maximum of 3
