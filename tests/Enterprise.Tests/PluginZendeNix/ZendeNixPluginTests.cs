@@ -8,6 +8,7 @@ using Clients.ZendeNix.Enums;
 using Clients.ZendeNix.Models;
 using Newtonsoft.Json;
 using Plugin.ZendeNix;
+using Plugin.ZendeNix.App.Helpers;
 using Plugin.ZendeNix.App.Models;
 using Plugin.ZendeNix.App.Processors;
 using Plugin.ZendeNix.App.Wpf.Models;
@@ -95,9 +96,10 @@ namespace Enterprise.Tests.PluginZendeNix
             Return(Paid(saleToken));
             Return(Paid("unknown-token"));
 
-            // Any other refusal fails the refund.
+            // Any other refusal fails the refund, and so does missing payment data.
             var unpaid = PluginContext.PaymentClient.Create(100m, new List<OrderItem>()).SaleToken;
             Assert.Throws<PaymentActionFailedException>(() => Return(Paid(unpaid)));
+            Assert.Throws<PaymentActionFailedException>(() => Return(new PaymentDataContext()));
         }
 
         [Fact]
@@ -126,6 +128,31 @@ namespace Enterprise.Tests.PluginZendeNix
 
             // Read from the service: the dialog's own list refresh goes through the WPF dispatcher, which Mono lacks.
             WaitFor(() => PluginContext.PosClient.GetPosList().Any(pos => pos.PosName == "Касса 2"));
+        }
+
+        [Fact]
+        public void SettingsWindowIsRestoredWhenCreatingOrSavingARegisterFails()
+        {
+            // Each true toggles the window: minimized for the PIN dialog, restored after it.
+            var states = new List<bool>();
+            using (RxWindowStatus.ChangeStateSubject.Subscribe(state => { lock (states) states.Add(state); }))
+            {
+                var model = new SettingPosModel(_terminal.ViewManager, Serilog.Log.Logger, PluginContext.PosClient);
+                model.Run();
+                model.NameNewPos = "Касса 3";
+                model.CreatePos(); // no answer: the PIN dialog is cancelled
+                WaitFor(() => { lock (states) return states.Count == 2; });
+
+                // The key file cannot be written.
+                var keyFile = Path.Combine(_terminal.ConfigsDirectory, "pos_fps.key");
+                File.Delete(keyFile);
+                Directory.CreateDirectory(keyFile);
+                _terminal.EnqueueAnswer(1111);
+                model.SavePosKey();
+                WaitFor(() => { lock (states) return states.Count == 4; });
+                Assert.All(states, Assert.True);
+                Assert.Contains(_terminal.Messages, message => message.Text == "При сохранении настроек кассы произошел сбой");
+            }
         }
 
         [Fact]

@@ -191,7 +191,7 @@ namespace Plugin.ZendeNix.App.Processors
                 }
                 
                 // Throws if the stored data is missing or unreadable; the general handler below
-                // only logs it, so the refund finishes without error.
+                // turns it into a refund failure.
                 var requestMachine = JsonConvert.DeserializeObject<ZendeNixPaymentDataContext>(context.GetCustomData());
                 requestMachine.ResultSum = sum;
 
@@ -247,9 +247,10 @@ namespace Plugin.ZendeNix.App.Processors
             }
             catch (Exception e)
             {
-                // Unexpected exceptions are logged and not rethrown, so the front end treats the
-                // refund as finished.
+                // Unexpected exceptions fail the refund, so the front end does not record it as
+                // done.
                 Log.Error(e, "Не удалось корректно провести операцию возврата средств из-за ошибки: {ErrorMEssage}", e.Message);
+                throw new PaymentActionFailedException("Не удалось выполнить возврат средств ZendeNix. Попробуйте повторно.");
             }
         }
 

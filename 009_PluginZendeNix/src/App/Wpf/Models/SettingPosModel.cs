@@ -116,7 +116,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 PluginContext.Operations.AuthenticateByPin(pin.Number.ToString());
 
                 // The config field is updated only after the save reports success, so memory and
-                // the stored setting stay the same on failure.
+                // the stored setting stay the same on failure; a failed save is reported below.
                 if (ConfigManager.PosKeySave(PosList[SelectedPos].PosKey))
                 {
                     PluginContext.ZendeNixConfig.PosKey = PosList[SelectedPos].PosKey;
@@ -124,12 +124,15 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                         TimeSpan.FromSeconds(5));
                     RxWindowStatus.ChangeState(false);
                 }
+                else
+                    throw new Exception("Не удалось сохранить ключ кассы");
             }
             catch (Exception e)
             {
                 PluginContext.Operations.AddErrorMessage("При сохранении настроек кассы произошел сбой", nameof(FpsPlugin),
                     TimeSpan.FromSeconds(30));
                 _logger.Warning(e, "При сохранении настроек кассы произошел сбой: {ExMessage}", e.Message);
+                // The second true toggles the window, minimized by SavePosKey, back to normal.
                 RxWindowStatus.ChangeState(true);
             }
         }
@@ -141,8 +144,6 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 if (!(_viewManager.ShowInputDialog("Для сохранения введите пин-код:", InputDialogTypes.Integer) is
                    NumberInputDialogResult pin))
                     throw new ArgumentNullException(nameof(pin), "Не был введен пин-код");
-
-                RxWindowStatus.ChangeState(true);
 
                 PluginContext.Operations.AuthenticateByPin(pin.Number.ToString());
 
@@ -181,6 +182,12 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                     nameof(FpsPlugin),
                     TimeSpan.FromSeconds(30));
                 _logger.Error(e, "При добавлении новой кассы произошел сбой: {ExMessage}", e.Message);
+            }
+            finally
+            {
+                // The second true toggles the window, minimized by CreatePos, back to normal on
+                // every path, a cancelled PIN dialog included.
+                RxWindowStatus.ChangeState(true);
             }
         }
     }

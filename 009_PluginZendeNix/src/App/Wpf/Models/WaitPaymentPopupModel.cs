@@ -35,6 +35,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
         private string _saleToken;
         private string _paymentQrCodeLink;
         private Timer _timerPaymentCancel;
+        private DispatcherTimer _timer;
         private Action _onCancel;
         private Action<decimal, string> _onOnline;
         private Action<decimal, string> _onOffline;
@@ -106,7 +107,8 @@ namespace Plugin.ZendeNix.App.Wpf.Models
             }
         }
 
-        public bool IsClosing { get; private set; } = false;
+        private int _isClosing;
+        public bool IsClosing { get => _isClosing == 1; private set => _isClosing = value ? 1 : 0; }
         public bool IsPaid { get; private set; } = false;
         public bool IsCreated { get; private set; } = false;
 
@@ -162,10 +164,10 @@ namespace Plugin.ZendeNix.App.Wpf.Models
         /// </summary>
         private void CreateTimer()
         {
-            var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
-            timer.Tick += TimerTick;
+            _timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            _timer.Tick += TimerTick;
             _timerTimeSpan = TimeSpan.Zero;
-            timer.Start();
+            _timer.Start();
         }
 
         /// <summary>
@@ -203,18 +205,15 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                         }
                         else if (item is IOrderCompoundItem itemCompound)
                         {
-                            // A compound line's price is the sum of its components and modifier
-                            // prices; for example, components 100 and 50 plus modifiers 20 give
-                            // 170.
+                            // A compound line's price is the sum of its components and the
+                            // modifiers chosen for it; for example, components 100 and 50 plus
+                            // modifiers 20 give 170. Modifiers only offered are not counted.
                             var summOfModifiers = itemCompound.PrimaryComponent?.Price ?? 0M;
                             summOfModifiers += itemCompound.SecondaryComponent?.Price ?? 0M;
 
                             summOfModifiers += itemCompound.CommonModifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
-                            summOfModifiers += itemCompound.AvailableCommonGroupModifiers?.Sum(modifier => modifier.Items.Sum(childModifer => childModifer.Product?.Price)) ?? 0M;
-                            summOfModifiers += itemCompound.AvailableCommonSimpleModifiers?.Sum(modifier => modifier.Product.Price) ?? 0M;
-
-                            summOfModifiers += itemCompound.AvailableComponentGroupModifiers?.Sum(modifier => modifier.Items.Sum(childModifer => childModifer.Product?.Price)) ?? 0M;
-                            summOfModifiers += itemCompound.AvailableComponentSimpleModifiers?.Sum(modifier => modifier.Product.Price) ?? 0M;
+                            summOfModifiers += itemCompound.PrimaryComponent?.Modifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
+                            summOfModifiers += itemCompound.SecondaryComponent?.Modifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
 
                             return new OrderItem()
                             {
@@ -376,9 +375,10 @@ namespace Plugin.ZendeNix.App.Wpf.Models
 
         public void OnPaymentCompleted()
         {
-            // IsClosing is set before the callbacks so the polling loop and a concurrent manual
-            // check do not report the same payment again.
-            IsClosing = true;
+            // IsClosing is set atomically before the callbacks; only the first of the polling
+            // loop, a manual check and a cancel goes on, so a payment is not reported twice or
+            // both reported and refunded.
+            if (!TryClose()) { return; }
 
             GuestPaymentView?.Dispatcher.Invoke(() =>
             {
@@ -406,10 +406,8 @@ namespace Plugin.ZendeNix.App.Wpf.Models
             // afterwards, whether or not the cashier confirms.
             WaitPaymentPopupView.WindowState = WindowState.Minimized;
 
-            if (ViewManager.ShowYesNoPopup("", $"Вы уверены\nчто хотите подтвердить оплату в ручном режиме?"))
+            if (ViewManager.ShowYesNoPopup("", $"Вы уверены\nчто хотите подтвердить оплату в ручном режиме?") && TryClose())
             {
-                IsClosing = true;
-
                 GuestPaymentView?.Dispatcher.Invoke(() =>
                 {
                     GuestPaymentView?.DataContext.Model.ShowGratitude();
@@ -448,9 +446,10 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                     return;
                 }
 
-                // IsClosing is set before the refund starts so the polling loop stops. If anything
-                // below throws, the catch resets it so the cashier can try again.
-                IsClosing = true;
+                // IsClosing is set atomically before the refund starts so the polling loop stops
+                // and a payment completed meanwhile is not refunded. If anything below throws, the
+                // catch resets it so the cashier can try again.
+                if (!TryClose()) { return; }
 
                 CancelPaymentPreloaderVisibility = Visibility.Visible;
                 GuestPaymentView?.Dispatcher.Invoke(() =>
@@ -468,15 +467,13 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                         TimeSpan.FromSeconds(15)
                     );
 
+                    // The token is copied before the task starts because OnClose below runs Dispose,
+                    // which sets _saleToken to null, possibly before the task runs.
+                    var saleToken = _saleToken;
                     Task.Run(() =>
                     {
                         try
                         {
-                            // The token is copied before anything else because OnClose below runs
-                            // Dispose, which sets _saleToken to null, possibly before this task
-                            // reads the field.
-                            var saleToken = _saleToken;
-
                             PluginContext.PaymentClient.Cancel();
 
                             var result = PluginContext.PaymentClient.Return(saleToken);
@@ -499,6 +496,11 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 CancelPaymentPreloaderVisibility = Visibility.Collapsed;
             }
         }
+
+        /// <summary>
+        /// Sets IsClosing and tells whether this call is the one that set it.
+        /// </summary>
+        private bool TryClose() => Interlocked.Exchange(ref _isClosing, 1) == 0;
 
         /// <summary>
         /// IsClosing is set first so background polling stops before the fields are cleared by
@@ -667,7 +669,8 @@ namespace Plugin.ZendeNix.App.Wpf.Models
 
         /// <summary>
         /// References and callbacks are cleared so that later calls through ?.Invoke do nothing
-        /// once the model is closed. The cancel timer is disposed so it cannot fire after close.
+        /// once the model is closed. The cancel timer is disposed and the UI timer stopped so
+        /// neither fires after close.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -692,6 +695,8 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                         _timerPaymentCancel?.Dispose();
                         _timerPaymentCancel = null;
                     }
+
+                    _timer?.Stop();
                 }
             }
             catch (ObjectDisposedException ex)
