@@ -1,6 +1,7 @@
 using Autofac;
 using Awesome.Iiko.Pos;
 using Awesome.Iiko.ViewSession;
+using Plugin.Test.App.Models;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Security;
 
@@ -23,5 +24,6 @@ namespace Plugin.Test
         public static ICredentials Credentials => Container.Resolve<ICredentials>();
         public static IViewSession ViewSession => Container.Resolve<IViewSession>();
         public static IikoPosClient PaymentPosClient => Container.Resolve<IikoPosClient>();
+        public static IConfig Config => Container.Resolve<IConfig>();
     }
 }

@@ -1,7 +1,7 @@
 // Stands in for the front terminal's edit sessions: changes are queued and applied together by
 // SubmitChanges (on copies of the orders, stored only when every change succeeded); an order open in
 // the order editor may only be changed through the editor's operation service, otherwise
-// EntityAlreadyInUseException. New entities are placeholders (stubs) resolved after the submit.
+// EntityAlreadyInUseException. New entities are placeholders (stubs) resolved from the result of the submit that created them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -165,14 +165,15 @@ namespace Resto.Front.Api.Stand
             }
             foreach (var order in changes.Orders.Values)
                 _terminal.FireOrderChanged(order);
-            return new SubmittedEntities(_terminal);
+            return new SubmittedEntities(_terminal, changes.Created);
         }
 
         private sealed class SubmittedEntities : ISubmittedEntities
         {
             private readonly Terminal _terminal;
-            public SubmittedEntities(Terminal terminal) { _terminal = terminal; }
-            public IOrder Get(INewOrderStub stub) => _terminal.GetOrder(((NewOrderStub)stub).Id);
+            private readonly List<Order> _created;
+            public SubmittedEntities(Terminal terminal, List<Order> created) { _terminal = terminal; _created = created; }
+            public IOrder Get(INewOrderStub stub) => _created.Any(o => o.Id == ((NewOrderStub)stub).Id) ? _terminal.GetOrder(((NewOrderStub)stub).Id) : throw new EntityNotFoundException();
         }
     }
 }

@@ -97,6 +97,13 @@ namespace Enterprise.Tests.PluginTest
             var folder = Path.Combine(T.DataStorageDirectory, "ET_5");
             Assert.True(File.Exists(Path.Combine(folder, "Список сотрудников.json")));
             Assert.Contains("Манго Шейк", File.ReadAllText(Path.Combine(folder, "Список блюд.json")));
+
+            T.Operations.GetUsers().Cast<Resto.Front.Api.Stand.Entities.User>().Single(u => u.Pin == Plugin.Extension.Consts.IikoUserPin).Pin = "0000";
+            T.EnqueueAnswer("Олег");
+            T.EnqueueAnswer("71112223355");
+            T.PressButton("Создать клиента"); // the plug-in's user can't log in: the submit fails on the pool thread
+            WaitFor(() => T.Messages.Any(m => m.Kind == "error" && m.Text.StartsWith("Неудалось создать клиента")));
+            Assert.Null(T.Operations.TryGetClientByPhone(T.Credentials, "71112223355"));
         }
 
         [Fact]

@@ -25,8 +25,9 @@ namespace Plugin.Test.App.Helpers
             }
             else
             {
-                // First run: advanced logging on and a new MachineId, written out so the next
-                // start reads the same id.
+                // First run: advanced logging on, a new MachineId and no ServerToken (the orders
+                // server refuses every request until one is set), written out so the next start
+                // reads the same id.
                 var config = new Config
                 {
                     EnableAdvancedLogging = true,

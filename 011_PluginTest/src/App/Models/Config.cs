@@ -16,5 +16,10 @@ namespace Plugin.Test.App.Models
         public bool EnableAdvancedLogging { get; set; }
 
         public Guid MachineId { get; set; }
+
+        /// <summary>
+        /// Token that callers of the orders HTTP server must pass; while it is empty, every request is refused.
+        /// </summary>
+        public string ServerToken { get; set; }
     }
 }

@@ -11,5 +11,7 @@ namespace Plugin.Test.App.Models
         bool EnableAdvancedLogging { get; set; }
         
         Guid MachineId { get; set; }
+
+        string ServerToken { get; set; }
     }
 }

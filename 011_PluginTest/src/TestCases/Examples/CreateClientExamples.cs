@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Plugin.Extension;
 using Resto.Front.Api.Data.Brd;
 
 namespace Plugin.Test.TestCases.Examples
@@ -13,18 +14,19 @@ namespace Plugin.Test.TestCases.Examples
         }
 
         /// <summary>
-        /// Menu callback. The Task from the async overload is not awaited, so this catch sees only
-        /// exceptions thrown before its first await.
+        /// Menu callback. The async overload is awaited, so this catch also sees a failed submit on
+        /// the pool thread; the failure is logged and shown to the user.
         /// </summary>
-        private static void CreateClient((Resto.Front.Api.UI.IViewManager, Resto.Front.Api.IReceiptPrinter) arg)
+        private static async void CreateClient((Resto.Front.Api.UI.IViewManager, Resto.Front.Api.IReceiptPrinter) arg)
         {
             try
             {
-                CreateClient(arg.Item1);
+                await CreateClient(arg.Item1);
             }
             catch (Exception e)
             {
                 Serilog.Log.Error(e, "Неудалось добавить гостя к заказу: {ErrorMessage}", e.Message);
+                PluginContext.Operations.AddErrorMessage($"Неудалось создать клиента: {e.Message}");
             }
         }
 

@@ -71,8 +71,8 @@ namespace Plugin.Test.TestCases.Examples
 
             session = PluginContext.Operations.CreateEditSession();
             session.AddOrderGuest("Гость 2", order);
-            // The same stub still identifies the order in the result of this later session.
-            order = PluginContext.Operations.SubmitChanges(PluginContext.Credentials, session).Get(newOrderStub);
+            // The stub belongs to the first session's result only; SaveOrder reloads the order by Id.
+            PluginContext.Operations.SubmitChanges(PluginContext.Credentials, session);
 
             order = SaveOrder(order, path, "Добавление гостей", setting);
             #endregion

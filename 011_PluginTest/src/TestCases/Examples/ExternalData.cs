@@ -13,9 +13,10 @@ namespace Plugin.Test.TestCases.Examples
     {
         public static void AddOrderExternalData(Stack<IDisposable> subscriptions)
         {
-            // The key passed here must match the one read at 26, or the read button finds nothing.
+            // The key passed here must match the one read at 27, or the read button finds nothing.
             subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Прицепить к заказу рандомную инфу", args => {
                 var order = GetOrder(args.Item1);
+                if (order == null) return;
                 var operationContext = PluginContext.Operations.CreateEditSession();
                 // The keyboard prompt runs before the edit session is submitted, so the text is
                 // fixed when the change is sent.
@@ -25,6 +26,7 @@ namespace Plugin.Test.TestCases.Examples
 
             subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Прочитать инфу из заказа", args => {
                 var order = GetOrder(args.Item1);
+                if (order == null) return;
                 var data = PluginContext.Operations.TryGetOrderExternalDataByKey(order, "nu tipo");
                 args.Item1.ShowOkPopup("данные в заказе", data);
             }));
@@ -32,7 +34,7 @@ namespace Plugin.Test.TestCases.Examples
 
         /// <summary>
         /// Lists only today's orders that are neither closed nor deleted and returns the one the
-        /// user picks from a chooser.
+        /// user picks from a chooser; null when the chooser is cancelled (or there is no order to choose).
         /// </summary>
         public static IOrder GetOrder(IViewManager viewManager)
         {
@@ -43,7 +45,7 @@ namespace Plugin.Test.TestCases.Examples
             int guestIndex = viewManager.ShowChooserPopup("Выбор заказа", guestsNames);
             // The chooser index maps straight onto the filtered list, because both lists are built
             // in the same order.
-            return notFinnishedOrderList[guestIndex];
+            return guestIndex < 0 ? null : notFinnishedOrderList[guestIndex];
         }
     }
 }

@@ -45,14 +45,15 @@ namespace Plugin.Test.TestCases.Examples
         public class ModuleBase : NancyModule
         {
             /// <summary>
-            /// Проверяем авторизационный токен
+            /// Проверяем авторизационный токен: он должен совпасть с ServerToken из config.xml; пока тот не задан, отказываем всем.
             /// </summary>
             /// <exception cref="UnauthorizedAccessException"></exception>
             public void AuthCheck()
             {
                 var token = (string) Request.Query.token;
                 if (token == null) throw new UnauthorizedAccessException("Авторизационный токен не может быть пустым");
-                if (token != "123") throw new UnauthorizedAccessException("Авторизационный токен указан не верно");
+                var serverToken = PluginContext.Config.ServerToken;
+                if (string.IsNullOrEmpty(serverToken) || token != serverToken) throw new UnauthorizedAccessException("Авторизационный токен указан не верно");
             }
         }
 

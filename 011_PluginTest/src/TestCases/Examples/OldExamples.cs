@@ -123,7 +123,7 @@ namespace Plugin.Test.TestCases.Examples
                     }
                     catch (Exception e)
                     {
-                        Serilog.Log.Error(e.Message, e);
+                        Serilog.Log.Error(e, "{ErrorMessage}", e.Message);
                     }
                 }));
             subscriptions.Push(PluginContext.Notifications.CafeSessionClosing.Subscribe(atrs =>

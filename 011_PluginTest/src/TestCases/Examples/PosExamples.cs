@@ -40,9 +40,13 @@ namespace Plugin.Test.TestCases.Examples
 
             subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Добавить гостя", arg => {
                 IOrder order = GetOrder(arg.Item1);
+                if (order == null) return;
                 // Looks up a client by a fixed phone number and attaches it to the chosen order.
                 var customer = PluginContext.Operations.TryGetClientByPhone(PluginContext.Credentials, "79000000000");
-                PluginContext.Operations.AddClientToOrder(PluginContext.Credentials,order, customer);
+                if (customer == null)
+                    PluginContext.Operations.AddErrorMessage("Клиент с номером 79000000000 не найден");
+                else
+                    PluginContext.Operations.AddClientToOrder(PluginContext.Credentials,order, customer);
             }));
         }
 
@@ -51,12 +55,13 @@ namespace Plugin.Test.TestCases.Examples
             subscriptions.Push(PluginContext.Notifications.NavigatingToPaymentScreen.Subscribe(arg => {
                 // First throws if no payment type is named iikoCard, ignoring case.
                 var iikoCardType = PluginContext.Operations.GetPaymentTypes().First(item => item.Name.Equals("iikoCard", StringComparison.OrdinalIgnoreCase));
-                var client = arg.Item1.GetCustomer();
-                if (client != null)
+                // Without a customer or a main email there is no credential to pay by, so no payment is added.
+                var email = arg.Item1.GetCustomer()?.Emails.FirstOrDefault(item => item.IsMain);
+                if (email != null)
                 {
                     var data = new IikoCard51PaymentItemAdditionalData
                     {
-                        Credential = client.Emails.FirstOrDefault(item => item.IsMain).Value,
+                        Credential = email.Value,
                         SearchScope = IikoCard51SearchScope.LastCreditFromMergeGroup,
                     };
 
@@ -71,6 +76,9 @@ namespace Plugin.Test.TestCases.Examples
             }));
         }
 
+        /// <summary>
+        /// Null when the chooser is cancelled (or there is no order to choose).
+        /// </summary>
         public static IOrder GetOrder(IViewManager viewManager)
         {
             var notFinnishedOrderList = PluginContext.Operations.GetOrders()
@@ -78,7 +86,7 @@ namespace Plugin.Test.TestCases.Examples
                 .Where(item => item.Status != OrderStatus.Deleted).ToList();
             var guestsNames = notFinnishedOrderList.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
             int guestIndex = viewManager.ShowChooserPopup("Выбор заказа", guestsNames);
-            return notFinnishedOrderList[guestIndex];
+            return guestIndex < 0 ? null : notFinnishedOrderList[guestIndex];
         }
     }
 }

@@ -36,14 +36,13 @@ namespace Plugin.Test.TestCases.Examples
         }
         
         /// <summary>
-        /// The handler starts the edit without awaiting it, so exceptions from the background task
-        /// are not caught here; only synchronous failures reach this catch.
+        /// The handler awaits the edit, so exceptions from the background task reach this catch too.
         /// </summary>
-        private static void AddGuest((IOrder, IOperationService, IViewManager) data)
+        private static async void AddGuest((IOrder, IOperationService, IViewManager) data)
         {
             try
             {
-                AddGuest();
+                await AddGuest();
             }
             catch (Exception e)
             {
@@ -80,11 +79,11 @@ namespace Plugin.Test.TestCases.Examples
             os.AddClientToOrder(PluginContext.Credentials, order, client);
         }
         
-        private static void AddRandomProduct((IOrder, IOperationService, IViewManager) data)
+        private static async void AddRandomProduct((IOrder, IOperationService, IViewManager) data)
         {
             try
             {
-                AddRandomProduct();
+                await AddRandomProduct();
             }
             catch (Exception e)
             {
@@ -93,7 +92,7 @@ namespace Plugin.Test.TestCases.Examples
         }
         
         /// <summary>
-        /// Same pattern as AddGuest: the returned task is discarded by the caller.
+        /// Same pattern as AddGuest: the returned task is awaited by the caller.
         /// </summary>
         private static async Task AddRandomProduct() 
         {
@@ -128,11 +127,11 @@ namespace Plugin.Test.TestCases.Examples
             os.SubmitChanges(PluginContext.Credentials, session);
         }
 
-        private static void AddExternalData((IOrder, IOperationService, IViewManager) data)
+        private static async void AddExternalData((IOrder, IOperationService, IViewManager) data)
         {
             try
             {
-                AddExternalData();
+                await AddExternalData();
             }
             catch (Exception e)
             {
