@@ -53,8 +53,8 @@ namespace Plugin.SailPlay.App.Extensions
                         Price = orderProductItem.ResultSum
                     });
 
-                    // A null modifier list adds no rows.
-                    orderProductItem.AssignedModifiers?.ToList().ForEach(modifier =>
+                    // A null modifier list adds no rows; deleted modifiers are left out.
+                    orderProductItem.AssignedModifiers?.Where(modifier => !modifier.Deleted).ToList().ForEach(modifier =>
                     {
                         result.Add(new Product
                         {
@@ -91,7 +91,7 @@ namespace Plugin.SailPlay.App.Extensions
                             ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32())
                         });
 
-                        orderCompoundItem.PrimaryComponent.Modifiers?.ToList().ForEach(modifier =>
+                        orderCompoundItem.PrimaryComponent.Modifiers?.Where(modifier => !modifier.Deleted).ToList().ForEach(modifier =>
                         {
                             result.Add(new Product
                             {
@@ -117,7 +117,7 @@ namespace Plugin.SailPlay.App.Extensions
                             ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32())
                         });
 
-                        orderCompoundItem.SecondaryComponent.Modifiers?.ToList().ForEach(modifier =>
+                        orderCompoundItem.SecondaryComponent.Modifiers?.Where(modifier => !modifier.Deleted).ToList().ForEach(modifier =>
                         {
                             result.Add(new Product
                             {
@@ -134,7 +134,7 @@ namespace Plugin.SailPlay.App.Extensions
 
                     // Common modifiers belong to the whole combo, so their parent is the combo id
                     // itself.
-                    orderCompoundItem.CommonModifiers?.ToList().ForEach(modifier =>
+                    orderCompoundItem.CommonModifiers?.Where(modifier => !modifier.Deleted).ToList().ForEach(modifier =>
                     {
                         result.Add(new Product
                         {

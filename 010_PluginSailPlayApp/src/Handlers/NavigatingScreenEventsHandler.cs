@@ -111,6 +111,10 @@ public sealed class NavigatingScreenEventsHandler : IDisposable
                 viewManager.ShowRetryCalcIfError(operationService, order);
                 order.AddSailPlayDiscount(operationService);
             }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
             catch (InvalidOperationException e)
             {
                 // An InvalidOperationException is logged at information level only, not as an
@@ -176,6 +180,7 @@ public sealed class NavigatingScreenEventsHandler : IDisposable
                                     viewManager: args.viewManager,
                                     onException: ex =>
                                     {
+                                        Log.Error(ex, ex.Message);
                                     },
                                     operationService: args.operationService
                                 ));
@@ -187,6 +192,7 @@ public sealed class NavigatingScreenEventsHandler : IDisposable
                                     args.viewManager,
                                     ex =>
                                     {
+                                        Log.Error(ex, ex.Message);
                                     },
                                     args.operationService
                                 ));

@@ -128,6 +128,7 @@ public sealed class PluginButtonsEventsHandler : IDisposable
                     viewManager: arg.viewManager,
                     onException: ex =>
                     {
+                        Log.Error(ex, ex.Message);
                     },
                     operationService: arg.operationService
                 ));

@@ -27,7 +27,7 @@ namespace Plugin.SailPlay.App.Helpers
         /// <param name="vm"><see cref="IViewManager"/></param>
         public static bool OnBarcodeScanned(string barcode, IOrder order, IOperationService os, IViewManager vm)
         {
-            barcode = barcode.Replace("\n", "");
+            barcode = barcode.Replace("\r", "").Replace("\n", "");
 
             if (new BonusLinkValidator().Validate(barcode).IsValid)
             {

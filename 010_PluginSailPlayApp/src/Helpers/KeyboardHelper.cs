@@ -1,6 +1,7 @@
 namespace Plugin.SailPlay.App.Helpers
 {
     using Resto.Front.Api.UI;
+    using Serilog;
     using System;
     using System.Threading;
     using System.Threading.Tasks;
@@ -23,9 +24,10 @@ namespace Plugin.SailPlay.App.Helpers
                 window.Dispatcher.Invoke(() => window.WindowState = WindowState.Minimized);
                 return viewManager.ShowKeyboard(title, initialText, false, maxLength, false, false) ?? initialText;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return string.Empty;
+                Log.Error(ex, ex.Message);
+                return initialText;
             }
             finally
             {

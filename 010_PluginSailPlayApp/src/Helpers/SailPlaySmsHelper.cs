@@ -78,7 +78,6 @@ namespace Plugin.SailPlay.App.Helpers
                 {
                     PluginContext.Operations.AddNotificationMessage(CultureHelper.GetCultureString("string_sms_code_sent"));
                     _code = smsCodeResult.Data.SmsCode;
-                    PluginContext.Operations.AddNotificationMessage($"SMS CODE {_code}", TimeSpan.FromSeconds(30));
                     _countdownBackgroundWorker.DoWork += CountdownAction;
                     _countdownBackgroundWorker.RunWorkerAsync();
                 }

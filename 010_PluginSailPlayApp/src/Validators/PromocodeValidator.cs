@@ -34,8 +34,9 @@ namespace Plugin.SailPlay.App.Validators
         {
             // A null code becomes empty so the rules report it as empty rather than throwing.
             context = context ?? String.Empty;
-            // Line feeds from scanner or keyboard input are dropped before the length check.
-            context = context.Replace("\n", "");
+            // Carriage returns and line feeds from scanner or keyboard input are dropped before the
+            // length check.
+            context = context.Replace("\r", "").Replace("\n", "");
 
             return base.Validate(context);
         }

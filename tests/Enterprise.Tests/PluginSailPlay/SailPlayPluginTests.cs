@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Clients.MtsPremium.Enum;
 using Clients.SailPlay.Models;
@@ -75,6 +78,13 @@ namespace Enterprise.Tests.PluginSailPlay
         // shows a window and so can't run under Mono).
         private IOrder CheckIn(IOrder order) => order.SetCheckinData(CheckinData.Parse(Guests(Guest)), _terminal.Operations);
 
+        // An operation service whose remoting link is lost: every call throws.
+        private sealed class LostService : RealProxy
+        {
+            public LostService() : base(typeof(Resto.Front.Api.IOperationService)) { }
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage(new RemotingException(), (IMethodCallMessage)msg);
+        }
+
         private static void WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -105,6 +115,20 @@ namespace Enterprise.Tests.PluginSailPlay
 
             order = Get(order.Id);
             Assert.Equal(global::Clients.SailPlay.Enums.ResponceStatus.Ok, order.GetMarketingActionCalcData().Status);
+            Assert.Equal(43m, order.Payments.Single(item => item.Type.Name == "SailPlayDiscount").Sum);
+            Assert.Equal(20m, order.Payments.Single(item => item.Type.Name == "SailPlay").Sum);
+        }
+
+        [Fact]
+        public void DiscountAndPointsLinesGoThroughThePluginsServiceWhenTheGivenOneIsLost()
+        {
+            var order = CheckIn(NewOrder("1001", "1002")).SetPromocodeData("PROMO10", _terminal.Operations);
+            order.SetPointsData(20, _terminal.Operations);
+            order.MarketingActionCalc(_terminal.Operations);
+
+            order.AddSailPlayDiscount((Resto.Front.Api.IOperationService)new LostService().GetTransparentProxy());
+
+            order = Get(order.Id);
             Assert.Equal(43m, order.Payments.Single(item => item.Type.Name == "SailPlayDiscount").Sum);
             Assert.Equal(20m, order.Payments.Single(item => item.Type.Name == "SailPlay").Sum);
         }
@@ -199,6 +223,17 @@ namespace Enterprise.Tests.PluginSailPlay
             Assert.False(BarcodeScannedHelper.OnBarcodeScanned("4601234567893", order, _terminal.Operations, null));
             Assert.DoesNotContain(_terminal.LogLines, line => line.Message.Contains("promocodes"));
             Assert.Null(Get(order.Id).GetPromocodeData());
+        }
+
+        [Fact]
+        public void MtsConfigFileHoldingNoConfigLoadsAsTheDefaults()
+        {
+            // What the serializer writes for a null config.
+            File.WriteAllText(Path.Combine(_terminal.ConfigsDirectory, "mts_config.xml"),
+                "<MtsConfig xsi:nil=\"true\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" />");
+            PluginContext.ResetModule();
+
+            Assert.Equal("https://api.mts.ru", PluginContext.MtsConfig.Server);
         }
 
         [Fact]

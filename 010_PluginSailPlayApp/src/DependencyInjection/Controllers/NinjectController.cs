@@ -34,7 +34,8 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
         public void ResetModule()
         {
             // A new kernel is created each time, so singletons from the old kernel are not carried
-            // over and the old kernel is not disposed here.
+            // over; the old kernel is disposed first.
+            Kernel?.Dispose();
             Kernel = new StandardKernel(new INinjectModule[] { Module });
         }
 
@@ -46,7 +47,8 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
         public void SetModule(NinjectModule ninjectModule)
         {
             // The new module is not stored, so a later ResetModule goes back to the module from
-            // the constructor.
+            // the constructor. The old kernel is disposed first.
+            Kernel?.Dispose();
             Kernel = new StandardKernel(new INinjectModule[] { ninjectModule });
         }
 
@@ -70,7 +72,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
         {
             if (disposing)
             {
-                // Only the module is disposed; the kernel is not.
+                Kernel?.Dispose();
                 Module?.Dispose();
             }
         }

@@ -29,7 +29,7 @@ namespace Plugin.SailPlay.App.Helpers.Config
 
 			if (File.Exists(configFilePath))
 			{
-				config = File.ReadAllText(configFilePath).FromXml<MtsConfig>();
+				config = File.ReadAllText(configFilePath).FromXml<MtsConfig>() ?? MtsConfig.Default;
 			}
 			else
 			{
@@ -37,7 +37,7 @@ namespace Plugin.SailPlay.App.Helpers.Config
 
 				if (File.Exists(configFilePath))
 				{
-					config = File.ReadAllText(configFilePath).FromXml<MtsConfig>();
+					config = File.ReadAllText(configFilePath).FromXml<MtsConfig>() ?? MtsConfig.Default;
 				}
 			}
 

@@ -113,7 +113,8 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
                 }
                 catch (RemotingException)
                 {
-                    editSession = PluginContext.Operations.CreateEditSession();
+                    operationService = PluginContext.Operations;
+                    editSession = operationService.CreateEditSession();
                 }
 
                 // Points go in before the discount. Each helper skips non-positive amounts, so a

@@ -151,10 +151,11 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
             editSession.SubmitChanges(operationService);
 
-            // The gift flag is set only after the product has been committed.
+            // The gift flag is set only after the product has been committed, and the order is then
+            // read again so the caller gets the version with both.
             order.SetPositionAsGift(orderItemId, operationService);
 
-            return order;
+            return order.GetCurrentVersion();
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
                 if (Serilog.Log.IsEnabled(LogEventLevel.Debug))
                 {
                     // The detailed dump is written only when Debug logging is enabled.
-                    Serilog.Log.Error(ex, "Details", ex.GetDetails());
+                    Serilog.Log.Error(ex, "Details: {Details}", ex.GetDetails());
                 }
             }
             return order;
@@ -174,7 +174,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
                 Serilog.Log.Error(ex, "An error occurred while creating order {OrderNum}:{OrderId} in SailPlay: {ErrorMessage}", order.Number, order.Id, ex.Message);
                 if (Serilog.Log.IsEnabled(LogEventLevel.Debug))
                 {
-                    Serilog.Log.Error(ex, "Details", ex.GetDetails());
+                    Serilog.Log.Error(ex, "Details: {Details}", ex.GetDetails());
                 }
             }
             return order;
