@@ -19,7 +19,8 @@ namespace Plugin.Ixtano.App.Workers
     {
         /// <summary>
         /// Ids of orders already handled or already due when the worker was built; an order in this
-        /// list is never sent to cooking again by this worker.
+        /// list is never sent to cooking again by this worker. An order locked by the editor is not
+        /// added, so it is tried again on a later tick.
         /// </summary>
         private readonly List<Guid> _orderIds;
 
@@ -58,9 +59,10 @@ namespace Plugin.Ixtano.App.Workers
                     }
 
                     // Each payment system check below returns without recording the order, so it
-                    // is retried on a later tick until the payment's custom data appears.
+                    // is retried on a later tick until the payment's custom data appears. A payment
+                    // type missing from the terminal is skipped.
                     var paymentIds = order.Payments.Select(item => item.Type.Id);
-                    if (paymentIds.Contains(payMeCallCenterPaymentType.Id))
+                    if (payMeCallCenterPaymentType != null && paymentIds.Contains(payMeCallCenterPaymentType.Id))
                     {
                         var payMePaymentCustomData = order.GetExternalData<Models.PayMePaymentCustomData>(payMeCallCenterPaymentType.Id.ToString());
                         // если не определяем ИД то компонент еще не прошел запрос
@@ -70,7 +72,7 @@ namespace Plugin.Ixtano.App.Workers
                         }
                     }
 
-                    if (paymentIds.Contains(payMePaymentType.Id))
+                    if (payMePaymentType != null && paymentIds.Contains(payMePaymentType.Id))
                     {
                         var payMePaymentCustomData = order.GetExternalData<Models.PayMePaymentCustomData>(payMePaymentType.Id.ToString());
                         // если не определяем ИД то компонент еще не прошел запрос
@@ -80,7 +82,7 @@ namespace Plugin.Ixtano.App.Workers
                         }
                     }
 
-                    if (paymentIds.Contains(clickCallCenterPaymentType.Id))
+                    if (clickCallCenterPaymentType != null && paymentIds.Contains(clickCallCenterPaymentType.Id))
                     {
                         var clickPaymentCustomData = order.GetExternalData<Models.ClickPaymentCustomData>(clickCallCenterPaymentType.Id.ToString());
                         // если не определяем ИД то компонент еще не прошел запрос
@@ -90,7 +92,7 @@ namespace Plugin.Ixtano.App.Workers
                         }
                     }
 
-                    if (paymentIds.Contains(clickPaymentType.Id))
+                    if (clickPaymentType != null && paymentIds.Contains(clickPaymentType.Id))
                     {
                         var clickPaymentCustomData = order.GetExternalData<Models.ClickPaymentCustomData>(clickPaymentType.Id.ToString());
                         // если не определяем ИД то компонент еще не прошел запрос
@@ -110,9 +112,10 @@ namespace Plugin.Ixtano.App.Workers
                     }
                     catch (EntityAlreadyInUseException)
                     {
-                        // A locked order is still recorded below, so it will not be retried
-                        // automatically.
+                        // A locked order is not recorded, so it is retried on a later tick once the
+                        // editor is closed.
                         PluginContext.Operations.AddWarningMessage("Не удалось отправить заказ на готовку, пожалуйста закройте окно редактора.");
+                        return;
                     }
                     catch (System.Exception ex)
                     {
@@ -126,7 +129,7 @@ namespace Plugin.Ixtano.App.Workers
                         Serilog.Log.Error(ex, "Заказ {OrderNum}:{OrderId} не удалось перевести в готовку: {ErrorMessage}", order.Number, order.Id, ex.Message);
                     }
 
-                    // Reached after success and after either caught failure, so each order gets at
+                    // Reached after success and after any other failure, so such an order gets at
                     // most one attempt.
                     _orderIds.Add(order.Id);
                 });

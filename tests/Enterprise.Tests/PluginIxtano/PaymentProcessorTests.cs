@@ -36,8 +36,11 @@ namespace Enterprise.Tests.PluginIxtano
             Assert.True(item.CheckPayMePay(order, receiptId));
             Assert.NotNull(IxtanoStand.WaitFor(() => order.GetExternalData<PayMePaymentCustomData>(item.Type.Id.ToString())));
 
-            processor.ReturnPayment(item.Sum, order.Id, item.Type.Id, Guid.NewGuid(), t.PointOfSale, t.Cashier, t.ReceiptPrinter, t.ViewManager, new PaymentDataContext());
+            void Return() => processor.ReturnPayment(item.Sum, order.Id, item.Type.Id, Guid.NewGuid(), t.PointOfSale, t.Cashier, t.ReceiptPrinter, t.ViewManager, new PaymentDataContext());
+            Return();
             Assert.Equal(global::Clients.PayMe.Enums.ReceiptState.Canceled, PluginContext.ReceiptClient.CheckReceipt(receiptId).Data.Result.State);
+            // the cancel call now answers with an error and no receipt: the return is not confirmed
+            Assert.Throws<PaymentActionFailedException>(Return);
         }
 
         [Fact]
@@ -52,14 +55,37 @@ namespace Enterprise.Tests.PluginIxtano
             var link = PluginContext.MerchantClient.GetPayLink(item.Sum, item.Id.ToString());
             Assert.Contains(t.Printed, p => p.Text.Contains(link));
             Assert.False(item.CheckClickPay(order, t.Operations));
+            void Return() => processor.ReturnPayment(item.Sum, order.Id, item.Type.Id, Guid.NewGuid(), t.PointOfSale, t.Cashier, t.ReceiptPrinter, t.ViewManager, new PaymentDataContext());
+            // no confirmed payment data stored yet: nothing to reverse, so the return is not reported as done
+            Assert.Throws<PaymentActionFailedException>(Return);
             IxtanoStand.GuestPays(link);
             Assert.True(item.CheckClickPay(order, t.Operations));
             var saved = IxtanoStand.WaitFor(() => order.GetExternalData<ClickPaymentCustomData>(item.Type.Id.ToString()));
             Assert.NotNull(saved.PaymentId);
             Assert.NotNull(IxtanoStand.WaitFor(() => t.LogLines.FirstOrDefault(l => l.Message.Contains("return True"))));
 
-            processor.ReturnPayment(item.Sum, order.Id, item.Type.Id, Guid.NewGuid(), t.PointOfSale, t.Cashier, t.ReceiptPrinter, t.ViewManager, new PaymentDataContext());
+            Return();
             Assert.Equal(global::Clients.Click.Enums.PaymentStatus.Reversed, PluginContext.MerchantClient.GetPaymentStatus(item.Id.ToString()).PaymentStatus);
+        }
+
+        [Fact]
+        public void Split_order_bills_each_external_payment_only_its_own_sum()
+        {
+            var t = IxtanoStand.Start();
+            var product = IxtanoStand.Product(t);
+            var order = t.AddPayment(t.AddProduct(t.CreateOrder().Id, product.Number, 2).Id, "PayMe", product.Price);
+            order = t.AddPayment(order.Id, "Click");
+            var (payMe, click) = (order.Payments[0], order.Payments[1]);
+            var context = new PaymentDataContext();
+            context.SetCustomData(new PaymentCustomData<ClickPaymentCustomData> { Data = new ClickPaymentCustomData { Phone = "998901234567" } });
+
+            new PayMePaymentProcessor().OnPaymentAdded(order, payMe, t.Cashier, t.Operations, t.ReceiptPrinter, t.ViewManager, new PaymentDataContext());
+            new ClickPaymentProcessor().OnPaymentAdded(order, click, t.Cashier, t.Operations, t.ReceiptPrinter, t.ViewManager, context);
+
+            var receiptId = order.GetExternalData<PayMePaymentCustomData>(payMe.Id.ToString()).ReceiptId;
+            Assert.Equal("Paid " + payMe.Sum, IxtanoStand.GuestPays(PluginContext.PayMeConfig.GetPayLink(receiptId)));
+            // the SMS invoice and the pay link of the Click payment ask for the same amount
+            IxtanoStand.GuestPays(PluginContext.MerchantClient.GetPayLink(click.Sum, click.Id.ToString()));
         }
 
         [Theory]

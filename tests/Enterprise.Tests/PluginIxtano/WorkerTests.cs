@@ -19,6 +19,13 @@ namespace Enterprise.Tests.PluginIxtano
             Assert.DoesNotContain(t.Printed, p => p.Kind == "kitchen" && p.OrderId == order.Id);
 
             order.SetExternalData(item.Type.Id.ToString(), new ClickPaymentCustomData { PaymentId = "1" }, t.Operations);
+            t.OpenOrder(order.Id);
+            worker.Elapsed();
+            Assert.Contains(t.Messages, m => m.Text.StartsWith("Не удалось отправить заказ на готовку"));
+            Assert.DoesNotContain(t.Printed, p => p.Kind == "kitchen" && p.OrderId == order.Id);
+
+            // tried again once the editor is closed
+            t.CloseOrderEditor();
             worker.Elapsed();
 
             Assert.Contains(t.Printed, p => p.Kind == "kitchen" && p.OrderId == order.Id);

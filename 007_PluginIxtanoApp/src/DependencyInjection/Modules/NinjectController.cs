@@ -21,14 +21,16 @@ namespace Plugin.Ixtano.App.DependencyInjection.Modules
 
         public void ResetModule()
         {
-            // A new kernel replaces the old one without disposing it.
+            // The old kernel, with its singletons, is disposed before the new one replaces it.
+            Kernel?.Dispose();
             Kernel = new StandardKernel(Module);
         }
 
         public void SetModule(NinjectModule ninjectModule)
         {
             // The module given here is not kept, so a later ResetModule goes back to the
-            // constructor's module.
+            // constructor's module. The old kernel is disposed first.
+            Kernel?.Dispose();
             Kernel = new StandardKernel(ninjectModule);
         }
 
@@ -43,9 +45,12 @@ namespace Plugin.Ixtano.App.DependencyInjection.Modules
 
         protected virtual void Dispose(bool disposing)
         {
-            // Only the module is disposed, not the kernel.
+            // The kernel, with its singletons, and the module are disposed.
             if (disposing)
+            {
+                Kernel?.Dispose();
                 Module?.Dispose();
+            }
         }
 
         ~NinjectController()

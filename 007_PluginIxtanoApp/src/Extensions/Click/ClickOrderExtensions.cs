@@ -64,8 +64,8 @@ namespace Plugin.Ixtano.App.Extensions.Click
         }
 
         /// <summary>
-        /// Returns null on unexpected errors, so the item list can hold nulls; only a missing
-        /// product is rethrown.
+        /// A missing product and any unexpected error (logged) both throw FiscalizationException,
+        /// so no request is built with a null item.
         /// </summary>
         private static FiscalItem ProductToFiscalItem(Guid productId, decimal resultSum, decimal? taxPercent, decimal amount, OrganizationDto organization)
         {
@@ -107,7 +107,7 @@ namespace Plugin.Ixtano.App.Extensions.Click
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return null;
+                throw new FiscalizationException();
             }
         }
 
@@ -172,8 +172,8 @@ namespace Plugin.Ixtano.App.Extensions.Click
         }
 
         /// <summary>
-        /// Unknown root item types are logged and skipped; only a missing product aborts the
-        /// request.
+        /// Unknown root item types are logged and skipped; a missing product or any other error
+        /// aborts the request.
         /// </summary>
         private static IEnumerable<FiscalItem> RootItemToFiscalItems(IOrderRootItem orderItem, OrganizationDto organization)
         {
@@ -193,7 +193,7 @@ namespace Plugin.Ixtano.App.Extensions.Click
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return Enumerable.Empty<FiscalItem>();
+                throw new FiscalizationException();
             }
         }
     }

@@ -52,8 +52,8 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
         }
 
         /// <summary>
-        /// Returns null on unexpected errors, so the receipt item list can hold nulls; only a
-        /// missing product is rethrown to abort the whole receipt.
+        /// A missing product and any unexpected error (logged) both throw FiscalizationException to
+        /// abort the whole receipt, so it never holds a null item.
         /// </summary>
         private static ReceiptItem ProductToReceiptItem(Guid productId, decimal resultSum, decimal? taxPercent, decimal amount)
         {
@@ -91,7 +91,7 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return null;
+                throw new FiscalizationException();
             }
         }
 
@@ -176,7 +176,7 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
-                return Enumerable.Empty<ReceiptItem>();
+                throw new FiscalizationException();
             }
         }
     }

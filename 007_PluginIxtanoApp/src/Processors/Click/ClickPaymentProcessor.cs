@@ -175,8 +175,9 @@ namespace Plugin.Ixtano.App.Processors.Click
                 if (hasPhone)
                 {
                     // The payment item id is the invoice reference. It is also the key under which
-                    // the phone is stored in the order's external data.
-                    bool isSuccessSendSms = PluginContext.MerchantClient.CreateInvoice(data.Data.Phone, order.ResultSum, paymentItem.Id.ToString());
+                    // the phone is stored in the order's external data. The amount is the item's
+                    // sum, as in the pay link for the same reference.
+                    bool isSuccessSendSms = PluginContext.MerchantClient.CreateInvoice(data.Data.Phone, paymentItem.Sum, paymentItem.Id.ToString());
 
                     if (isSuccessSendSms)
                     {
@@ -244,7 +245,8 @@ namespace Plugin.Ixtano.App.Processors.Click
 
         /// <summary>
         /// orderId.Value throws when orderId is null, before the try block, so that error is not
-        /// wrapped as a payment failure.
+        /// wrapped as a payment failure. The Click payment id is read from the data that
+        /// CheckClickPay stores under the payment type id once the payment is confirmed.
         /// </summary>
         public void ReturnPayment(decimal sum, Guid? orderId, Guid paymentTypeId, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
         {
@@ -253,11 +255,11 @@ namespace Plugin.Ixtano.App.Processors.Click
 
             try
             {
-                // With no stored data, the method returns as a success without calling the
-                // reversal.
+                // With no stored data there is no payment id to reverse, so the return fails rather
+                // than reporting a refund that was not made.
                 if (data == null)
                 {
-                    return;
+                    throw new PaymentActionFailedException("Не удалось выполнить возврат средств, повторите запрос позже.");
                 }
 
                 bool IsSuccessSendInvoice = PluginContext.MerchantClient.PaymentReversal(data.PaymentId);

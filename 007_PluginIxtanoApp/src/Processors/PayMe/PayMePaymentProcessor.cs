@@ -169,9 +169,9 @@ namespace Plugin.Ixtano.App.Processors.PayMe
                 // straight to the printed QR code.
                 var allowPayLink = !string.IsNullOrWhiteSpace(customdata?.Data?.Phone);
 
-                // The order id is the external receipt key, and the amount is the order's full
-                // ResultSum, not the payment item sum.
-                var receiptResponse = PluginContext.ReceiptClient.CreateReceipt(order.Id.ToString(), order.ResultSum, order.ToDetail());
+                // The order id is the external receipt key, and the amount is the payment item
+                // sum, so a split order bills only this payment's part.
+                var receiptResponse = PluginContext.ReceiptClient.CreateReceipt(order.Id.ToString(), paymentItem.Sum, order.ToDetail());
                 if (receiptResponse?.Data?.Result?.Receipt is { } receipt)
                 {
                     // Only a receipt in the Created state counts as success; any other state, or a
@@ -272,19 +272,18 @@ namespace Plugin.Ixtano.App.Processors.PayMe
             try
             {
                 var refundResponse = PluginContext.ReceiptClient.CancelReceipt(orderCustomData.ReceiptId);
-                // A null receipt in the response returns without error, the same as a successful
-                // refund.
                 if (refundResponse?.Data?.Result?.Receipt is { } receipt)
                 {
                     // The refund counts as done only when the cancelled receipt comes back in the
-                    // Canceled state; any other state fails the return.
+                    // Canceled state; any other state, or a response without a receipt, fails the
+                    // return.
                     if (receipt.State == ReceiptState.Canceled)
                     {
                         return;
                     }
-
-                    throw new PaymentActionFailedException("Не удалось выполнить возврат средств, повторите запрос позже.");
                 }
+
+                throw new PaymentActionFailedException("Не удалось выполнить возврат средств, повторите запрос позже.");
             }
             catch (PaymentActionCancelledException)
             {

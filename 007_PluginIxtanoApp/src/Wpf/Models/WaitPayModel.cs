@@ -44,8 +44,9 @@ namespace Plugin.Ixtano.App.Wpf.Models
         private readonly Action _onCancel;
         private readonly Func<bool> _checkPay;
         private readonly AsyncRetryPolicy<bool> _retryPolicy;
-        private bool _canceled = false;
-        private bool _paid = false;
+        private readonly object _sync = new object();
+        private volatile bool _canceled = false;
+        private volatile bool _paid = false;
 
         #endregion Fields
 
@@ -93,8 +94,13 @@ namespace Plugin.Ixtano.App.Wpf.Models
                 try
                 {
                     // An exception from checkPay is logged and counted as not paid, so polling
-                    // continues.
-                    _paid = _checkPay.Invoke();
+                    // continues. A cancel that came first wins, so onPaid never runs after
+                    // onCancel.
+                    var paid = _checkPay.Invoke();
+                    lock (_sync)
+                    {
+                        _paid = paid && !_canceled;
+                    }
 
                     if (_paid)
                     {
@@ -116,10 +122,15 @@ namespace Plugin.Ixtano.App.Wpf.Models
 
         public void Cancel()
         {
-            // Ignored once paid or already cancelled, so onCancel runs at most once per instance.
+            // Ignored once paid or already cancelled, so onCancel runs at most once per instance
+            // and never after onPaid.
             if ((_canceled || _paid) == false)
             {
-                _canceled = true;
+                lock (_sync)
+                {
+                    if (_canceled || _paid) return;
+                    _canceled = true;
+                }
 
                 Task.Run(() =>
                 {

@@ -36,7 +36,8 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
 
         /// <summary>
         /// Properties write straight into the loaded config object, so edits are what ConfigSave
-        /// later stores.
+        /// later stores. An edit resets the access state of the check that uses the value, so
+        /// saving needs that check to pass again.
         /// </summary>
         public string MenuToken
         {
@@ -47,6 +48,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                 if (_ixtanoConfig.MenuToken != value)
                 {
                     _ixtanoConfig.MenuToken = value;
+                    AccessMenuItems = AccessStatus.None;
                     OnPropertyChanged();
                 }
             }
@@ -61,6 +63,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                 if (_ixtanoConfig.OrganizationToken != value)
                 {
                     _ixtanoConfig.OrganizationToken = value;
+                    AccessOrganization = AccessStatus.None;
                     OnPropertyChanged();
                 }
             }
@@ -75,6 +78,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                 if (_ixtanoConfig.TerminalId != value)
                 {
                     _ixtanoConfig.TerminalId = value;
+                    AccessOrganization = AccessStatus.None;
                     OnPropertyChanged();
                 }
             }
@@ -89,6 +93,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                 if (_ixtanoConfig.MenuUrl != value)
                 {
                     _ixtanoConfig.MenuUrl = value;
+                    AccessMenuItems = AccessStatus.None;
                     OnPropertyChanged();
                 }
             }
@@ -103,6 +108,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                 if (_ixtanoConfig.OrganizationUrl != value)
                 {
                     _ixtanoConfig.OrganizationUrl = value;
+                    AccessOrganization = AccessStatus.None;
                     OnPropertyChanged();
                 }
             }
@@ -329,8 +335,8 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                 return false;
             }
 
-            // Access states are not reset when fields change, so a success from an earlier check
-            // still counts after later edits.
+            // Access states are reset when their fields change, so only a success for the
+            // current values counts.
             if (AccessMenuItems != AccessStatus.Success)
             {
                 return false;
