@@ -7,10 +7,10 @@ cd "$(dirname "$0")"
 out=bin/Debug/net48
 port=5080
 case "${1:-}" in
-  test) plugin=006_Plugin/$out/Plugin.dll; port=7001 ;;  # the test plug-in's POS settings name port 7001
-  zendenix) plugin=009_PluginZendeNix/$out/Plugin.ZendeNix.dll ;;
-  sailplay) plugin=010_PluginSailPlayApp/$out/Plugin.SailPlay.dll ;;
-  ixtano) plugin="007_PluginIxtanoApp/$out/Plugin.Ixtano.dll --dir 007_PluginIxtanoApp/$out/run" ;;
+  test) plugin=Plugin/$out/Plugin.dll; port=7001 ;;  # the test plug-in's POS settings name port 7001
+  zendenix) plugin=Plugin.ZendeNix/$out/Plugin.ZendeNix.dll ;;
+  sailplay) plugin=Plugin.SailPlay/$out/Plugin.SailPlay.dll ;;
+  ixtano) plugin="Plugin.Ixtano/$out/Plugin.Ixtano.dll --dir Plugin.Ixtano/$out/run" ;;
   *) echo "usage: $0 test|zendenix|sailplay|ixtano" >&2; exit 2 ;;
 esac
 exec 3< <(exec sleep infinity)  # the services stand-in runs until its standard input ends

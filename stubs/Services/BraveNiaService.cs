@@ -1,4 +1,4 @@
-// Stands in for the BraveNia ("Norvimex") delivery service (client 002_ClientsBraveNia): the connect call that
+// Stands in for the BraveNia ("Norvimex") delivery service (client Clients.BraveNia): the connect call that
 // trades a registration token for an access token, and delivery orders by iiko delivery id behind a bearer token.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stands in for the Click merchant service (client 012_ClientsClick): invoices, payment status, reversal and
+// Stands in for the Click merchant service (client Clients.Click): invoices, payment status, reversal and
 // fiscalization behind HTTP basic authorization (merchant user id : secret key), and the pay page behind the pay
 // link, where the guest pays. Errors come as HTTP 200 with error_code < 0 (the client's SafeExecute retries any
 // HTTP error).

@@ -1,4 +1,4 @@
-// Stands in for the Ixtano menu and organisation services (client 001_ClientsIxtano), each with its own bearer token.
+// Stands in for the Ixtano menu and organisation services (client Clients.Ixtano), each with its own bearer token.
 using Newtonsoft.Json.Linq;
 
 namespace Services;

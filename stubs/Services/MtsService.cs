@@ -1,4 +1,4 @@
-// Stands in for the MTS Premium service (client 013_ClientsMtsPremium): premium status by bonus link id, points of
+// Stands in for the MTS Premium service (client Clients.MtsPremium): premium status by bonus link id, points of
 // sale (locations) by id, and the guests' order history, behind "Authorization: Bearer <token>".
 using System;
 using System.Collections.Generic;

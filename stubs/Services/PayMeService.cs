@@ -1,4 +1,4 @@
-// Stands in for the PayMe receipts service (client 004_ClientsPayMe): one JSON method endpoint (POST api,
+// Stands in for the PayMe receipts service (client Clients.PayMe): one JSON method endpoint (POST api,
 // {method: "receipts.create|send|check|cancel|get", params}) behind "X-Auth: <cash register id>:<password>", and the
 // checkout page of the pay link (GET checkout/{receipt id}), where the guest pays.
 using System;

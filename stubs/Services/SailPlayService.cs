@@ -1,4 +1,4 @@
-// Stands in for the SailPlay loyalty service (client 005_ClientsSailPlay): login of a store department, guests with
+// Stands in for the SailPlay loyalty service (client Clients.SailPlay): login of a store department, guests with
 // their points, history, tags, attributes and custom vars, marketing actions, promocodes, purchases that earn and
 // spend points, the light calc of a cart, and SMS codes. POSTs are url-encoded forms that must carry the token from
 // login and the department id; the promocode GETs carry none.

@@ -1,4 +1,4 @@
-// Stands in for the ZendeNix fast-payment service (client 003_ClientsZendeNix): accounts with their cash registers
+// Stands in for the ZendeNix fast-payment service (client Clients.ZendeNix): accounts with their cash registers
 // (POS), payment operations, the page the guest's phone opens from the QR code to pay, and the pay-callback
 // websocket on 127.0.0.1 (a raw handshake over a TcpListener: Mono's HttpListener accepts no websockets).
 using System;
