@@ -34,12 +34,12 @@ public class RegisterClient : RegisterClientBase, IRegisterClient
             {
                 Method = Method.Post
             };
-            var connectRequstData = new ConnectRequestData
+            var connectRequestData = new ConnectRequestData
             {
                 RegistrationToken = registrationToken,                                
                 TerminalId = terminalGroupId
             };
-            request.AddJsonBody(connectRequstData);
+            request.AddJsonBody(connectRequestData);
             // The plain RestSharp call, not the logging extension; failures are logged only in the
             // catch below.
             var connectResult = RestClient.Execute<ConnectResponseData>(request);

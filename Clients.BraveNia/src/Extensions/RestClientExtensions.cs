@@ -122,13 +122,12 @@ namespace Clients.BraveNia.Extensions
             {
                 // Exceptions are not passed on; callers see ErrorException and ErrorMessage on the
                 // response.
-                var errorResponse = new RestResponse<T>()
+                resultResponse = new RestResponse<T>()
                 {
                     ErrorException = exception,
                     ErrorMessage = exception.Message
                 };
-                resultResponse = errorResponse;
-                return errorResponse;
+                return resultResponse;
             }
             finally
             {
@@ -169,13 +168,12 @@ namespace Clients.BraveNia.Extensions
             catch (Exception exception)
             {
                 // Non-generic version of the same handling: exceptions become an error response.
-                var errorResponse = new RestResponse()
+                resultResponse = new RestResponse()
                 {
                     ErrorException = exception,
                     ErrorMessage = exception.Message
                 };
-                resultResponse = errorResponse;
-                return errorResponse;
+                return resultResponse;
             }
             finally
             {
