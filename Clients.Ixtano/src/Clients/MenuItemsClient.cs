@@ -38,14 +38,14 @@ namespace Clients.Ixtano.Clients
                 // Cached for one day; CachedExecute is an extension and its cache key is not shown
                 // here, so whether failed responses are also cached is not settled by this file.
                 var responseProducts = RestClient.CachedExecute<ProductsData>(request, Logger, AppCache, TimeSpan.FromDays(1));
-                var products = responseProducts?.Data;
-                if (products == null)
+                var productsData = responseProducts?.Data;
+                if (productsData == null)
                 {
                     // A missing body or a failed deserialization lands here; the catch below turns
                     // it into a logged warning and an empty result.
                     throw new HttpRequestException(responseProducts.Content);
                 }
-                if (!products.Success)
+                if (!productsData.Success)
                 {
                     return Enumerable.Empty<ProductDto>();
                 }
@@ -53,7 +53,7 @@ namespace Clients.Ixtano.Clients
                 {
                     // The HashSet drops products that ProductDto equality treats as duplicates;
                     // the order of the result is not guaranteed.
-                    var productDtos = products.Products.Select(item => new ProductDto(item));
+                    var productDtos = productsData.Products.Select(item => new ProductDto(item));
                     return new HashSet<ProductDto>(productDtos).AsEnumerable();
                 }
                 else
@@ -78,7 +78,7 @@ namespace Clients.Ixtano.Clients
             return products.FirstOrDefault(item => item.Id == productId);
         }
 
-        public IEnumerable<ProductDto> GetProduct(List<Guid> productIds)
+        public IEnumerable<ProductDto> GetProducts(List<Guid> productIds)
         {
             var products = GetMenuItems();
             // Contains on a List is linear, so the cost is products times ids. A null productIds

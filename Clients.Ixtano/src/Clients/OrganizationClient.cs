@@ -39,18 +39,18 @@ namespace Clients.Ixtano.Clients
                     Timeout = (int)TimeSpan.FromSeconds(30).TotalMilliseconds
                 };
                 var responseOrganizations = RestClient.CachedExecute<OrganizationData>(request, Logger, AppCache, TimeSpan.FromDays(1));
-                var organizations = responseOrganizations?.Data;
-                if (organizations == null)
+                var organizationData = responseOrganizations?.Data;
+                if (organizationData == null)
                 {
                     throw new HttpRequestException(responseOrganizations.Content);
                 }
-                if (!organizations.Success)
+                if (!organizationData.Success)
                 {
                     return Enumerable.Empty<OrganizationDto>();
                 }
                 if (responseOrganizations.IsSuccessful)
                 {
-                    var organizationDtos = organizations.Organizations.Select(item => new OrganizationDto(item));
+                    var organizationDtos = organizationData.Organizations.Select(item => new OrganizationDto(item));
                     // Organizations that OrganizationDto equality treats as equal collapse into
                     // one entry.
                     return new HashSet<OrganizationDto>(organizationDtos).AsEnumerable();

@@ -13,6 +13,6 @@ namespace Clients.Ixtano.Interfaces
 
         ProductDto GetProduct(Guid productId);
 
-        IEnumerable<ProductDto> GetProduct(List<Guid> productIds);
+        IEnumerable<ProductDto> GetProducts(List<Guid> productIds);
     }
 }

@@ -27,7 +27,7 @@ namespace Enterprise.Tests.Clients
 
             Assert.Equal(3, menu.GetMenuItems().Count());
             Assert.Equal("10202001001000000", menu.GetProduct(MangoShake).Ikpu);
-            Assert.Single(menu.GetProduct(new List<Guid> { MangoShake, Guid.NewGuid() }));
+            Assert.Single(menu.GetProducts(new List<Guid> { MangoShake, Guid.NewGuid() }));
             Assert.Equal("301234567", new OrganizationClient(config, Serilog.Core.Logger.None).GetOrganization().Inn);
 
             // Each service takes only its own token; a refused request gives an empty result.
