@@ -124,27 +124,27 @@ namespace Plugin.ZendeNix.App.Processors
                 if (orderSum - processedPaymentsSum <= 0)
                     throw new PaymentActionFailedException("Заказ уже полностью покрыт платежами.");
 
-                var customdata = context.GetCustomData();;
-                var requestMachine = customdata?.GetObjectFromJson<ZendeNixPaymentDataContext>();
+                var customData = context.GetCustomData();
+                var paymentData = customData?.GetObjectFromJson<ZendeNixPaymentDataContext>();
 
                 // On the first call there is no state yet, so an unpaid state is stored. Repeat
                 // calls after a payment error keep the state already stored.
-                if (requestMachine is null)
+                if (paymentData is null)
                 {
-                    requestMachine = new ZendeNixPaymentDataContext
+                    paymentData = new ZendeNixPaymentDataContext
                     {
                         IsPaid = false,
                         IsOffline = false,
                         SaleToken = null
                     };
-                    context.SetCustomData(requestMachine.ToJson(Formatting.Indented));
+                    context.SetCustomData(paymentData.ToJson(Formatting.Indented));
                 }
 
                 // A payment that is already confirmed, whether automatically or manually, needs no
                 // more data.
-                if (requestMachine.IsOffline) 
+                if (paymentData.IsOffline) 
                     return;
-                if (requestMachine.IsPaid) 
+                if (paymentData.IsPaid) 
                     return;
                          
                 Log.Information("Оплата ZendeNix добавлена из редактора оплаты или предоплаты");    
@@ -192,11 +192,11 @@ namespace Plugin.ZendeNix.App.Processors
                 
                 // Throws if the stored data is missing or unreadable; the general handler below
                 // turns it into a refund failure.
-                var requestMachine = JsonConvert.DeserializeObject<ZendeNixPaymentDataContext>(context.GetCustomData());
-                requestMachine.ResultSum = sum;
+                var paymentData = JsonConvert.DeserializeObject<ZendeNixPaymentDataContext>(context.GetCustomData());
+                paymentData.ResultSum = sum;
 
                 // The refund uses the sale token saved when the payment was confirmed.
-                result = PluginContext.PaymentClient.Return(requestMachine.SaleToken);
+                result = PluginContext.PaymentClient.Return(paymentData.SaleToken);
                 if (result is null)
                     throw new PaymentActionFailedException("Нет доступа к ZendeNix. Возврат средств неудается выполнить.");
                 if (result.Code != ResponseCode.Ok)
@@ -208,7 +208,7 @@ namespace Plugin.ZendeNix.App.Processors
                         Log.Information("Операция уже в статусе возврата.");
                         try
                         {
-                            Log.Information("Cancel {HostTerminalId} {HostTerminalName} {SaleToken} {Tag}", PluginContext.Operations.GetHostTerminal().Id, PluginContext.Operations.GetHostTerminal().Name, requestMachine.SaleToken, "Cancel");
+                            Log.Information("Cancel {HostTerminalId} {HostTerminalName} {SaleToken} {Tag}", PluginContext.Operations.GetHostTerminal().Id, PluginContext.Operations.GetHostTerminal().Name, paymentData.SaleToken, "Cancel");
                         }
                         catch (Exception e)
                         {
@@ -224,7 +224,7 @@ namespace Plugin.ZendeNix.App.Processors
                         Log.Information("Операция не найдена.");
                         try
                         {
-                            Log.Information("Cancel {@HostTerminalId} {@HostTerminalName} {@SaleToken} {@Tag}", PluginContext.Operations.GetHostTerminal().Id, PluginContext.Operations.GetHostTerminal().Name, requestMachine.SaleToken, "Cancel");
+                            Log.Information("Cancel {@HostTerminalId} {@HostTerminalName} {@SaleToken} {@Tag}", PluginContext.Operations.GetHostTerminal().Id, PluginContext.Operations.GetHostTerminal().Name, paymentData.SaleToken, "Cancel");
                         }
                         catch (Exception e)
                         {
@@ -236,7 +236,7 @@ namespace Plugin.ZendeNix.App.Processors
                     throw new PaymentActionFailedException("Нет доступа к ZendeNix. Возврат средств неудается выполнить.");
                 }
 
-                Log.Information("Возврат средств: {@ZendeNixPaymentDataContext}", requestMachine);
+                Log.Information("Возврат средств: {@ZendeNixPaymentDataContext}", paymentData);
             }
             catch (PaymentActionFailedException e)
             {

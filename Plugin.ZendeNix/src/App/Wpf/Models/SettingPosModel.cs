@@ -70,10 +70,10 @@ namespace Plugin.ZendeNix.App.Wpf.Models
         {
             // Sorted by name so a register's index depends on the names of all registers; adding
             // one can shift the indices of the others.
-            PosList = new ObservableCollection<PosResponse>(_client.GetPosList().OrderBy(o => o.PosName));
+            PosList = new ObservableCollection<PosResponse>(_client.GetPosList().OrderBy(pos => pos.PosName));
 
             SelectedPos = PluginContext.ZendeNixConfig.PosKey != null
-                ? PosList.IndexOf(PosList.FirstOrDefault(q => q.PosKey == PluginContext.ZendeNixConfig.PosKey))
+                ? PosList.IndexOf(PosList.FirstOrDefault(pos => pos.PosKey == PluginContext.ZendeNixConfig.PosKey))
                 : PosList.IndexOf(PosList.FirstOrDefault());
         }
 
@@ -149,7 +149,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
 
                 // Case-insensitive name match against the loaded list; a null NameNewPos throws
                 // here and is reported as a server error.
-                if (PosList.FirstOrDefault(q => q.PosName.ToLower().Equals(NameNewPos.ToLower())) != null)
+                if (PosList.FirstOrDefault(pos => pos.PosName.ToLower().Equals(NameNewPos.ToLower())) != null)
                     throw new Exception("Касса с таким именем уже существует");
 
                 var result = _client.CreatePost(NameNewPos);

@@ -208,17 +208,17 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                             // A compound line's price is the sum of its components and the
                             // modifiers chosen for it; for example, components 100 and 50 plus
                             // modifiers 20 give 170. Modifiers only offered are not counted.
-                            var summOfModifiers = itemCompound.PrimaryComponent?.Price ?? 0M;
-                            summOfModifiers += itemCompound.SecondaryComponent?.Price ?? 0M;
+                            var compoundPrice = itemCompound.PrimaryComponent?.Price ?? 0M;
+                            compoundPrice += itemCompound.SecondaryComponent?.Price ?? 0M;
 
-                            summOfModifiers += itemCompound.CommonModifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
-                            summOfModifiers += itemCompound.PrimaryComponent?.Modifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
-                            summOfModifiers += itemCompound.SecondaryComponent?.Modifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
+                            compoundPrice += itemCompound.CommonModifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
+                            compoundPrice += itemCompound.PrimaryComponent?.Modifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
+                            compoundPrice += itemCompound.SecondaryComponent?.Modifiers?.Sum(modifier => modifier.ResultSum) ?? 0M;
 
                             return new OrderItem()
                             {
                                 Amount = itemCompound.Amount,
-                                Price = summOfModifiers,
+                                Price = compoundPrice,
                                 Title = (itemCompound.PrimaryComponent?.Product?.Name ?? string.Empty)
                             };
                         }
@@ -296,10 +296,10 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                     // paid and the model is neither paid nor closing. Once IsClosing is set, the
                     // next attempt ends the loop.
                     var policy = Policy
-                        .HandleResult<CheckPaymentResponse>(item => (item == null || item.Result != true) && !IsPaid && !IsClosing)
+                        .HandleResult<CheckPaymentResponse>(response => (response == null || response.Result != true) && !IsPaid && !IsClosing)
                         .WaitAndRetryAsync(
                             150,
-                            item => TimeSpan.FromSeconds(5),
+                            retryAttempt => TimeSpan.FromSeconds(5),
                             (restResponse, timeSpan, retryNumber, context) =>
                             {
                                 Log.Information("Автоматически подтвердить оплату не удалось. Ожидание {TimeSpan} с. перед повторением. Номер попытки {RetryNumber}", timeSpan, retryNumber);
@@ -476,7 +476,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                         {
                             PluginContext.PaymentClient.Cancel();
 
-                            var result = PluginContext.PaymentClient.Return(saleToken);
+                            PluginContext.PaymentClient.Return(saleToken);
                         }
                         catch (Exception ex)
                         {
