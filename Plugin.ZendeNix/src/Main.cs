@@ -40,7 +40,7 @@ namespace Plugin.ZendeNix
 
                 // Runs after the handlers are registered, so a failure here still leaves them on
                 // the stack for disposal.
-                BeforeStats();
+                LogStartupStats();
 
                 // Reading the config here forces it to load before the first payment.
                 Log.Warning("Started. MachineToken:{MachineToken}", PluginContext.ZendeNixConfig.MachineToken);
@@ -62,7 +62,7 @@ namespace Plugin.ZendeNix
         /// <summary>
         /// Набор статистических данных, нужных на старте плагина
         /// </summary>
-        private static void BeforeStats()
+        private static void LogStartupStats()
         {
             // Resolving credentials here only forces the kernel to create them at startup; the
             // value is discarded.

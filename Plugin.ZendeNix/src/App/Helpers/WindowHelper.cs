@@ -19,18 +19,18 @@ namespace Plugin.ZendeNix.App.Helpers
             
             // Uses the full screen bounds, not the working area, so the taskbar is not excluded
             // when centering.
-            var workingWidth = screen.Bounds.Width;
-            var workingHeight = screen.Bounds.Height;
-            var workingHeightTop = screen.Bounds.Top;
-            var workingWidthLeft = screen.Bounds.Left;
+            var screenWidth = screen.Bounds.Width;
+            var screenHeight = screen.Bounds.Height;
+            var screenTop = screen.Bounds.Top;
+            var screenLeft = screen.Bounds.Left;
 
             // The window size is converted from WPF units to pixels so it can be subtracted from
             // pixel bounds. The result is converted back on assignment.
-            var measureToolWindowTop = workingHeightTop + (workingHeight - window.Height.PointsToPixels(Direction.Y)) / 2;
-            var measureToolWindowLeft = workingWidthLeft + (workingWidth - window.Width.PointsToPixels(Direction.X)) / 2;
+            var windowTop = screenTop + (screenHeight - window.Height.PointsToPixels(Direction.Y)) / 2;
+            var windowLeft = screenLeft + (screenWidth - window.Width.PointsToPixels(Direction.X)) / 2;
                     
-            window.Top = ((int)measureToolWindowTop).PixelsToPoints(Direction.Y);
-            window.Left = ((int)measureToolWindowLeft).PixelsToPoints(Direction.X);
+            window.Top = ((int)windowTop).PixelsToPoints(Direction.Y);
+            window.Left = ((int)windowLeft).PixelsToPoints(Direction.X);
         }
 
         /// <summary>
@@ -41,15 +41,15 @@ namespace Plugin.ZendeNix.App.Helpers
             if (screen == null)
                 screen = Screen.PrimaryScreen;
             
-            var workingWidth = screen.Bounds.Width;
-            var workingHeight = screen.Bounds.Height;
+            var screenWidth = screen.Bounds.Width;
+            var screenHeight = screen.Bounds.Height;
 
             // The position comes from the working area, while the height comes from the full
             // bounds, and the width is half the screen.
             window.Top = screen.WorkingArea.Location.Y.PixelsToPoints(Direction.Y);
             window.Left = screen.WorkingArea.Location.X.PixelsToPoints(Direction.X);
-            window.Height  = workingHeight.PixelsToPoints(Direction.Y);
-            window.Width  = (workingWidth/2).PixelsToPoints(Direction.X);
+            window.Height  = screenHeight.PixelsToPoints(Direction.Y);
+            window.Width  = (screenWidth/2).PixelsToPoints(Direction.X);
         }
 
         /// <summary>

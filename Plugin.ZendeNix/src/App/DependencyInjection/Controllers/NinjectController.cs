@@ -20,10 +20,10 @@ namespace Plugin.ZendeNix.App.DependencyInjection.Controllers
         /// <summary>
         /// Создаёт экземпляр класса <see cref="NinjectController"/>.
         /// </summary>
-        public NinjectController(NinjectModule modul)
+        public NinjectController(NinjectModule module)
         {
             // The first module is kept so ResetModule can rebuild a kernel from it later.
-            Module = modul;
+            Module = module;
             ResetModule();
         }
 
