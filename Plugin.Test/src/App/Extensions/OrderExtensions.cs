@@ -11,9 +11,7 @@ namespace Plugin.Test.App.Extensions
         /// </summary>
         public static IClient GetCustomer(this IOrder order)
         {
-            var exist = order.CustomerIds.Any();
-            
-            if (exist)
+            if (order.CustomerIds.Any())
             {
                 var firstCustomerId = order.CustomerIds.First();
                 return PluginContext.Operations.GetClientById(firstCustomerId);

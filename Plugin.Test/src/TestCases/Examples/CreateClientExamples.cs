@@ -30,10 +30,10 @@ namespace Plugin.Test.TestCases.Examples
             }
         }
 
-        private static async Task CreateClient(Resto.Front.Api.UI.IViewManager vm)
+        private static async Task CreateClient(Resto.Front.Api.UI.IViewManager viewManager)
         {
-            var name = vm.ShowKeyboard("Введите имя");
-            var phone = vm.ShowKeyboard("Введите номер телефона");
+            var name = viewManager.ShowKeyboard("Введите имя");
+            var phone = viewManager.ShowKeyboard("Введите номер телефона");
             // The prompts run on the calling thread; only building and submitting the edit session
             // runs on a pool thread.
             await Task.Run(() =>

@@ -53,10 +53,10 @@ namespace Plugin.Test.TestCases.Examples
                 "This text will be placed in the template as SecondText");
 
             // Сериализация объекта
-            var obj = new LogObject<string, LogNestedObject<string>>("Some text", new LogNestedObject<string>("Some text in nested object"));
+            var logObject = new LogObject<string, LogNestedObject<string>>("Some text", new LogNestedObject<string>("Some text in nested object"));
             // The @ operator makes Serilog destructure the object into its properties rather than
             // call ToString on it.
-            Log.Information("Logging an object: {@LogObject}", obj);
+            Log.Information("Logging an object: {@LogObject}", logObject);
 
             // Выведение ошибки с полным стэк трэйсом ошибки
             try

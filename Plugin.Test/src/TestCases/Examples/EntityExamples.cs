@@ -51,10 +51,10 @@ namespace Plugin.Test.TestCases.Examples
             var table = PluginContext.Operations.GetTables().First(item => item.RestaurantSection?.TerminalsGroup?.Id == terminalsGroup.Id);
 
             // Заранее выбираем блюда и тип оплаты.
-            var product = PluginContext.Operations.GetAllProducts().Randomize().First();
+            var firstProduct = PluginContext.Operations.GetAllProducts().Randomize().First();
             // Picks its own random product, so it may turn out to be the same product as the first
             // one.
-            var product2 = PluginContext.Operations.GetAllProducts().Randomize().First();
+            var secondProduct = PluginContext.Operations.GetAllProducts().Randomize().First();
             // Throws when no payment type of the External kind is configured.
             var paymentType = PluginContext.Operations.GetPaymentTypes().First(item => item.Kind == PaymentTypeKind.External);
 
@@ -82,8 +82,8 @@ namespace Plugin.Test.TestCases.Examples
             session = PluginContext.Operations.CreateEditSession();
             // Guests are looked up by the names given at creation. Renaming either guest above
             // makes First throw here.
-            session.AddOrderProductItem(1, product, order, order.Guests.First(item=>item.Name== "Гость 1"));
-            session.AddOrderProductItem(2, product2, order, order.Guests.First(item=>item.Name== "Гость 2"));
+            session.AddOrderProductItem(1, firstProduct, order, order.Guests.First(item=>item.Name== "Гость 1"));
+            session.AddOrderProductItem(2, secondProduct, order, order.Guests.First(item=>item.Name== "Гость 2"));
 
             // The submit result is ignored. SaveOrder reloads the order by Id, so the snapshot
             // still shows the added dishes.
@@ -158,13 +158,13 @@ namespace Plugin.Test.TestCases.Examples
         /// Always saves and returns the freshly loaded order, so callers should keep the return
         /// value as their current copy.
         /// </summary>
-        private static IOrder SaveOrder(this IOrder obj, string path, string name, JsonSerializerSettings settings)
+        private static IOrder SaveOrder(this IOrder order, string path, string name, JsonSerializerSettings settings)
         {
             // Получаем обновленный заказ
-            obj = PluginContext.Operations.GetOrderById(obj.Id);
+            order = PluginContext.Operations.GetOrderById(order.Id);
             // Сериализуем и сохраням
-            SaveObject(obj, path, name, settings);
-            return obj;
+            SaveObject(order, path, name, settings);
+            return order;
         }
         #endregion
 
@@ -172,7 +172,7 @@ namespace Plugin.Test.TestCases.Examples
         {
             try
             {
-                Log.Information("{Text}: {@Object}", $"{name}", obj);
+                Log.Information("{Text}: {@Object}", name, obj);
                 // The file name is the stage text as it stands, and a second save under the same
                 // name overwrites the earlier file. Characters that are invalid in file names end
                 // up in the catch.

@@ -17,11 +17,11 @@ namespace Plugin.Test.TestCases.Examples
             subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Прицепить к заказу рандомную инфу", args => {
                 var order = GetOrder(args.Item1);
                 if (order == null) return;
-                var operationContext = PluginContext.Operations.CreateEditSession();
+                var editSession = PluginContext.Operations.CreateEditSession();
                 // The keyboard prompt runs before the edit session is submitted, so the text is
                 // fixed when the change is sent.
-                operationContext.AddOrderExternalData("nu tipo", args.Item1.ShowKeyboard("введи инфу которую нужно прикрепить к заказу"), true, order);
-                PluginContext.Operations.SubmitChanges(PluginContext.Credentials, operationContext);
+                editSession.AddOrderExternalData("nu tipo", args.Item1.ShowKeyboard("введи инфу которую нужно прикрепить к заказу"), true, order);
+                PluginContext.Operations.SubmitChanges(PluginContext.Credentials, editSession);
             }));
 
             subscriptions.Push(PluginContext.Operations.AddButtonToPluginsMenu("Прочитать инфу из заказа", args => {
@@ -38,14 +38,14 @@ namespace Plugin.Test.TestCases.Examples
         /// </summary>
         public static IOrder GetOrder(IViewManager viewManager)
         {
-            var notFinnishedOrderList = PluginContext.Operations.GetOrders().Where(item => item.OpenTime.Date == DateTime.Now.Date)
+            var openOrders = PluginContext.Operations.GetOrders().Where(item => item.OpenTime.Date == DateTime.Now.Date)
                 .Where(item => item.Status != OrderStatus.Closed)
                 .Where(item => item.Status != OrderStatus.Deleted).ToList();
-            var guestsNames = notFinnishedOrderList.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
-            int guestIndex = viewManager.ShowChooserPopup("Выбор заказа", guestsNames);
+            var orderNames = openOrders.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
+            int orderIndex = viewManager.ShowChooserPopup("Выбор заказа", orderNames);
             // The chooser index maps straight onto the filtered list, because both lists are built
             // in the same order.
-            return guestIndex < 0 ? null : notFinnishedOrderList[guestIndex];
+            return orderIndex < 0 ? null : openOrders[orderIndex];
         }
     }
 }

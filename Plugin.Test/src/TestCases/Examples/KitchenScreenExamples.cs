@@ -18,17 +18,17 @@ namespace Plugin.Test.TestCases.Examples
         /// subscription starts and extended by every non-delivery order seen closing afterwards.
         /// Nothing in this class reads the list back.
         /// </summary>
-        private static List<Guid> сlosedOrderIds;
+        private static List<Guid> closedOrderIds;
         public static void ChangeOrderSubscribeSafe(Stack<IDisposable> subscriptions)
         {
             // Must run before the subscription is pushed so the list exists before the first
             // handler appends to it.
-            сlosedOrderIds = PluginContext.Operations.GetOrders().Where(item => item.Status == OrderStatus.Closed).Select(item => item.Id).ToList();
+            closedOrderIds = PluginContext.Operations.GetOrders().Where(item => item.Status == OrderStatus.Closed).Select(item => item.Id).ToList();
             subscriptions.Push(PluginContext.Notifications.OrderChanged
                 .Where(entity => !(entity.Entity is IDeliveryOrder))
                 .Where(entity => entity.Entity.Status == OrderStatus.Closed)
                 .Select(entity => entity.Entity)
-                .Do(order => сlosedOrderIds.Add(order.Id))
+                .Do(order => closedOrderIds.Add(order.Id))
                 .Subscribe(order =>
                 {
                     // An exception escaping the subscriber would terminate the Rx subscription, so

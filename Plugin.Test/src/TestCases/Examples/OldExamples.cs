@@ -61,10 +61,8 @@ namespace Plugin.Test.TestCases.Examples
                 try
                 {
                     var order = GetOrder(param.Item1);
-                    // Returns the chosen guest item itself, even though the variable name says
-                    // number.
-                    var guestNumber = GetGuests(param.Item1, order);
-                    PluginContext.Operations.DeleteOrderGuest(order, guestNumber, PluginContext.Credentials);
+                    var guest = GetGuest(param.Item1, order);
+                    PluginContext.Operations.DeleteOrderGuest(order, guest, PluginContext.Credentials);
                     PluginContext.Operations.AddNotificationMessage("Гость удален", "Sample", TimeSpan.FromSeconds(2));
                 }
                 catch (Exception e)
@@ -126,7 +124,7 @@ namespace Plugin.Test.TestCases.Examples
                         Serilog.Log.Error(e, "{ErrorMessage}", e.Message);
                     }
                 }));
-            subscriptions.Push(PluginContext.Notifications.CafeSessionClosing.Subscribe(atrs =>
+            subscriptions.Push(PluginContext.Notifications.CafeSessionClosing.Subscribe(args =>
             {
                 Serilog.Log.Information("CafeSessionClosing");
             }));
@@ -138,19 +136,19 @@ namespace Plugin.Test.TestCases.Examples
         /// </summary>
         public static IOrder GetOrder(Resto.Front.Api.UI.IViewManager viewManager)
         {
-            var notFinnishedOrderList = PluginContext.Operations.GetOrders()
+            var openOrders = PluginContext.Operations.GetOrders()
                 .Where(item => item.Status != OrderStatus.Closed)
                 .Where(item => item.Status != OrderStatus.Deleted).ToList();
-            var guestsNames = notFinnishedOrderList.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
-            int guestIndex = viewManager.ShowChooserPopup("Выбор заказа", guestsNames);
-            return notFinnishedOrderList[guestIndex];
+            var orderNames = openOrders.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
+            int orderIndex = viewManager.ShowChooserPopup("Выбор заказа", orderNames);
+            return openOrders[orderIndex];
         }
 
         /// <summary>
         /// Guests are shown by id; the index is applied to a fresh list of order.Guests, in the
         /// same order as the shown names.
         /// </summary>
-        public static IOrderGuestItem GetGuests(Resto.Front.Api.UI.IViewManager viewManager, IOrder order)
+        public static IOrderGuestItem GetGuest(Resto.Front.Api.UI.IViewManager viewManager, IOrder order)
         {
             var guestsNames = order.Guests.Select(item => $"№{item.Id}").ToList();
             int guestIndex = viewManager.ShowChooserPopup("Выбор гостя", guestsNames);

@@ -81,12 +81,12 @@ namespace Plugin.Test.TestCases.Examples
         /// </summary>
         public static IOrder GetOrder(IViewManager viewManager)
         {
-            var notFinnishedOrderList = PluginContext.Operations.GetOrders()
+            var openOrders = PluginContext.Operations.GetOrders()
                 .Where(item => item.Status != OrderStatus.Closed)
                 .Where(item => item.Status != OrderStatus.Deleted).ToList();
-            var guestsNames = notFinnishedOrderList.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
-            int guestIndex = viewManager.ShowChooserPopup("Выбор заказа", guestsNames);
-            return guestIndex < 0 ? null : notFinnishedOrderList[guestIndex];
+            var orderNames = openOrders.Select(item => $"№{item.Number} цена:{item.ResultSum:0.00}").ToList();
+            int orderIndex = viewManager.ShowChooserPopup("Выбор заказа", orderNames);
+            return orderIndex < 0 ? null : openOrders[orderIndex];
         }
     }
 }

@@ -72,11 +72,11 @@ namespace Plugin.Test.TestCases.Examples
         /// <summary>
         /// Looks up a client by a fixed phone number and attaches it to the order as the customer.
         /// </summary>
-        private static void TryAddGuestToCurrentOrder(IOrder order, IOperationService os)
+        private static void TryAddGuestToCurrentOrder(IOrder order, IOperationService operations)
         {
             // If no client has this phone the result is passed on as is to the next call.
-            var client = os.TryGetClientByPhone(PluginContext.Credentials, "70000000000");
-            os.AddClientToOrder(PluginContext.Credentials, order, client);
+            var client = operations.TryGetClientByPhone(PluginContext.Credentials, "70000000000");
+            operations.AddClientToOrder(PluginContext.Credentials, order, client);
         }
         
         private static async void AddRandomProduct((IOrder, IOperationService, IViewManager) data)
@@ -115,16 +115,16 @@ namespace Plugin.Test.TestCases.Examples
         /// Adds one item of a product found by exact name to the first guest and submits it in one
         /// edit session.
         /// </summary>
-        private static void TryAddRandomProductToCurrentOrder(IOrder order, IOperationService os)
+        private static void TryAddRandomProductToCurrentOrder(IOrder order, IOperationService operations)
         {
             // Throws InvalidOperationException if no product has exactly this name; the wrapper
             // logs it.
-            var product = os.GetAllProducts().First(item => item.Name == "Манго Шейк");
+            var product = operations.GetAllProducts().First(item => item.Name == "Манго Шейк");
             // Throws if the order has no guests, since First is used.
             var guest = order.Guests.First();
-            var session = os.CreateEditSession();
+            var session = operations.CreateEditSession();
             session.AddOrderProductItem(1, product, order, guest);
-            os.SubmitChanges(PluginContext.Credentials, session);
+            operations.SubmitChanges(PluginContext.Credentials, session);
         }
 
         private static async void AddExternalData((IOrder, IOperationService, IViewManager) data)
@@ -156,13 +156,13 @@ namespace Plugin.Test.TestCases.Examples
             }
         }
 
-        private static void TryAddExternalDataToCurrentOrder(IOrder order, IOperationService os)
+        private static void TryAddExternalDataToCurrentOrder(IOrder order, IOperationService operations)
         {
-            var session = os.CreateEditSession();
+            var session = operations.CreateEditSession();
             // Each press writes a new Guid under the same "key", so the latest value replaces the
             // shown one.
             session.AddOrderExternalData("key", Guid.NewGuid().ToString(), true, order);
-            os.SubmitChanges(PluginContext.Credentials, session);
+            operations.SubmitChanges(PluginContext.Credentials, session);
         }
         
         private static void GetExternalDataFromCurrentOrder(IOrder order)

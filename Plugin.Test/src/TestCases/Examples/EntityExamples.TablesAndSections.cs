@@ -42,8 +42,8 @@ namespace Plugin.Test.TestCases.Examples
             Log.Information("Список столов");
             // First throws when no tables exist. That is not caught here, unlike write failures
             // inside SaveObject.
-            var obj = PluginContext.Operations.GetTables().First();
-            SaveObject(obj, path, "Список столов", setting);
+            var table = PluginContext.Operations.GetTables().First();
+            SaveObject(table, path, "Список столов", setting);
             #endregion
 
         }
@@ -75,8 +75,8 @@ namespace Plugin.Test.TestCases.Examples
 
             #region GetRestaurantSections (IRestaurantSection)
             // First throws when no restaurant sections exist.
-            var obj = PluginContext.Operations.GetRestaurantSections().First();
-            SaveObject(obj, path, "Список Залов", setting);
+            var section = PluginContext.Operations.GetRestaurantSections().First();
+            SaveObject(section, path, "Список Залов", setting);
             #endregion
 
         }
