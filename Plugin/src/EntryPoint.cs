@@ -52,8 +52,8 @@ namespace Plugin
 
                 Test.Main.Run(_container);
 
-                Log.Warning("Start project:{ProjectName}, version:{ReleaseVersion}, env:{ReleaseType}", "iiko-test", "0.1.0",
-                     "test");
+                Log.Warning("Start project:{ProjectName}, version:{ReleaseVersion}, env:{ReleaseType}", Extension.Consts.ProjectName, Extension.Consts.ReleaseVersion,
+                     Extension.Consts.ReleaseType);
             }
             catch (Exception exception)
             {
