@@ -61,10 +61,10 @@ namespace Plugin.Ixtano.App.Extensions
         }
         
         /// <summary>
-        /// Returns an int despite the name, rounded like Convert. Null or an unconvertible value
+        /// Returns an int, rounded like Convert. Null or an unconvertible value
         /// gives 0.
         /// </summary>
-        public static int TryToUInt32Parse(this object src)
+        public static int TryToInt32Parse(this object src)
         {
             try
             {

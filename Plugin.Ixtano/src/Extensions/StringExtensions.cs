@@ -18,8 +18,8 @@ namespace Plugin.Ixtano.App.Extensions
             using var reader = new StringReader(value);
             var xmlSerializer = new XmlSerializer(typeof(T));
             var settings = new XmlReaderSettings { XmlResolver = null };
-            var isr = XmlReader.Create(reader, settings);
-            return (T)xmlSerializer.Deserialize(isr);
+            var xmlReader = XmlReader.Create(reader, settings);
+            return (T)xmlSerializer.Deserialize(xmlReader);
         }
 
         /// <summary>

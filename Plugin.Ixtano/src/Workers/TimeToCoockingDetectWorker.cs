@@ -30,7 +30,7 @@ namespace Plugin.Ixtano.App.Workers
             // Orders that already qualify at startup are recorded as handled rather than sent, so
             // only orders that become due later are acted on.
             _orderIds = PluginContext.Operations.GetOrders()
-                .Where(CheckTimeToCoocking)
+                .Where(CheckTimeToCooking)
                 .Select(item => item.Id)
                 .ToList();
         }
@@ -46,7 +46,7 @@ namespace Plugin.Ixtano.App.Workers
             // Filters run on every tick, so an order becomes a candidate once it is fully paid and
             // either within 90 minutes of delivery or new.
             PluginContext.Operations.GetOrders()
-                .Where(CheckTimeToCoocking)
+                .Where(CheckTimeToCooking)
                 .Where(order => !_orderIds.Contains(order.Id))
                 .ToList()
                 .ForEach(order =>
@@ -139,7 +139,7 @@ namespace Plugin.Ixtano.App.Workers
         /// Returns true when the payments sum exactly to the order total and the order is due: a
         /// delivery within 90 minutes or overdue, or any other order still in New status.
         /// </summary>
-        private bool CheckTimeToCoocking(IOrder order)
+        private bool CheckTimeToCooking(IOrder order)
         {
             // если сумма платежей меньше чем сумма заказа не передаем в самовывоз пока не произойдет оплата
             if (order.Payments.Sum(item => item.Sum) != order.ResultSum)

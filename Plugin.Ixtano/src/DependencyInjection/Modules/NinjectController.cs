@@ -13,9 +13,9 @@ namespace Plugin.Ixtano.App.DependencyInjection.Modules
         public IKernel Kernel { get; private set; }
         private readonly NinjectModule Module;
 
-        public NinjectController(NinjectModule modul)
+        public NinjectController(NinjectModule module)
         {
-            Module = modul;
+            Module = module;
             ResetModule();
         }
 

@@ -53,14 +53,12 @@ namespace Plugin.Ixtano.App.Extensions.Click
             // product is thrown here.
             var items = order.Items.SelectMany(item => RootItemToFiscalItems(item, organization)).ToList();
 
-            var request = new FiscalRequest()
+            return new FiscalRequest()
             {
                 Cash = (int)(order.ResultSum * 100),
                 PaymentId = paymentId,
                 Items = items
             };
-
-            return request;
         }
 
         /// <summary>
@@ -82,7 +80,7 @@ namespace Plugin.Ixtano.App.Extensions.Click
 
                 // Money is in hundredths: ResultSum 12.50 gives Price 1250; with 12 percent tax,
                 // Vat is 1250 * 12 / 100 = 150.
-                var result = new FiscalItem()
+                return new FiscalItem()
                 {
                     Name = product.Name,
                     Spic = product.Ikpu,
@@ -90,15 +88,13 @@ namespace Plugin.Ixtano.App.Extensions.Click
                     PackageCode = product.PackageCode,
                     Price = (resultSum * 100).TryToUlongParse(),
                     Amount = amount.TryToUlongParse(),
-                    VatPercent = taxPercent != null ? taxPercent.GetValueOrDefault().TryToUInt32Parse() : 0,
-                    Vat = (resultSum * 100 * (taxPercent != null ? taxPercent.GetValueOrDefault().TryToUInt32Parse() : 0) / 100).TryToUlongParse(),
+                    VatPercent = taxPercent != null ? taxPercent.GetValueOrDefault().TryToInt32Parse() : 0,
+                    Vat = (resultSum * 100 * (taxPercent != null ? taxPercent.GetValueOrDefault().TryToInt32Parse() : 0) / 100).TryToUlongParse(),
                     CommissionInfo = new CommissionInfo()
                     {
                         Tin = organization.Inn
                     }
                 };
-
-                return result;
             }
             catch (FiscalizationException)
             {
@@ -128,13 +124,11 @@ namespace Plugin.Ixtano.App.Extensions.Click
         {
             var modifierItems = productItem.AssignedModifiers.Select(item => ModifierItemToFiscalItem(item, organization));
 
-            var productItems = new List<FiscalItem>()
+            return new List<FiscalItem>()
             {
                 ProductToFiscalItem(productItem.Product.Id, productItem.ResultSum, productItem.Product.TaxPercent, productItem.Amount, organization)
             }
             .Union(modifierItems);
-
-            return productItems;
         }
 
         /// <summary>
@@ -148,14 +142,12 @@ namespace Plugin.Ixtano.App.Extensions.Click
                 .Union(primaryModifierItems)
                 .Union(secondaryModifierItems);
 
-            var compoundItems = new List<FiscalItem>()
+            return new List<FiscalItem>()
             {
                 ProductToFiscalItem(compoundItem.PrimaryComponent.Product.Id, compoundItem.PrimaryComponent.ResultSum, compoundItem.PrimaryComponent.Product.TaxPercent, compoundItem.Amount, organization),
                 ProductToFiscalItem(compoundItem.SecondaryComponent.Product.Id, compoundItem.SecondaryComponent.ResultSum, compoundItem.SecondaryComponent.Product.TaxPercent, compoundItem.Amount, organization),
             }
             .Union(commonModifierItems);
-
-            return compoundItems;
         }
 
         /// <summary>
@@ -163,12 +155,10 @@ namespace Plugin.Ixtano.App.Extensions.Click
         /// </summary>
         private static IEnumerable<FiscalItem> ServiceItemToFiscalItems(IOrderServiceItem serviceItem, OrganizationDto organization)
         {
-            var serviceItems = new List<FiscalItem>()
+            return new List<FiscalItem>()
             {
                 ProductToFiscalItem(serviceItem.Service.Id, serviceItem.ResultSum, serviceItem.Service.TaxPercent, 1, organization)
             };
-
-            return serviceItems;
         }
 
         /// <summary>

@@ -26,11 +26,11 @@ namespace Plugin.Ixtano.App.Extensions.Click
         {
             try
             {
-                var resp = PluginContext.MerchantClient.GetPaymentStatus(paymentItem.Id.ToString());
+                var statusResponse = PluginContext.MerchantClient.GetPaymentStatus(paymentItem.Id.ToString());
 
-                if (resp is null) return false;
+                if (statusResponse is null) return false;
 
-                if (resp.PaymentStatus is PaymentStatus.Confirmed)
+                if (statusResponse.PaymentStatus is PaymentStatus.Confirmed)
                 {
                     // Saving data and fiscalization run in the background; their failures are only
                     // logged and do not change the returned true.
@@ -53,7 +53,7 @@ namespace Plugin.Ixtano.App.Extensions.Click
 
                                          var paymentData = new ClickPaymentCustomData
                                                            {
-                                                               PaymentId = resp.PaymentId,
+                                                               PaymentId = statusResponse.PaymentId,
                                                                Phone = phone
                                                            };
 
@@ -66,7 +66,7 @@ namespace Plugin.Ixtano.App.Extensions.Click
 
                                          // Fiscalization is sent after the data is saved; if
                                          // saving throws, no fiscal request is made.
-                                         var result = PluginContext.MerchantClient.PaymentFiscalization(order.ToFiscalRequest(resp.PaymentId));
+                                         var result = PluginContext.MerchantClient.PaymentFiscalization(order.ToFiscalRequest(statusResponse.PaymentId));
 
                                          Log.Logger.Information("Fiscalization request from 'click' service? return {FiscalResult}", result);
                                      }

@@ -23,7 +23,7 @@ namespace Plugin.Ixtano.App.Extensions.Order
             // Retries only while the order is locked by an open editor: 120 attempts, 2 s apart,
             // which is up to about 4 minutes. This blocks the calling thread while it waits.
             Policy.HandleResult<bool>(i => !i)
-                .WaitAndRetry(120, _ => TimeSpan.FromSeconds(2), (restResponse, timeSpan, retryNumber, context) => { })
+                .WaitAndRetry(120, _ => TimeSpan.FromSeconds(2), (result, timeSpan, retryNumber, context) => { })
                 .Execute(() =>
                 {
                     try
@@ -72,7 +72,7 @@ namespace Plugin.Ixtano.App.Extensions.Order
                 return;
             }
 
-            var separatableModifierItems = kitchenOrder.Items
+            var separateModifierItems = kitchenOrder.Items
                 .SelectMany(item =>
                 {
                     switch (item)
@@ -105,7 +105,7 @@ namespace Plugin.Ixtano.App.Extensions.Order
                 .Where(item => !item.Deleted)
                 .ToList();
 
-            operationService.ChangeKitchenOrderItemsProcessingStatus(kitchenOrder, cookingItems, separatableModifierItems, Resto.Front.Api.Data.Kitchen.KitchenOrderItemProcessingStatus.Processing1);
+            operationService.ChangeKitchenOrderItemsProcessingStatus(kitchenOrder, cookingItems, separateModifierItems, Resto.Front.Api.Data.Kitchen.KitchenOrderItemProcessingStatus.Processing1);
         }
 
         public static void DoCooking(this global::Resto.Front.Api.Data.Orders.IOrder order, IOperationService operationService)

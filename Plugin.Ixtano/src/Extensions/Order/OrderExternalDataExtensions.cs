@@ -114,10 +114,10 @@ namespace Plugin.Ixtano.App.Extensions.Order
             {
                 Data = data
             };
-            var jsonDate = externalData.ToJson(Newtonsoft.Json.Formatting.None);
+            var json = externalData.ToJson(Newtonsoft.Json.Formatting.None);
 
             var editSession = operationService.CreateEditSession();
-            editSession.AddOrderExternalData(key, jsonDate, true, order);
+            editSession.AddOrderExternalData(key, json, true, order);
             editSession.SubmitChanges(operationService);
             Log.Information("Set external data to order {OrderNum}:{OrderId} key:{Key} data:{@Data}", order.Number, order.Id, key, externalData);
             return externalData;

@@ -42,13 +42,11 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
             // from a missing product surfaces from this call.
             var items = order.Items.SelectMany(RootItemToReceiptItem).ToList();
 
-            var receiptDetail = new ReceiptDetail()
+            return new ReceiptDetail()
             {
                 ReceiptType = receiptType,
                 Items = items
             };
-
-            return receiptDetail;
         }
 
         /// <summary>
@@ -71,18 +69,16 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
                 }
 
                 // Money is sent in hundredths: a ResultSum of 12.50 becomes Price 1250.
-                var result = new ReceiptItem()
+                return new ReceiptItem()
                 {
                     Code = product.Ikpu,
-                    Count = amount.TryToUInt32Parse(),
+                    Count = amount.TryToInt32Parse(),
                     Title = product.Name,
                     Units = product.Units.TryToUlongParse(),
                     PackageCode = product.PackageCode,
-                    Price = (resultSum * 100).TryToUInt32Parse(),
-                    VatPercent = taxPercent != null ? taxPercent.GetValueOrDefault().TryToUInt32Parse() : 0,
+                    Price = (resultSum * 100).TryToInt32Parse(),
+                    VatPercent = taxPercent != null ? taxPercent.GetValueOrDefault().TryToInt32Parse() : 0,
                 };
-
-                return result;
             }
             catch (FiscalizationException)
             {
@@ -112,13 +108,11 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
         {
             var modifierItems = productItem.AssignedModifiers.Select(ModifierItemToReceiptItem);
 
-            var productItems = new List<ReceiptItem>()
+            return new List<ReceiptItem>()
             {
                 ProductToReceiptItem(productItem.Product.Id, productItem.ResultSum, productItem.Product.TaxPercent, productItem.Amount)
             }
             .Union(modifierItems);
-
-            return productItems;
         }
 
         /// <summary>
@@ -131,14 +125,12 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
             var secondaryModifierItems = compoundItem.SecondaryComponent.Modifiers.Select(ModifierItemToReceiptItem);
             var commonModifierItems = compoundItem.CommonModifiers.Select(ModifierItemToReceiptItem).Union(primaryModifierItems).Union(secondaryModifierItems);
 
-            var compoundItems = new List<ReceiptItem>()
+            return new List<ReceiptItem>()
             {
                 ProductToReceiptItem(compoundItem.PrimaryComponent.Product.Id, compoundItem.PrimaryComponent.ResultSum, compoundItem.PrimaryComponent.Product.TaxPercent, compoundItem.Amount),
                 ProductToReceiptItem(compoundItem.SecondaryComponent.Product.Id, compoundItem.SecondaryComponent.ResultSum, compoundItem.SecondaryComponent.Product.TaxPercent, compoundItem.Amount),
             }
             .Union(commonModifierItems);
-
-            return compoundItems;
         }
 
         /// <summary>
@@ -146,12 +138,10 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
         /// </summary>
         private static IEnumerable<ReceiptItem> ServiceItemToReceiptItem(IOrderServiceItem serviceItem)
         {
-            var serviceItems = new List<ReceiptItem>()
+            return new List<ReceiptItem>()
             {
                 ProductToReceiptItem(serviceItem.Service.Id, serviceItem.ResultSum, serviceItem.Service.TaxPercent, 1)
             };
-
-            return serviceItems;
         }
 
         /// <summary>

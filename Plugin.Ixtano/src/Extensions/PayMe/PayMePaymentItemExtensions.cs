@@ -79,7 +79,7 @@ namespace Plugin.Ixtano.App.Extensions.PayMe
             catch (EntityAlreadyInUseException)
             {
                 PluginContext.Operations.AddErrorMessage("Не удается завершить оплату заказа, пожалуйста закройте окно редактора.", TimeSpan.FromSeconds(10));
-                return false; ;
+                return false;
             }
             catch (Exception ex)
             {

@@ -26,8 +26,7 @@ namespace Plugin.Ixtano.App.Helpers.Config
         public static void Save(IxtanoConfig config)
         {
             var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
-            string text = config.ToXml();
-            File.WriteAllText(filePath, text);
+            File.WriteAllText(filePath, config.ToXml());
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Plugin.Ixtano.App.Processors.Base
             _subscriptions = new CompositeDisposable
             {
                 PluginContext.Notifications.OrderChanged
-                    .Subscribe(OnOrderCreated),
+                    .Subscribe(OnOrderChanged),
                 PluginContext.Notifications.PaymentScreenUpdated
                     .Subscribe(OnPaymentScreenUpdated)
             };
@@ -52,7 +52,7 @@ namespace Plugin.Ixtano.App.Processors.Base
         /// Runs on every OrderChanged, not only on creation. First throws when no payment type has
         /// the name, and the outer catch logs it.
         /// </summary>
-        private void OnOrderCreated(EntityChangedEventArgs<IOrder> arg)
+        private void OnOrderChanged(EntityChangedEventArgs<IOrder> arg)
         {
             try
             {

@@ -84,13 +84,13 @@ namespace Plugin.Ixtano.App.Processors.Click
         {
             // Reads the order again by id and looks up its data under the payment type id; when
             // there is no stored data, no reversal is requested.
-            var customdata = PluginContext.Operations.GetOrderById(order.Id).GetExternalData<ClickPaymentCustomData>(paymentType.Id.ToString());
-            if (customdata == default)
+            var customData = PluginContext.Operations.GetOrderById(order.Id).GetExternalData<ClickPaymentCustomData>(paymentType.Id.ToString());
+            if (customData == default)
             {
                 return;
             }
 
-            PluginContext.MerchantClient.PaymentReversal(customdata.PaymentId);
+            PluginContext.MerchantClient.PaymentReversal(customData.PaymentId);
         }
 
         #endregion
@@ -124,15 +124,15 @@ namespace Plugin.Ixtano.App.Processors.Click
 
                     // The payment item id is passed as the merchant reference and the amount is
                     // this item's sum, not the order total.
-                    var response = PluginContext.MerchantClient.CreateInvoice(phone, paymentItem.Sum, paymentItem.Id.ToString());
-                    if (!response)
+                    var succeeded = PluginContext.MerchantClient.CreateInvoice(phone, paymentItem.Sum, paymentItem.Id.ToString());
+                    if (!succeeded)
                     {
                         deliveryOrder.SetDeliveryProblem(PluginContext.Operations, "Не удалось провести оплату заказа, попробуйте еще раз или выберите другой тип оплаты.");
                         return;
                     }
 
-                    response = PayWait(deliveryOrder, paymentItem);
-                    if (!response)
+                    succeeded = PayWait(deliveryOrder, paymentItem);
+                    if (!succeeded)
                     {
                         deliveryOrder.SetDeliveryProblem(PluginContext.Operations, "Время ожидания оплаты истекло.");
                         return;
@@ -157,14 +157,14 @@ namespace Plugin.Ixtano.App.Processors.Click
 
             // Integer truncation drops any remainder, so 65 seconds gives 6 retries; a wait under
             // 10 seconds gives 0, leaving a single check.
-            var count = (int)((timeInSec / sleepTimeSpan.TotalSeconds));
+            var retryCount = (int)((timeInSec / sleepTimeSpan.TotalSeconds));
             // Retries continue while the check returns false, and the final false result is
             // returned as-is rather than thrown.
             var waitPolicy = Policy.HandleResult<bool>(item => !item)
                 .WaitAndRetry(
-                    count,
+                    retryCount,
                     item => sleepTimeSpan,
-                    (restResponse, timeSpan, retryNumber, context) =>
+                    (result, timeSpan, retryNumber, context) =>
                     {
                     });
 

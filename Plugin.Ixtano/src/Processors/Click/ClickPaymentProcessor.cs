@@ -89,7 +89,7 @@ namespace Plugin.Ixtano.App.Processors.Click
 
             if (order is IDeliveryOrder)
             {
-                throw new PaymentActionFailedException($"Зака доставки необходимо оплачивать через оплату с типом {"Click КЦ"}");
+                throw new PaymentActionFailedException($"Зака доставки необходимо оплачивать через оплату с типом {ClickCallCenterPaymentProcessor.PaymentName}");
             }
 
             try
@@ -165,7 +165,7 @@ namespace Plugin.Ixtano.App.Processors.Click
                     editSession.DeletePaymentItem(paymentItem, deliveryOrder);
                     editSession.SubmitChanges(operationService);
 
-                    throw new PaymentActionFailedException($"Зака доставки необходимо оплачивать через оплату с типом {"Click КЦ"}");
+                    throw new PaymentActionFailedException($"Зака доставки необходимо оплачивать через оплату с типом {ClickCallCenterPaymentProcessor.PaymentName}");
                 }
 
                 var data = context.GetCustomData<PaymentCustomData<ClickPaymentCustomData>>();
@@ -262,8 +262,8 @@ namespace Plugin.Ixtano.App.Processors.Click
                     throw new PaymentActionFailedException("Не удалось выполнить возврат средств, повторите запрос позже.");
                 }
 
-                bool IsSuccessSendInvoice = PluginContext.MerchantClient.PaymentReversal(data.PaymentId);
-                if (IsSuccessSendInvoice)
+                bool isReversed = PluginContext.MerchantClient.PaymentReversal(data.PaymentId);
+                if (isReversed)
                 {                    
                     return;
                 }

@@ -75,8 +75,8 @@ namespace Plugin.Ixtano.App.Processors.PayMe
         {
             // Reloads the order by id to read its external data; if no receipt was stored,
             // customData is null here.
-            var order2 = PluginContext.Operations.GetOrderById(order.Id);
-            var customData = order2.GetExternalData<Models.PayMePaymentCustomData>(paymentType.Id.ToString());
+            var currentOrder = PluginContext.Operations.GetOrderById(order.Id);
+            var customData = currentOrder.GetExternalData<Models.PayMePaymentCustomData>(paymentType.Id.ToString());
             PluginContext.ReceiptClient.CancelReceipt(customData.ReceiptId);
         }
 
@@ -145,11 +145,11 @@ namespace Plugin.Ixtano.App.Processors.PayMe
         private bool PayWait(IDeliveryOrder deliveryOrder, IPaymentItem paymentItem, string receiptId)
         {
             // максимальное время ожидания предоплаты
-            var watingSeconds = (int)TimeSpan.FromMinutes(PluginContext.IxtanoPluginConfig.WaitingForPaymentInMinutes).TotalSeconds;
+            var waitingSeconds = (int)TimeSpan.FromMinutes(PluginContext.IxtanoPluginConfig.WaitingForPaymentInMinutes).TotalSeconds;
             // интервал обновления
             var sleepTimeSpan = TimeSpan.FromSeconds(10);
             // кол-во попыток
-            var retryCount = (int)(watingSeconds / sleepTimeSpan.TotalSeconds);
+            var retryCount = (int)(waitingSeconds / sleepTimeSpan.TotalSeconds);
 
             // Retries only on false; an exception from the check is not handled by this policy and
             // reaches the caller's catch.
@@ -157,13 +157,11 @@ namespace Plugin.Ixtano.App.Processors.PayMe
                 .WaitAndRetry(
                     retryCount,
                     item => sleepTimeSpan,
-                    (restResponse, timeSpan, retryNumber, context) =>
+                    (result, timeSpan, retryNumber, context) =>
                     {
                     });
 
-            var result = policy.Execute(() => paymentItem.CheckPayMePay(deliveryOrder, receiptId));
-
-            return result;
+            return policy.Execute(() => paymentItem.CheckPayMePay(deliveryOrder, receiptId));
         }
     }
 }

@@ -161,13 +161,13 @@ namespace Plugin.Ixtano.App.Processors.PayMe
                 throw new PaymentActionFailedException("Зака доставки необходимо оплачивать через оплату с типом PayMe КЦ");
             }
 
-            var customdata = context.GetCustomData<PaymentCustomData<PayMePaymentCustomData>>();
+            var customData = context.GetCustomData<PaymentCustomData<PayMePaymentCustomData>>();
 
             try
             {
                 // A blank or missing phone disables the SMS link from the start and sends the flow
                 // straight to the printed QR code.
-                var allowPayLink = !string.IsNullOrWhiteSpace(customdata?.Data?.Phone);
+                var allowPayLink = !string.IsNullOrWhiteSpace(customData?.Data?.Phone);
 
                 // The order id is the external receipt key, and the amount is the payment item
                 // sum, so a split order bills only this payment's part.
@@ -182,10 +182,10 @@ namespace Plugin.Ixtano.App.Processors.PayMe
                         PluginContext.Operations.AddNotificationMessage("Оплата успешно создана.", TimeSpan.FromSeconds(5));
                         if (allowPayLink)
                         {
-                            var sendResponce = PluginContext.ReceiptClient.SendSmsInvoice(receipt.Id, customdata.Data.Phone);
-                            if (sendResponce?.Data?.Result?.Success == true)
+                            var sendResponse = PluginContext.ReceiptClient.SendSmsInvoice(receipt.Id, customData.Data.Phone);
+                            if (sendResponse?.Data?.Result?.Success == true)
                             {
-                                PluginContext.Operations.AddNotificationMessage($"Ссылка для оплаты была отправлена на номер: {customdata.Data.Phone}.", TimeSpan.FromSeconds(5));
+                                PluginContext.Operations.AddNotificationMessage($"Ссылка для оплаты была отправлена на номер: {customData.Data.Phone}.", TimeSpan.FromSeconds(5));
                             }
                             else
                             {
@@ -219,7 +219,7 @@ namespace Plugin.Ixtano.App.Processors.PayMe
                         // with the same key to build the link and poll status.
                         order.SetExternalData(paymentItem.Id.ToString(), new PayMePaymentCustomData
                         {
-                            Phone = customdata?.Data?.Phone,
+                            Phone = customData?.Data?.Phone,
                             ReceiptId = receipt.Id
                         }, operationService);
                         // This return is the only successful exit; every other path below deletes

@@ -25,11 +25,11 @@ namespace Plugin.Ixtano.App.Wpf.Converters
 		{
 			if (value is bool)
 			{
-				var v = (bool)value;
+				var isTrue = (bool)value;
 				// XOR with Not inverts the mapping. For example, true with Not=false gives
 				// Visible, and true with Not=true gives Collapsed. Collapsed is used rather than
 				// Hidden, so the element also frees its layout space.
-				return v ^ Not ? Visibility.Visible : Visibility.Collapsed;
+				return isTrue ^ Not ? Visibility.Visible : Visibility.Collapsed;
 			}
 
 			// Non-bool input leaves the target property unset instead of throwing.
@@ -47,10 +47,10 @@ namespace Plugin.Ixtano.App.Wpf.Converters
 		{
 			if (value is Visibility)
 			{
-				var v = (Visibility)value;
+				var visibility = (Visibility)value;
 				// Mirrors Convert with the same XOR: Visible gives !Not, while Hidden and
 				// Collapsed both give Not.
-				return v == Visibility.Visible ^ Not;
+				return visibility == Visibility.Visible ^ Not;
 			}
 
 			return DependencyProperty.UnsetValue;

@@ -36,12 +36,12 @@ namespace Plugin.Ixtano.App.Wpf.Converters
 
 			if (value is WaitPayResultType)
 			{
-				var access = (WaitPayResultType)value;
-				if (access == WaitPayResultType.Paid)
+				var resultType = (WaitPayResultType)value;
+				if (resultType == WaitPayResultType.Paid)
 				{
 					return new SolidColorBrush(_green);
 				}
-				else if (access == WaitPayResultType.Canceled)
+				else if (resultType == WaitPayResultType.Canceled)
 				{
 					return new SolidColorBrush(_red);
 				}

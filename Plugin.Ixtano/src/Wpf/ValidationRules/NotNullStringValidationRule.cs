@@ -11,9 +11,9 @@ namespace Plugin.Ixtano.App.Wpf.ValidationRules
     {
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            if (value is string SourceText)
+            if (value is string text)
             {
-                if (string.IsNullOrWhiteSpace(SourceText))
+                if (string.IsNullOrWhiteSpace(text))
                 {
                     return new ValidationResult(false, "Значение не может быть пустым");
                 }

@@ -12,12 +12,12 @@ namespace Plugin.Ixtano.App.Wpf.ValidationRules
     {
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            if (value is string SourceText)
+            if (value is string text)
             {
                 try
                 {
                     // Constructed only for its exceptions; the built value is discarded.
-                    new UriBuilder(SourceText);
+                    new UriBuilder(text);
 
                     return new ValidationResult(true, null);
                 }

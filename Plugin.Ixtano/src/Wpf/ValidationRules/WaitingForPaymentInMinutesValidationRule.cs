@@ -10,14 +10,14 @@ namespace Plugin.Ixtano.App.Wpf.ValidationRules
         /// </summary>
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            if (int.TryParse(value?.ToString(), out int second))
+            if (int.TryParse(value?.ToString(), out int minutes))
             {
-                if (second <= 0)
+                if (minutes <= 0)
                 {
                     return new ValidationResult(false, "Время ожидание не может быть меньше или равно нулю");
                 }
 
-                if (second > 60)
+                if (minutes > 60)
                 {
                     return new ValidationResult(false, "Время ожидание не может превышать 60 минут");
                 }

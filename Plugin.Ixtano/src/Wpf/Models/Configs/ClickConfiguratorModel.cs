@@ -26,7 +26,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
         /// The wait time lives in the shared plugin config, so saving here also changes the value
         /// other screens read.
         /// </summary>
-        private readonly IxtanoPluginConfig _IxtanoPluginConfig;
+        private readonly IxtanoPluginConfig _ixtanoPluginConfig;
 
         #endregion Fields
 
@@ -104,13 +104,13 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
 
         public int WaitingForPaymentInMinutes
         {
-            get { return _IxtanoPluginConfig.WaitingForPaymentInMinutes; }
+            get { return _ixtanoPluginConfig.WaitingForPaymentInMinutes; }
 
             set
             {
-                if (_IxtanoPluginConfig.WaitingForPaymentInMinutes != value)
+                if (_ixtanoPluginConfig.WaitingForPaymentInMinutes != value)
                 {
-                    _IxtanoPluginConfig.WaitingForPaymentInMinutes = value;
+                    _ixtanoPluginConfig.WaitingForPaymentInMinutes = value;
                     OnPropertyChanged();
                 }
             }
@@ -124,13 +124,13 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
         {
             // Design-time path uses defaults and leaves the view manager null.
             _clickConfig = ClickConfig.Default;
-            _IxtanoPluginConfig = IxtanoPluginConfig.Default;
+            _ixtanoPluginConfig = IxtanoPluginConfig.Default;
         }
 
         public ClickConfiguratorModel(IViewManager viewManager)
         {
             _clickConfig = ClickConfigHelper.Load();
-            _IxtanoPluginConfig = IxtanoPluginConfigHelper.Load();
+            _ixtanoPluginConfig = IxtanoPluginConfigHelper.Load();
 
             _viewManager = viewManager;
         }
@@ -155,10 +155,10 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
 
                     // The Click config is written before this one; if the plugin config save
                     // throws, the Click changes stay stored.
-                    IxtanoPluginConfigHelper.Save(_IxtanoPluginConfig);
+                    IxtanoPluginConfigHelper.Save(_ixtanoPluginConfig);
 
                     PluginContext.AppCache.Remove("IxtanoPluginConfig");
-                    PluginContext.AppCache.Add("IxtanoPluginConfig", _IxtanoPluginConfig, DateTimeOffset.Now.AddMinutes(1));
+                    PluginContext.AppCache.Add("IxtanoPluginConfig", _ixtanoPluginConfig, DateTimeOffset.Now.AddMinutes(1));
 
                     PluginContext.ViewSession.Close();
                 });
@@ -178,7 +178,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                     return false;
                 }
 
-                if (_IxtanoPluginConfig == null)
+                if (_ixtanoPluginConfig == null)
                 {
                     return false;
                 }

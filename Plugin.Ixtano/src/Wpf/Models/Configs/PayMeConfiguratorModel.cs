@@ -22,7 +22,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
     {
         private readonly IViewManager _viewManager;
         private readonly PayMeConfig _payMeConfig;
-        private readonly IxtanoPluginConfig _IxtanoPluginConfig;
+        private readonly IxtanoPluginConfig _ixtanoPluginConfig;
 
         public string Server { 
             get { return _payMeConfig.Server; } 
@@ -69,12 +69,12 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
         /// </summary>
         public int WaitingForPaymentInMinutes
         {
-            get {  return _IxtanoPluginConfig.WaitingForPaymentInMinutes; }
+            get {  return _ixtanoPluginConfig.WaitingForPaymentInMinutes; }
             set
             {
-                if (_IxtanoPluginConfig.WaitingForPaymentInMinutes != value)
+                if (_ixtanoPluginConfig.WaitingForPaymentInMinutes != value)
                 {
-                    _IxtanoPluginConfig.WaitingForPaymentInMinutes = value;
+                    _ixtanoPluginConfig.WaitingForPaymentInMinutes = value;
                     Access = AccessStatus.None;
                     OnPropertyChanged();
                 }
@@ -101,7 +101,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
         /// </summary>
         public PayMeConfiguratorModel() {
             _payMeConfig = PayMeConfig.Default;
-            _IxtanoPluginConfig = IxtanoPluginConfig.Default;
+            _ixtanoPluginConfig = IxtanoPluginConfig.Default;
             Access = AccessStatus.None;
         }
         public PayMeConfiguratorModel(IViewManager viewManager)
@@ -109,7 +109,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
             // Both configs are loaded on construction, and the bound properties edit these
             // instances in place until ConfigSave writes them back.
             _payMeConfig = PayMeConfigHelper.Load();
-            _IxtanoPluginConfig = IxtanoPluginConfigHelper.Load();
+            _ixtanoPluginConfig = IxtanoPluginConfigHelper.Load();
 
             _viewManager = viewManager;
             Access = AccessStatus.None;
@@ -128,16 +128,16 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                     // A fresh id per test keeps repeated checks from reusing one external
                     // operation id.
                     var externalOperationId = Guid.NewGuid().ToString();
-                    var payMe = new ReceiptClient(_payMeConfig, Log.Logger, PluginContext.AppCache);
+                    var receiptClient = new ReceiptClient(_payMeConfig, Log.Logger, PluginContext.AppCache);
                     // Creates a real sample receipt for 100 and cancels it straight away, so a
                     // working test must both create and cancel.
-                    var cardPayment = payMe.CreateReceipt(externalOperationId, 100, null);
+                    var createResponse = receiptClient.CreateReceipt(externalOperationId, 100, null);
 
                     // If creation returned no data or no receipt, this dereference throws and the
                     // catch below records Fail.
-                    var cancel = payMe.CancelReceipt(cardPayment.Data.Result.Receipt.Id);
+                    var cancelResponse = receiptClient.CancelReceipt(createResponse.Data.Result.Receipt.Id);
 
-                    if (cancel.Data.Error == null)
+                    if (cancelResponse.Data.Error == null)
                     {
                         Access = AccessStatus.Success;
                     }
@@ -165,7 +165,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
             try
             {
                 if (_payMeConfig == null) return false;
-                if (_IxtanoPluginConfig == null) return false;
+                if (_ixtanoPluginConfig == null) return false;
 
                 // Without the settings window attached as ViewModel.Window, the check is never
                 // allowed.
@@ -232,9 +232,9 @@ namespace Plugin.Ixtano.App.Wpf.Models.Configs
                     PluginContext.AppCache.Add("PayMeConfig", _payMeConfig, DateTimeOffset.Now.AddMinutes(1));
 
                     ////IxtanoPluginConfigHelper
-                    IxtanoPluginConfigHelper.Save(_IxtanoPluginConfig);
+                    IxtanoPluginConfigHelper.Save(_ixtanoPluginConfig);
                     PluginContext.AppCache.Remove("IxtanoPluginConfig");
-                    PluginContext.AppCache.Add("IxtanoPluginConfig", _IxtanoPluginConfig, DateTimeOffset.Now.AddMinutes(1));
+                    PluginContext.AppCache.Add("IxtanoPluginConfig", _ixtanoPluginConfig, DateTimeOffset.Now.AddMinutes(1));
 
 
                     // The session closes inside the background operation only after both configs

@@ -91,7 +91,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.GuestScreen
         /// Builds a vector QR image with low error correction at ten units per module, with quiet
         /// zones drawn in the background colour.
         /// </summary>
-        private DrawingImage SetQrCode(string plainText, string qrColorHex, string backgroundColorHex)
+        private DrawingImage CreateQrCode(string plainText, string qrColorHex, string backgroundColorHex)
         {
             var qrGenerator = new QRCodeGenerator();
 
@@ -99,9 +99,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.GuestScreen
 
             var qrCode = new XamlQRCode(qrCodeData);
 
-            var qrCodeImage = qrCode.GetGraphic(10, qrColorHex, backgroundColorHex, drawQuietZones: true);
-
-            return qrCodeImage;
+            return qrCode.GetGraphic(10, qrColorHex, backgroundColorHex, drawQuietZones: true);
         }
 
         private void SetBackGroundColor(Color color)
@@ -119,7 +117,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.GuestScreen
 
             // The QR background hex matches the screen brush so the code blends into the panel;
             // each state keeps these pairs in step.
-            QrCodeSource = SetQrCode(qrValue, "#FFFFFFFF", "#FF000000");
+            QrCodeSource = CreateQrCode(qrValue, "#FFFFFFFF", "#FF000000");
         }
 
         public void SetSuccessState(string title, string description, string qrValue)
@@ -130,7 +128,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.GuestScreen
             // Success state uses opaque green, the same value as the #FF00B076 background below.
             SetBackGroundColor(Color.FromArgb(255, 0, 176, 118));
 
-            QrCodeSource = SetQrCode(qrValue, "#FFFFFFFF", "#FF00B076");
+            QrCodeSource = CreateQrCode(qrValue, "#FFFFFFFF", "#FF00B076");
         }
 
         public void SetFailState(string title, string description, string qrValue)
@@ -141,7 +139,7 @@ namespace Plugin.Ixtano.App.Wpf.Models.GuestScreen
             // Fail state uses opaque red, the same value as the #FFD54545 background below.
             SetBackGroundColor(Color.FromArgb(255, 213, 69, 69));
 
-            QrCodeSource = SetQrCode(qrValue, "#FFFFFFFF", "#FFD54545");
+            QrCodeSource = CreateQrCode(qrValue, "#FFFFFFFF", "#FFD54545");
         }
 
         #endregion Sources
