@@ -22,7 +22,7 @@ namespace Clients.SailPlay.Extensions
         {
             try
             {
-                var requstBody = new
+                var requestBody = new
                 {
                     Resource = request.Resource,
                     GetParameters = request.Parameters?.Where(i => i.Type == ParameterType.GetOrPost)
@@ -55,13 +55,13 @@ namespace Clients.SailPlay.Extensions
                     else
                     {
                         logger?.Error(response.ErrorException, "{Method} {AbsolutePath} failed.\n{@Request}\n{@Response}",
-                request.Method, client.BuildUri(request).AbsolutePath, requstBody, responseBody);
+                request.Method, client.BuildUri(request).AbsolutePath, requestBody, responseBody);
                     }
                 }
                 else
                 {
                     logger?.Information(response.ErrorException, "{Method} {AbsolutePath}\n{@Request}\n{@Response}",
-                    request.Method, client.BuildUri(request).AbsolutePath, requstBody, responseBody);
+                    request.Method, client.BuildUri(request).AbsolutePath, requestBody, responseBody);
                 }
             }
             catch (Exception exp) 
@@ -94,9 +94,7 @@ namespace Clients.SailPlay.Extensions
             }
             catch (Exception exp)
             {
-                var error = new RestResponse<T> { ErrorException = exp, ErrorMessage = exp.Message };
-                response = error;
-                return error;
+                return response = new RestResponse<T> { ErrorException = exp, ErrorMessage = exp.Message };
             }
             finally
             {
@@ -127,9 +125,7 @@ namespace Clients.SailPlay.Extensions
             }
             catch (Exception exp)
             {
-                var error = new RestResponse { ErrorException = exp, ErrorMessage = exp.Message };
-                response = error;
-                return error;
+                return response = new RestResponse { ErrorException = exp, ErrorMessage = exp.Message };
             }
             finally
             {
