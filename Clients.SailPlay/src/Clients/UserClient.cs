@@ -278,9 +278,9 @@ namespace Clients.SailPlay.Clients
         /// <summary>
         /// Get User Attributes
         /// </summary>
-        /// <param name="user_phone">User phone </param>
+        /// <param name="userPhone">User phone </param>
         /// <returns>User Attributes</returns>
-        public RestResponse<UserAttributesResponceContent> GetUserAttributes(string user_phone)
+        public RestResponse<UserAttributesResponceContent> GetUserAttributes(string userPhone)
         {
             try
             {
@@ -291,7 +291,7 @@ namespace Clients.SailPlay.Clients
                     Resource = UriPathForGetUserAttributes,
                     Method = Method.Post,
                 }
-                .AddParameter("user_phone", user_phone);
+                .AddParameter("user_phone", userPhone);
 
                 // The only cached read that passes Log.Logger.
                 return RestClient.CachedExecute<UserAttributesResponceContent>(request, Log.Logger, AppCache);
@@ -313,11 +313,11 @@ namespace Clients.SailPlay.Clients
         /// <summary>
         /// Set a custom variable for a user.
         /// </summary>
-        /// <param name="user_phone">user phone number</param>
+        /// <param name="userPhone">user phone number</param>
         /// <param name="key">Variable name</param>
         /// <param name="value">Variable value</param>
         /// <returns>Service response</returns>
-        public RestResponse AddCustomVar(string user_phone, string key, string value)
+        public RestResponse AddCustomVar(string userPhone, string key, string value)
         {
             try
             {
@@ -329,7 +329,7 @@ namespace Clients.SailPlay.Clients
                     Resource = UriPathForAddCustomVars,
                     Method = Method.Post,
                 }
-                .AddParameter("user_phone", user_phone)
+                .AddParameter("user_phone", userPhone)
                 .AddParameter("vars", varsJson);
 
                 // Uses SafeExecute with 5 and 0, far lower than the purchase calls.
@@ -352,9 +352,9 @@ namespace Clients.SailPlay.Clients
         /// <summary>
         /// Get User Shares
         /// </summary>
-        /// <param name="user_phone">User phone </param>
+        /// <param name="userPhone">User phone </param>
         /// <returns>User Shares</returns>
-        public RestResponse<MarketingActionsResponceContent> GetMarketingActions(string user_phone)
+        public RestResponse<MarketingActionsResponceContent> GetMarketingActions(string userPhone)
         {
             try
             {
@@ -363,7 +363,7 @@ namespace Clients.SailPlay.Clients
                     Resource = UriPathForMarketingActions,
                     Method = Method.Post,
                 }
-                .AddParameter("user_phone", user_phone);
+                .AddParameter("user_phone", userPhone);
 
                 // Cached per request, as GetUserTags is.
                 return RestClient.CachedExecute<MarketingActionsResponceContent>(request, null, AppCache);

@@ -18,8 +18,8 @@ namespace Clients.SailPlay.Interfaces
         RestResponse<UserTagsResponceContent> GetUserTags(string userPhone);
         RestResponse<UserTagsResponceContent> GetUserTags(KeyValuePair<UserIdParam, object> userIdParam);
         RestResponse<ActionsBalanceResponceContent> GetUserActionsBalance(KeyValuePair<UserIdParam, object> userIdParam);
-        RestResponse<UserAttributesResponceContent> GetUserAttributes(string user_phone);
-        RestResponse AddCustomVar(string user_phone, string key, string value);
-        RestResponse<MarketingActionsResponceContent> GetMarketingActions(string user_phone);
+        RestResponse<UserAttributesResponceContent> GetUserAttributes(string userPhone);
+        RestResponse AddCustomVar(string userPhone, string key, string value);
+        RestResponse<MarketingActionsResponceContent> GetMarketingActions(string userPhone);
     }
 }
