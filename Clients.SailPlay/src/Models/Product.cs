@@ -4,7 +4,7 @@ namespace Clients.SailPlay.Models
     using Newtonsoft.Json.Linq;
 
     /// <summary>
-    /// Cart line sent to the service. Id, ParentPositionNum and IsModifer are not serialized
+    /// Cart line sent to the service. Id, ParentPositionNum and IsModifier are not serialized
     /// directly.
     /// </summary>
     public class Product
@@ -26,7 +26,7 @@ namespace Clients.SailPlay.Models
         [JsonIgnore]
         public int? ParentPositionNum { get; set; }
         [JsonIgnore]
-        public bool? IsModifer { get; set; }
+        public bool? IsModifier { get; set; }
         /// <summary>
         /// Sends the parent position number as a string, and omits the key when there is no parent.
         /// </summary>
@@ -42,16 +42,16 @@ namespace Clients.SailPlay.Models
         /// Maps the tri-state flag to "1" for true, "0" for false, and omits the key for null.
         /// </summary>
         [JsonProperty("is_modifer", NullValueHandling = NullValueHandling.Ignore)]
-        public string IsModiferStr
+        public string IsModifierStr
         {
             get
             {
                 
-                if(IsModifer == true)
+                if(IsModifier == true)
                 {
                     return "1";
                 }
-                else if(IsModifer == null)
+                else if(IsModifier == null)
                 {
                     return null;
                 }

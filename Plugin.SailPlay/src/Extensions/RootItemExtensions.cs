@@ -22,7 +22,7 @@ namespace Plugin.SailPlay.App.Extensions
                 Sku = item.Sku,
                 Quantity = item.Quantity,
                 Price = item.Price,
-                IsModifer = item.IsModifer,
+                IsModifier = item.IsModifier,
                 ParentPositionNum = item.ParentPositionNum
             });
         }
@@ -62,7 +62,7 @@ namespace Plugin.SailPlay.App.Extensions
                             Sku = modifier.Product?.Id.ToString(),
                             Quantity = modifier.Amount,
                             Price = modifier.ResultSum,
-                            IsModifer = true,
+                            IsModifier = true,
                             ParentPositionNum = orderProductItem.Id.ToInt32()
                         });
                     });
@@ -87,7 +87,7 @@ namespace Plugin.SailPlay.App.Extensions
                             Sku = orderCompoundItem.PrimaryComponent.Product?.Id.ToString(),
                             Quantity = orderCompoundItem.Amount,
                             Price = orderCompoundItem.PrimaryComponent.ResultSum,
-                            IsModifer = false,
+                            IsModifier = false,
                             ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32())
                         });
 
@@ -99,7 +99,7 @@ namespace Plugin.SailPlay.App.Extensions
                                 Sku = modifier.Product?.Id.ToString(),
                                 Quantity = modifier.Amount,
                                 Price = modifier.ResultSum,
-                                IsModifer = true,
+                                IsModifier = true,
                                 ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32() + orderCompoundItem.PrimaryComponent.Id.ToInt32())
                             });
                         });
@@ -113,7 +113,7 @@ namespace Plugin.SailPlay.App.Extensions
                             Sku = orderCompoundItem.SecondaryComponent.Product?.Id.ToString(),
                             Quantity = orderCompoundItem.Amount,
                             Price = orderCompoundItem.SecondaryComponent.ResultSum,
-                            IsModifer = false,
+                            IsModifier = false,
                             ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32())
                         });
 
@@ -125,7 +125,7 @@ namespace Plugin.SailPlay.App.Extensions
                                 Sku = modifier.Product?.Id.ToString(),
                                 Quantity = modifier.Amount,
                                 Price = modifier.ResultSum,
-                                IsModifer = true,
+                                IsModifier = true,
                                 ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32() + orderCompoundItem.SecondaryComponent.Id.ToInt32())
                             });
 
@@ -142,7 +142,7 @@ namespace Plugin.SailPlay.App.Extensions
                             Sku = modifier.Product?.Id.ToString(),
                             Quantity = modifier.Amount,
                             Price = modifier.ResultSum,
-                            IsModifer = true,
+                            IsModifier = true,
                             ParentPositionNum = System.Math.Abs(orderCompoundItem.Id.ToInt32())
                         });
                     });

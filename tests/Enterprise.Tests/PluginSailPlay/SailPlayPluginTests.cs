@@ -300,7 +300,7 @@ namespace Enterprise.Tests.PluginSailPlay
             var shake = cart.Values.Single(item => item.Sku == "d0000000-0000-0000-0000-000000000001");
             Assert.Equal(250m, shake.Price);
             var sauce = cart.Values.Single(item => item.Sku == "d0000000-0000-0000-0000-000000000006");
-            Assert.True(sauce.IsModifer);
+            Assert.True(sauce.IsModifier);
             Assert.Equal(50m, sauce.Price);
             Assert.Equal("d0000000-0000-0000-0000-000000000003", cart[sauce.ParentPositionNum.Value].Sku);
             Assert.Equal(450m, cart[sauce.ParentPositionNum.Value].Price);
