@@ -121,15 +121,11 @@ namespace Clients.ZendeNix.Extensions
             }
             catch (Exception ex)
             {
-                var response = new RestResponse<T>
+                return responseData = new RestResponse<T>
                 {
                     ErrorException = ex,
                     ErrorMessage = ex.Message
                 };
-
-                responseData = response;
-
-                return response;
             }
             finally
             {
@@ -170,15 +166,11 @@ namespace Clients.ZendeNix.Extensions
             }
             catch (Exception ex)
             {
-                var response = new RestResponse
+                return responseData = new RestResponse
                 {
                     ErrorException = ex,
                     ErrorMessage = ex.Message
                 };
-
-                responseData = response;
-
-                return response;
             }
             finally
             {

@@ -9,10 +9,10 @@ namespace Clients.ZendeNix.Models
         public string SocketServer { get; set; }
 
         /// <summary>
-        /// Maps web_socket_server; the property name stays as spelled.
+        /// Maps web_socket_server.
         /// </summary>
         [Newtonsoft.Json.JsonProperty("web_socket_server")]
-        public string WebWocketServer { get; set; }
+        public string WebSocketServer { get; set; }
 
         [Newtonsoft.Json.JsonProperty("access_token")]
         public string AccessToken { get; set; }

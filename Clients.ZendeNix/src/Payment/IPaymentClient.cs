@@ -37,6 +37,6 @@ namespace Clients.ZendeNix.Payment
         /// <summary>
         /// Callers get the callback server and access token from CreateResponse.DataSocket.
         /// </summary>
-        void SubscrubeOnPayCallback(string socketServer, string saleToken, Action<OnPayCallbackResponce> callback);
+        void SubscribeOnPayCallback(string socketServer, string saleToken, Action<OnPayCallbackResponce> callback);
     }
 }

@@ -14,7 +14,7 @@ namespace Clients.ZendeNix.Payment
         /// first notice for that sale token goes to the callback and closes the socket. The socket
         /// is also closed once Settings.PayLifetimeInSecond has passed.
         /// </summary>
-        public void SubscrubeOnPayCallback(string socketServer, string saleToken, Action<OnPayCallbackResponce> callback)
+        public void SubscribeOnPayCallback(string socketServer, string saleToken, Action<OnPayCallbackResponce> callback)
         {
             var client = new WebsocketClient(new Uri(socketServer));
             var request = JsonConvert.SerializeObject(new OnPayCallbackRequest { SaleToken = saleToken });
@@ -26,10 +26,10 @@ namespace Clients.ZendeNix.Payment
                 {
                     try
                     {
-                        var responce = JsonConvert.DeserializeObject<OnPayCallbackResponce>(message.Text);
-                        if (responce?.SaleToken != saleToken) return;
+                        var response = JsonConvert.DeserializeObject<OnPayCallbackResponce>(message.Text);
+                        if (response?.SaleToken != saleToken) return;
                         Task.Run(() => client.Dispose());
-                        callback?.Invoke(responce);
+                        callback?.Invoke(response);
                     }
                     catch (Exception e)
                     {

@@ -17,6 +17,6 @@ namespace Clients.ZendeNix.Pos
         /// <summary>
         /// Returns null on any failure; the error is only logged.
         /// </summary>
-        PosResponse CreatePost(string posName);
+        PosResponse CreatePos(string posName);
     }
 }

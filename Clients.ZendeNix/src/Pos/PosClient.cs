@@ -16,7 +16,7 @@ namespace Clients.ZendeNix.Pos
     /// </summary>
     public class PosClient : IPosClient
     {
-        private readonly RestClient _clients;
+        private readonly RestClient _client;
         private readonly ILogger _logger;
 
         private const string PosListPath = "api/s1/accounts";
@@ -50,14 +50,14 @@ namespace Clients.ZendeNix.Pos
 
             // The authenticator runs for every request, so no request needs to add credentials
             // itself.
-            _clients = new RestClient(options)
+            _client = new RestClient(options)
             {
                 // устанавливаем аутентификацию
                 Authenticator = new Authenticator(settings.ApiKey, settings.UserToken)
             };
 
             // устанавливаем сериализатор/десериализатор
-            _clients.UseNewtonsoftJson();
+            _client.UseNewtonsoftJson();
         }
 
         /// <inheritdoc/>
@@ -78,7 +78,7 @@ namespace Clients.ZendeNix.Pos
                 };
 
                 // выполняем запрос и обрабатываем его результат
-                var result = _clients.Execute<List<PosResponse>>(request, _logger);
+                var result = _client.Execute<List<PosResponse>>(request, _logger);
 
                 // A non-success status becomes an exception carrying the raw body, so the body
                 // reaches the log as the exception message.
@@ -99,7 +99,7 @@ namespace Clients.ZendeNix.Pos
         }
 
         /// <inheritdoc/>
-        public PosResponse CreatePost(string posName)
+        public PosResponse CreatePos(string posName)
         {
             // Follows the same pattern as GetPosList, but returns null instead of an empty result.
             try
@@ -121,7 +121,7 @@ namespace Clients.ZendeNix.Pos
                 });
 
                 // выполняем запрос и обрабатываем его результат
-                var result = _clients.Execute<PosResponse>(request, _logger);
+                var result = _client.Execute<PosResponse>(request, _logger);
 
                 // On a non-success status the body becomes the exception message, and the method
                 // returns null.

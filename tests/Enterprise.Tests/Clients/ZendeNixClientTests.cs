@@ -27,9 +27,9 @@ namespace Enterprise.Tests.Clients
             var pos = new PosClient(Serilog.Core.Logger.None, Settings(host));
 
             Assert.Equal("zendenix-pos-key", pos.GetPosList().Single().PosKey);
-            Assert.Equal(ResponseCode.Ok, pos.CreatePost("Касса 2").Code);
-            Assert.Equal(ResponseCode.Ok, pos.CreatePost("Касса 3").Code);
-            Assert.Equal(ResponseCodeError.PosCreationLimitExceeded, pos.CreatePost("Касса 4").CodeError);
+            Assert.Equal(ResponseCode.Ok, pos.CreatePos("Касса 2").Code);
+            Assert.Equal(ResponseCode.Ok, pos.CreatePos("Касса 3").Code);
+            Assert.Equal(ResponseCodeError.PosCreationLimitExceeded, pos.CreatePos("Касса 4").CodeError);
             Assert.Equal(3, pos.GetPosList().Count);
             Assert.Empty(new PosClient(Serilog.Core.Logger.None, Settings(host, "wrong")).GetPosList());
         }
@@ -66,7 +66,7 @@ namespace Enterprise.Tests.Clients
             var created = payment.Create(25, new List<OrderItem> { new OrderItem { Title = "Чай", Amount = 1, Price = 25 } });
             using var arrived = new BlockingCollection<OnPayCallbackResponce>();
 
-            payment.SubscrubeOnPayCallback(created.DataSocket.WebWocketServer, created.SaleToken, arrived.Add);
+            payment.SubscribeOnPayCallback(created.DataSocket.WebSocketServer, created.SaleToken, arrived.Add);
             Thread.Sleep(1000);
             new WebClient().DownloadString(created.QrKey);
 

@@ -158,7 +158,7 @@ namespace Enterprise.Tests.PluginZendeNix
         [Fact]
         public void SavedRegisterKeyReachesThePaymentClientAndIsReadWithoutConfig()
         {
-            var key = PluginContext.PosClient.CreatePost("Касса 2").PosKey;
+            var key = PluginContext.PosClient.CreatePos("Касса 2").PosKey;
             var model = new SettingPosModel(_terminal.ViewManager, Serilog.Log.Logger, PluginContext.PosClient);
             model.Run();
             model.SelectedPos = model.PosList.IndexOf(model.PosList.Single(pos => pos.PosKey == key));

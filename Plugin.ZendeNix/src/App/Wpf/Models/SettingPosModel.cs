@@ -152,7 +152,7 @@ namespace Plugin.ZendeNix.App.Wpf.Models
                 if (PosList.FirstOrDefault(q => q.PosName.ToLower().Equals(NameNewPos.ToLower())) != null)
                     throw new Exception("Касса с таким именем уже существует");
 
-                var result = _client.CreatePost(NameNewPos);
+                var result = _client.CreatePos(NameNewPos);
                 if(result == null)
                     throw new Exception("Некорректный ответ");
 
