@@ -17,7 +17,7 @@ namespace Clients.PayMe.Base
             // This is a process-wide setting, so it also affects every other HttpWebRequest in the
             // application.
             ServicePointManager.UseNagleAlgorithm = false;
-            var opt = new RestClientOptions()
+            var options = new RestClientOptions()
             {
                 BaseUrl = new Uri(PayMeConfig.Server),
                 MaxTimeout = (int) TimeSpan.FromSeconds(5).TotalMilliseconds,
@@ -27,7 +27,7 @@ namespace Clients.PayMe.Base
                 Expect100Continue = true
             };
 
-            RestClient = new RestClient(opt)
+            RestClient = new RestClient(options)
             {
                 Authenticator = new Authenticator(PayMeConfig, Logger),
             };

@@ -44,8 +44,7 @@ namespace Clients.PayMe.Clients
                     Account = new Account {OrderId = orderId, LoanId = orderId, PaymentId = orderId}
                 }).GetBody();
                 request.AddJsonBody(body);
-                var response = RestClient.SafeExecute<PayMeResponce>(request, Logger);
-                return response;
+                return RestClient.SafeExecute<PayMeResponce>(request, Logger);
             }
             catch (Exception e)
             {
@@ -70,8 +69,7 @@ namespace Clients.PayMe.Clients
                     Phone = phone
                 }).GetBody();
                 request.AddJsonBody(body);
-                var response = RestClient.SafeExecute<PayMeResponce>(request, Logger);
-                return response;
+                return RestClient.SafeExecute<PayMeResponce>(request, Logger);
             }
             catch (Exception e)
             {
@@ -95,8 +93,7 @@ namespace Clients.PayMe.Clients
                 request.AddJsonBody(body);
                 // This call passes an extra argument of 2 to SafeExecute, which the create and
                 // send calls omit. Keep it when changing the call.
-                var response = RestClient.SafeExecute<PayMeResponce>(request, Logger, 2);
-                return response;
+                return RestClient.SafeExecute<PayMeResponce>(request, Logger, retryCount: 2);
             }
             catch (Exception e)
             {
@@ -123,8 +120,7 @@ namespace Clients.PayMe.Clients
                 request.AddJsonBody(body);
                 // Check and Get call Execute directly rather than SafeExecute, unlike the create,
                 // send and cancel calls.
-                var response = RestClient.Execute<PayMeResponce>(request, Logger);
-                return response;
+                return RestClient.Execute<PayMeResponce>(request, Logger);
             }
             catch (Exception e)
             {
@@ -146,8 +142,7 @@ namespace Clients.PayMe.Clients
                 var body = new BodyBuilder().SetMethod(ReceiptsMethod.Get)
                     .SetParams(new BodyParams {Id = receiptId}).GetBody();
                 request.AddJsonBody(body);
-                var response = RestClient.Execute<PayMeResponce>(request, Logger);
-                return response;
+                return RestClient.Execute<PayMeResponce>(request, Logger);
             }
             catch (Exception e)
             {
