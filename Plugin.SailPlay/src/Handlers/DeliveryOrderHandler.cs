@@ -11,7 +11,7 @@ using Serilog;
 using Clients.SailPlay.ResponceContent;
 using RestSharp;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
-using SailPlayPlugin.App.Extensions;
+using Plugin.SailPlay.App.Extensions;
 using Resto.Front.Api.Data.Common;
 using static Plugin.SailPlay.App.Helpers.CultureHelper;
 using Clients.BraveNia.Models;

@@ -17,7 +17,7 @@ using Plugin.SailPlay.App.Extensions.Order.SailPlay;
 using Plugin.SailPlay.App.Helpers;
 using Plugin.SailPlay.App.Models;
 using Plugin.SailPlay.App.Processors;
-using Processors.SailPlay;
+using Plugin.SailPlay.App.Processors.SailPlay;
 using Resto.Front.Api.Data.Device.Tasks;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.Stand;

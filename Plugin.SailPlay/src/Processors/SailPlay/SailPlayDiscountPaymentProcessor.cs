@@ -12,7 +12,7 @@ using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 using System;
 
-namespace Processors.SailPlay
+namespace Plugin.SailPlay.App.Processors.SailPlay
 {
     [UsedImplicitly]
     public sealed class SailPlayDiscountPaymentProcessor : MarshalByRefObject, IPaymentProcessor

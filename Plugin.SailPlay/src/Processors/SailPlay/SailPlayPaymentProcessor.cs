@@ -14,7 +14,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using Resto.Front.Api.Exceptions;
 
-namespace Processors.SailPlay
+namespace Plugin.SailPlay.App.Processors.SailPlay
 {
     [UsedImplicitly]
     public sealed class SailPlayPaymentProcessor : MarshalByRefObject, IPaymentProcessor

@@ -1,9 +1,8 @@
 using Plugin.SailPlay.App.DependencyInjection.Controllers;
 using Plugin.SailPlay.App.Workers;
-using Processors.SailPlay;
+using Plugin.SailPlay.App.Processors.SailPlay;
 using System;
 using System.Collections.Generic;
-using SailPlayPlugin.App.Extensions;
 using Resto.Front.Api.Exceptions;
 using Plugin.SailPlay.App.Handlers;
 using Plugin.SailPlay.App.Processors;
