@@ -24,7 +24,7 @@ public static class OperationServiceExtensions
 
         paymentType ??= operationService
             .GetPaymentTypes()
-            .SingleOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == "sailplaypay");
+            .SingleOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == Consts.SailPlaySystemKey);
 
         return paymentType;
     }
@@ -40,7 +40,7 @@ public static class OperationServiceExtensions
         // GetSailPlayPaymentType.
         var paymentType = operationService
             .GetPaymentTypes()
-            .FirstOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == "sailplay discount");
+            .FirstOrDefault(item => PluginContext.Operations.GetPaymentSystemKey(item) == Consts.SailPlayDiscountSystemKey);
 
         paymentType ??= operationService
             .GetPaymentTypes()

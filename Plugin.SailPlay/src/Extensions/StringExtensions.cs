@@ -13,9 +13,7 @@ namespace Plugin.SailPlay.App.Extensions
         /// </summary>
         public static T FromJson<T>(this string source) where T : class
         {
-            var result = JsonConvert.DeserializeObject<T>(source);
-
-            return result;
+            return JsonConvert.DeserializeObject<T>(source);
         }
 
         /// <summary>

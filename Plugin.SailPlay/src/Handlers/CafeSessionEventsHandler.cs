@@ -33,7 +33,7 @@ namespace Plugin.SailPlay.App.Handlers
 			_disposable?.Dispose();
 		}
 
-		private void OnCafeSessionOpening((IReceiptPrinter receiptPrinter, IViewManager viewManager) obj)
+		private void OnCafeSessionOpening((IReceiptPrinter receiptPrinter, IViewManager viewManager) args)
 		{
 			try
 			{
@@ -91,9 +91,9 @@ namespace Plugin.SailPlay.App.Handlers
 
 			try
 			{
-				IPaymentType sailPlayDiscaountPaymentType = PluginContext.Operations.GetSailPlayDiscountPaymentType();
+				IPaymentType sailPlayDiscountPaymentType = PluginContext.Operations.GetSailPlayDiscountPaymentType();
 
-				if (sailPlayDiscaountPaymentType == null)
+				if (sailPlayDiscountPaymentType == null)
 				{
 					Log.Error("Failed to get discount payment type SailPlay.");
 				}
@@ -121,7 +121,7 @@ namespace Plugin.SailPlay.App.Handlers
 			}
 		}
 
-		private void OnCafeSessionClosing((IReceiptPrinter receiptPrinter, IViewManager viewManager) obj)
+		private void OnCafeSessionClosing((IReceiptPrinter receiptPrinter, IViewManager viewManager) args)
 		{
 			try
 			{

@@ -96,14 +96,14 @@ namespace Plugin.SailPlay.App.Handlers
 					return;
 				}
 
-				RestResponse<DeletedPurchaseResponceContent> responce = order.DeleteFromSailPlay();
+				RestResponse<DeletedPurchaseResponceContent> response = order.DeleteFromSailPlay();
 
-				if (responce == null)
+				if (response == null)
 				{
 					throw new OperationCanceledException();
 				}
 
-				if (responce.Data == null)
+				if (response.Data == null)
 				{
 					throw new OperationCanceledException();
 				}
@@ -111,9 +111,9 @@ namespace Plugin.SailPlay.App.Handlers
 				// A non-default status means the loyalty service refused the request. The refusal
 				// is tolerated only when the purchase is not found there, since there is nothing
 				// left to remove.
-				if (responce.Data.Status != default)
+				if (response.Data.Status != default)
 				{
-					if (responce.Data.Message.Contains("Purchase not found"))
+					if (response.Data.Message.Contains("Purchase not found"))
 					{
 					
 					}

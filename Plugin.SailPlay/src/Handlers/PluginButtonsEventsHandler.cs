@@ -28,7 +28,7 @@ public sealed class PluginButtonsEventsHandler : IDisposable
         _disposable?.Dispose();
     }
 
-    private void OnCurrentCultureChanged((System.Globalization.CultureInfo beforeСhange, System.Globalization.CultureInfo afterChange) obj)
+    private void OnCurrentCultureChanged((System.Globalization.CultureInfo beforeChange, System.Globalization.CultureInfo afterChange) args)
     {
         try
         {

@@ -86,10 +86,10 @@ namespace Plugin.SailPlay.App.Helpers
                 if (_lastLangKey != langKey)
                 {
                     var uri = new Uri(string.Format(CultureStringsResPathFormat, langKey), UriKind.Relative);
-                    var rd = new ResourceDictionary { Source = uri };
-                    _lastResourceDictionary = rd;
+                    var resourceDictionary = new ResourceDictionary { Source = uri };
+                    _lastResourceDictionary = resourceDictionary;
                     _lastLangKey = langKey;
-                    return rd;
+                    return resourceDictionary;
                 }
                 else
                 {
@@ -99,8 +99,7 @@ namespace Plugin.SailPlay.App.Helpers
             catch (Exception)
             {
                 var defaultUri = new Uri(string.Format(CultureStringsResPathFormat, "en-US"), UriKind.Relative);
-                var defaultResourceDictionary = new ResourceDictionary { Source = defaultUri };
-                return defaultResourceDictionary;
+                return new ResourceDictionary { Source = defaultUri };
             }
         }
     }

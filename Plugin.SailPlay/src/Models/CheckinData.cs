@@ -184,7 +184,7 @@ namespace Plugin.SailPlay.App.Models
                 // A purchase that both earned and spent points yields two rows. This extra row
                 // carries the debited amount as a negative delta under the synthetic action
                 // "purchase_debited", so the running balance accounts for the spend.
-                var spisanie = historyRows
+                var debitedRows = historyRows
                     .Where(item => item.DebitedPointsDelta > 0)
                     .Select(item => new PointsHistory
                     {
@@ -206,7 +206,7 @@ namespace Plugin.SailPlay.App.Models
                     .ToList();
                 // Debit rows are appended unsorted. Only the descending sort below puts them in
                 // place, and ties with the matching purchase row keep this insertion order.
-                list.AddRange(spisanie);
+                list.AddRange(debitedRows);
                 // The running balance starts from the current confirmed total and walks backwards
                 // in time. The newest row shows the total, and each older row shows the total
                 // minus every newer delta. For example, with a total of 100 and deltas of +20 then

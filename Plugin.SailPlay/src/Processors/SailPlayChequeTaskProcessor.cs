@@ -177,7 +177,7 @@ namespace Plugin.SailPlay.App.Processors
                     return default;
                 // Points spent by the guest and the promotional discount are read once here and
                 // reused by the sections below.
-                var countSailPlayPointsCount = order.GetSailPlayPointsCount();
+                var spentPoints = order.GetSailPlayPointsCount();
                 var discount = order.GetSailPlayDiscountPointsCount();
                 // Each receipt section has its own try block, so a failure in one section is
                 // logged and the other sections still print.
@@ -197,10 +197,10 @@ namespace Plugin.SailPlay.App.Processors
                             .ToList()
                             .ForEach(item =>
                             {
-                                var countBonus = item.text.Value;
+                                var blockText = item.text.Value;
                                 afterCheque.Add(new XElement(
                                     "left",
-                                    countBonus));
+                                    blockText));
                                 // A page-break element goes between text blocks but not after the
                                 // last one.
                                 if (calc.Cart.TextBlocks.Count == item.index + 1) return;
@@ -242,18 +242,18 @@ namespace Plugin.SailPlay.App.Processors
                 {
                     // The total is spent points plus the promotional discount, for example 150
                     // points plus 42.50 gives -192.50.
-                    var allDiscount = discount + countSailPlayPointsCount;
+                    var allDiscount = discount + spentPoints;
                     if (allDiscount > Decimal.Zero)
                     {
                         afterCheque.Add(new XElement("line"));
-                        if (countSailPlayPointsCount > 0)
+                        if (spentPoints > 0)
                         {
                             afterCheque.Add(new XElement(
                                 "pair",
                                 new XAttribute(
                                     "left",
                                     CultureHelper.GetCultureString("string_written_off_bonuses")),
-                                new XAttribute("right", $"-{countSailPlayPointsCount}")));
+                                new XAttribute("right", $"-{spentPoints}")));
                         }
 
                         if (discount > Decimal.Zero)
@@ -329,12 +329,12 @@ namespace Plugin.SailPlay.App.Processors
                         afterCheque.Add(new XElement(
                             "pair",
                             new XAttribute("left", CultureHelper.GetCultureString("string_written_off_bonuses")),
-                            new XAttribute("right", $"{countSailPlayPointsCount}")));
+                            new XAttribute("right", $"{spentPoints}")));
                         afterCheque.Add(new XElement("line"));
                         // The balance after the purchase is the balance before, minus spent
                         // points, plus the points earned on the cart, for example 500 - 150 + 30 =
                         // 380.
-                        var totalBonus = checkinData.TotalPoints - countSailPlayPointsCount + calc.Cart.TotalPoints;
+                        var totalBonus = checkinData.TotalPoints - spentPoints + calc.Cart.TotalPoints;
                         afterCheque.Add(new XElement(
                             "pair",
                             new XAttribute("left", CultureHelper.GetCultureString("string_bonus_after_surgery")),

@@ -9,7 +9,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
     /// </summary>
     public class NinjectController : IDisposable
     {
-        private readonly NinjectModule Module;
+        private readonly NinjectModule _module;
 
         /// <summary>
         /// Ядро Ninject
@@ -20,10 +20,10 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
         /// <summary>
         /// Создаёт экземпляр класса <see cref="NinjectController"/>.
         /// </summary>
-        public NinjectController(NinjectModule modul)
+        public NinjectController(NinjectModule module)
         {
             // The first module is kept so ResetModule can rebuild a kernel from it later.
-            Module = modul;
+            _module = module;
             ResetModule();
         }
 
@@ -36,7 +36,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
             // A new kernel is created each time, so singletons from the old kernel are not carried
             // over; the old kernel is disposed first.
             Kernel?.Dispose();
-            Kernel = new StandardKernel(new INinjectModule[] { Module });
+            Kernel = new StandardKernel(new INinjectModule[] { _module });
         }
 
 
@@ -73,7 +73,7 @@ namespace Plugin.SailPlay.App.DependencyInjection.Controllers
             if (disposing)
             {
                 Kernel?.Dispose();
-                Module?.Dispose();
+                _module?.Dispose();
             }
         }
         #endregion

@@ -77,11 +77,9 @@ namespace Plugin.SailPlay.App.Helpers.Config
 				using (Stream stream = assembly.GetManifestResourceStream(resourcePath))
 				using (var reader = new StreamReader(stream))
 				{
-					var result = reader.ReadToEnd();
+					var json = reader.ReadToEnd();
 
-					var mtsClientDatas = JsonConvert.DeserializeObject<List<MtsClientData>>(result);
-
-					return mtsClientDatas;
+					return JsonConvert.DeserializeObject<List<MtsClientData>>(json);
 				}
 			}
 			catch (Exception e)

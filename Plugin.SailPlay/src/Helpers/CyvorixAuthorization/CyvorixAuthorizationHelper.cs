@@ -16,7 +16,7 @@ namespace Plugin.SailPlay.App.Helpers.CyvorixAuthorization
 {
 	public static class CyvorixAuthorizationHelper
 	{
-		private const string configPath = "norvimex_config.json";
+		private const string ConfigFileName = "norvimex_config.json";
 
 		/// <summary>
 		/// Fetches an order id that is not expected to exist, so only the authentication result of
@@ -36,9 +36,7 @@ namespace Plugin.SailPlay.App.Helpers.CyvorixAuthorization
 			}
 				.UseNewtonsoftJson();
 
-			var responce = client.Execute<NorvimexOrder>(request, Log.Logger);
-
-			return responce;
+			return client.Execute<NorvimexOrder>(request, Log.Logger);
 		}
 
 		/// <summary>
@@ -56,11 +54,9 @@ namespace Plugin.SailPlay.App.Helpers.CyvorixAuthorization
 				using (Stream stream = assembly.GetManifestResourceStream(resourcePath))
 				using (var reader = new StreamReader(stream))
 				{
-					var result = reader.ReadToEnd();
+					var json = reader.ReadToEnd();
 
-					var cyvorixClientData = JsonConvert.DeserializeObject<List<CyvorixClientData>>(result);
-
-					return cyvorixClientData;
+					return JsonConvert.DeserializeObject<List<CyvorixClientData>>(json);
 				}
 			}
 			catch (Exception e)
@@ -73,9 +69,7 @@ namespace Plugin.SailPlay.App.Helpers.CyvorixAuthorization
 
 		public static CyvorixClientData GetAuthenticationData(Guid terminalsGroupId)
 		{
-			IEnumerable<CyvorixClientData> cyvorixClientDatas = GetAuthenticationData();
-
-			return cyvorixClientDatas.FirstOrDefault(item => item.TerminalId == terminalsGroupId);
+			return GetAuthenticationData().FirstOrDefault(item => item.TerminalId == terminalsGroupId);
 		}
 
 		/// <summary>
@@ -91,7 +85,7 @@ namespace Plugin.SailPlay.App.Helpers.CyvorixAuthorization
 
 				if (clientConfig == null)
 				{
-					var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), configPath);
+					var filePath = Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), ConfigFileName);
 
 					if (File.Exists(filePath))
 					{

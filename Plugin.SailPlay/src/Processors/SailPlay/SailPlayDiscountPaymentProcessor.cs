@@ -17,9 +17,9 @@ namespace Plugin.SailPlay.App.Processors.SailPlay
     [UsedImplicitly]
     public sealed class SailPlayDiscountPaymentProcessor : MarshalByRefObject, IPaymentProcessor
     {
-        public string PaymentSystemKey => "sailplay discount";
+        public string PaymentSystemKey => Consts.SailPlayDiscountSystemKey;
 
-        public string PaymentSystemName => "SailPlay discount";
+        public string PaymentSystemName => Consts.SailPlayDiscountSystemName;
 
         /// <summary>
         /// Returning null gives this remoting object an infinite lease, so the front keeps calling

@@ -19,9 +19,9 @@ namespace Plugin.SailPlay.App.Processors.SailPlay
     [UsedImplicitly]
     public sealed class SailPlayPaymentProcessor : MarshalByRefObject, IPaymentProcessor
     {
-        public string PaymentSystemKey => "sailplaypay";
+        public string PaymentSystemKey => Consts.SailPlaySystemKey;
 
-        public string PaymentSystemName => "SailPlay Pay";
+        public string PaymentSystemName => Consts.SailPlaySystemName;
 
         /// <summary>
         /// Infinite remoting lease, so the front can keep calling this object for the whole plugin

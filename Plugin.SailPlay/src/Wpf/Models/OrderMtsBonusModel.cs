@@ -73,8 +73,8 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         var isSuccess = BarcodeScannedHelper.OnBonusLinkScanned(
                             link: value,
                             order: PluginContext.Operations.GetOrderById(_orderId),
-                            os: _operationService,
-                            vm: null);
+                            operationService: _operationService,
+                            viewManager: null);
                         
                         if (isSuccess)
                         {

@@ -31,7 +31,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
                 if (premiumCardId == null)
                     return order;
 
-                var responce = PluginContext.PremiumClient.SetHistoryItem
+                var response = PluginContext.PremiumClient.SetHistoryItem
                 (
                     premiumCardId.Value,
                     PluginContext.MtsConfig.LocationId,
@@ -42,7 +42,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.Mts
 
                 // Only HTTP 200 marks the order as sent; any other code leaves it for another
                 // attempt.
-                if (responce.StatusCode == HttpStatusCode.OK)
+                if (response.StatusCode == HttpStatusCode.OK)
                 {
                     order.AsSendedToMts();
                 }

@@ -102,8 +102,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
             // The order is looked up again after the attempt, whether it succeeded or failed, so
             // the caller gets the current version. Single throws if the order is no longer in the
             // list.
-            var currentOrder = PluginContext.Operations.GetOrders().Single(x => x.Id == order?.Id);
-            return currentOrder;
+            return PluginContext.Operations.GetOrders().Single(x => x.Id == order?.Id);
         }
 
         /// <summary>

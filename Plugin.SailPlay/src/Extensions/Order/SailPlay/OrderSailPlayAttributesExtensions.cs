@@ -147,9 +147,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
             {
                 try
                 {
-                    var orderServiceTypes = deliveryOrder.OrderType.OrderServiceType;
-
-                    return orderServiceTypes.ToString();
+                    return deliveryOrder.OrderType.OrderServiceType.ToString();
                 }
                 catch (Exception)
                 {
@@ -181,8 +179,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 if (count == 1)
                 {
-                    var type = types.First();
-                    return type.ToString();
+                    return types.First().ToString();
                 }
                 else if (count > 1)
                 {

@@ -56,7 +56,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 // This overload is bound to a customer phone and an operation code, and sends no
                 // cart, promo codes or point sum.
-                var respponce = PluginContext.PurchaseClient.CreatePurchase
+                var response = PluginContext.PurchaseClient.CreatePurchase
 
                     ( new Dictionary<Clients.SailPlay.Params.CreatePurchaseParam, object>
                         {
@@ -71,7 +71,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 // The order is flagged only on an OK status; any other status or a null response
                 // leaves it unflagged, so a later call sends it again.
-                if (respponce?.Data?.Status == ResponceStatus.Ok)
+                if (response?.Data?.Status == ResponceStatus.Ok)
                 {
                     order.AsSendedToSailPlay();
                 }
@@ -125,13 +125,13 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
                 var attrs = order.GetOrderAttributes();
                 CheckinData checkinData = order.GetCheckinData();
 
-                RestSharp.RestResponse<Clients.SailPlay.ResponceContent.PurchaseResponceContent> responce;
+                RestSharp.RestResponse<Clients.SailPlay.ResponceContent.PurchaseResponceContent> response;
 
                 // With check-in data the purchase is tied to the customer's phone and carries the
                 // points from the order; without it no user is sent and the point sum is zero.
                 if (checkinData != null)
                 {
-                    responce = PluginContext.PurchaseClient.CreatePurchase
+                    response = PluginContext.PurchaseClient.CreatePurchase
 
                         ( new Dictionary<Clients.SailPlay.Params.CreatePurchaseParam, object>
                             {
@@ -148,7 +148,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
                 }
                 else
                 {
-                    responce = PluginContext.PurchaseClient.CreatePurchase
+                    response = PluginContext.PurchaseClient.CreatePurchase
 
                         (new Dictionary<Clients.SailPlay.Params.CreatePurchaseParam, object>
                             {
@@ -164,7 +164,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
 
                 // Same rule as the other overload: only an OK status marks the order, so failed
                 // sends are retried on the next close event.
-                if (responce?.Data?.Status == ResponceStatus.Ok)
+                if (response?.Data?.Status == ResponceStatus.Ok)
                 {
                     order.AsSendedToSailPlay();
                 }
@@ -197,8 +197,7 @@ namespace Plugin.SailPlay.App.Extensions.Order.SailPlay
             {
                 // The same number format as when creating is used, so only purchases created by
                 // this plugin are matched.
-                var responce = PluginContext.PurchaseClient.DeletePurchase(orderNum);
-                return responce;
+                return PluginContext.PurchaseClient.DeletePurchase(orderNum);
             }
             catch (Exception ex)
             {
