@@ -21,8 +21,8 @@ public static class EditSessionExtensions
     {
         // Either id may be null when no matching payment type exists; a null id matches no payment
         // item.
-        var discountPaymentType = (PluginContext.Operations.GetSailPlayDiscountPaymentType() as Resto.Front.Api.Data.Common.IEntity)?.Id;
-        var paymentType = (PluginContext.Operations.GetSailPlayPaymentType() as Resto.Front.Api.Data.Common.IEntity)?.Id;
+        var discountPaymentTypeId = PluginContext.Operations.GetSailPlayDiscountPaymentType()?.Id;
+        var paymentTypeId = PluginContext.Operations.GetSailPlayPaymentType()?.Id;
 
         // Copied with ToList so that deleting payment items does not change the list being walked.
         order.Payments.ToList().ForEach(item =>
@@ -34,7 +34,7 @@ public static class EditSessionExtensions
                 return;
             }
 
-            if (discountPaymentType == item.Type.Id || paymentType == item.Type.Id)
+            if (discountPaymentTypeId == item.Type.Id || paymentTypeId == item.Type.Id)
             {
                 editSession.DeleteExternalPaymentItem(item, order);
             }
