@@ -96,7 +96,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 // placeholders or truncated. Normalization always returns a new instance, so the
                 // reference check below matches only when the value is null and the field is also
                 // null.
-                var updatedCollection = GetValideFavoriteProductCollection(value);
+                var updatedCollection = GetValidFavoriteProductCollection(value);
                 if (updatedCollection == _favoriteProductCollection) {
                     return;
                 }
@@ -115,7 +115,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             get => _recommendationProductCollection;
             set
             {
-                var updatedCollection = GetValideRecommendationProductCollection(value);
+                var updatedCollection = GetValidRecommendationProductCollection(value);
                 if (updatedCollection == _recommendationProductCollection) {
                     return;
                 }
@@ -135,7 +135,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             set
             {
                 // Bonus products are normalized with the recommendation rule (three items).
-                var updatedCollection = GetValideRecommendationProductCollection(value);
+                var updatedCollection = GetValidRecommendationProductCollection(value);
                 if (updatedCollection == _bonusProductCollection) {
                     return;
                 }
@@ -154,7 +154,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             get => _personalActionCollection;
             set
             {
-                var updatedCollection = GetValidePersonalActionCollection(value);
+                var updatedCollection = GetValidPersonalActionCollection(value);
                 if (updatedCollection == _personalActionCollection) {
                     return;
                 }
@@ -980,12 +980,12 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 // off below, and the setter then clears the order's promocode data.
                 if (!IsPromocodeActivated)
                 {
-                    var uuid = order.GetCheckinData()?.UserPhone;
+                    var phone = order.GetCheckinData()?.UserPhone;
                     // A blank phone is passed as null rather than as an empty identifier.
-                    uuid = string.IsNullOrWhiteSpace(uuid) ? null : uuid;
+                    phone = string.IsNullOrWhiteSpace(phone) ? null : phone;
 
                     SetLoadingMessage(CultureHelper.GetCultureString("string_request_for_information_by_promo_code"));
-                    PromocodeStatus = Promocode.CheckPromocode(uuid);
+                    PromocodeStatus = Promocode.CheckPromocode(phone);
 
                     if (PromocodeStatus == PromocodeHelper.PromocodeStatus.Applied)
                     {
@@ -1187,9 +1187,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
         /// </summary>
         private void LoadPointsMax()
         {
-            var calcResponceContent = PluginContext.Operations.GetOrderById(OrderId).MarketingActionCalc(_operationService).GetMarketingActionCalcData();
+            var calcData = PluginContext.Operations.GetOrderById(OrderId).MarketingActionCalc(_operationService).GetMarketingActionCalcData();
              // A missing calculation result or cart yields 0, so no points can be redeemed.
-             _pointsMax = calcResponceContent?.Cart?.TotalDiscountPointsMaxForUser ?? 0;
+             _pointsMax = calcData?.Cart?.TotalDiscountPointsMaxForUser ?? 0;
 
             // Keeps Points within 1.._pointsMax when loading: zero, negative, or over-limit values
             // become the maximum. If _pointsMax is 0 (no calculation data), Points becomes 0.
@@ -1303,20 +1303,20 @@ namespace Plugin.SailPlay.App.Wpf.Models
             });
         }
 
-        #region Costrat colletcion to count
+        #region Constrain collection to count
 
-        private ObservableCollection<Product> GetValideFavoriteProductCollection(ObservableCollection<Product> collection)
+        private ObservableCollection<Product> GetValidFavoriteProductCollection(ObservableCollection<Product> collection)
         {
-            return GetValideCollection(collection, 3, () => new Product { Name = null });
+            return GetValidCollection(collection, 3, () => new Product { Name = null });
         }
-        private ObservableCollection<Product> GetValideRecommendationProductCollection(ObservableCollection<Product> collection)
+        private ObservableCollection<Product> GetValidRecommendationProductCollection(ObservableCollection<Product> collection)
         {
-            return GetValideCollection(collection, 3, () => new Product { Name = null });
+            return GetValidCollection(collection, 3, () => new Product { Name = null });
         }
 
-        private ObservableCollection<MarketingAction> GetValidePersonalActionCollection(ObservableCollection<MarketingAction> collection)
+        private ObservableCollection<MarketingAction> GetValidPersonalActionCollection(ObservableCollection<MarketingAction> collection)
         {
-            return GetValideCollection(collection, 3, () => new MarketingAction { Description = null });
+            return GetValidCollection(collection, 3, () => new MarketingAction { Description = null });
         }
 
         /// <summary>
@@ -1324,7 +1324,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
         /// longer input is cut. Example: 1 item with maxCount 3 gives that item plus 2 empty ones.
         /// Null input gives maxCount empty items, and any exception gives an empty collection.
         /// </summary>
-        private ObservableCollection<T> GetValideCollection<T>(ObservableCollection<T> collection, int maxCount, Func<T> emtpyItemGenerator)
+        private ObservableCollection<T> GetValidCollection<T>(ObservableCollection<T> collection, int maxCount, Func<T> emptyItemGenerator)
         {
             try
             {
@@ -1337,7 +1337,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                     // not changed, so the bound stays fixed while newCollection grows.
                     for (var i = 0; i < (maxCount - collection.Count); i++)
                     {
-                        newCollection.Add(emtpyItemGenerator.Invoke());
+                        newCollection.Add(emptyItemGenerator.Invoke());
                     }
 
                     return newCollection;
