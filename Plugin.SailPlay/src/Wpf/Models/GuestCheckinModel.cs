@@ -289,7 +289,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
         /// и выполняет переход к информации о госте.
         /// </summary>
         public void GoToUserInfo()
-            => RunLoadingOperation(_goToUserInfo);
+            => RunLoadingOperation(LoadGuestAndShowUserInfo);
 
         /// <summary>
         /// Вызывается при получении сканером какого либо значения.
@@ -336,7 +336,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
         /// Производит каскад операций получения данных о госте и перехода
         /// к информации о госте.
         /// </summary>
-        private void _goToUserInfo()
+        private void LoadGuestAndShowUserInfo()
         {
             // Phone is checked before card; since setting one locks the other, normally only one
             // of them is filled.

@@ -148,11 +148,11 @@ namespace Plugin.SailPlay.App.Wpf.Models
 
                 // Assumes at least 8 characters; a shorter value throws IndexOutOfRangeException,
                 // which IsValidDate catches. "05031990" gives "1990-03-05".
-                var days = string.Join("", _birthDate[0], _birthDate[1]);
-                var mounth = string.Join("", _birthDate[2], _birthDate[3]);
+                var day = string.Join("", _birthDate[0], _birthDate[1]);
+                var month = string.Join("", _birthDate[2], _birthDate[3]);
                 var year = string.Join("", _birthDate[4], _birthDate[5], _birthDate[6], _birthDate[7]);
 
-                return $"{year}-{mounth}-{days}";
+                return $"{year}-{month}-{day}";
             }
         }
 
@@ -311,7 +311,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
         /// Производит сохранение изменений о пользователе.
         /// </summary>
         public void Save()
-            => RunLoadingOperation(_save);
+            => RunLoadingOperation(SaveUserData);
 
         /// <summary>
         /// Производит загрузку данных о пользователе.
@@ -346,7 +346,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
         /// <summary>
         /// Производит сохранение данных.
         /// </summary>
-        private void _save()
+        private void SaveUserData()
         {
             // Сообщения для передачи информации.
             SetLoadingMessage(CultureHelper.GetCultureString("string_saving_information_about_guest"));

@@ -347,27 +347,27 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 {
                     SetLoadingMessage(CultureHelper.GetCultureString("string_checking_existing_guests"));
 
-                    RestSharp.RestResponse<Clients.SailPlay.Models.UserData> user =
+                    RestSharp.RestResponse<Clients.SailPlay.Models.UserData> response =
                         PluginContext.UserClient.GetUserInfo(
                             new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone));
 
                     // A null response and an unsuccessful one both stop here with the same error
                     // message, before any account is created.
-                    if (user == null)
+                    if (response == null)
                     {
                         PluginContext.Operations
                             .AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_create_guest_account"));
                         return;
                     }
 
-                    if (!user.IsSuccessful)
+                    if (!response.IsSuccessful)
                     {
                         PluginContext.Operations
                             .AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_create_guest_account"));
                         return;
                     }
 
-                    Clients.SailPlay.Models.UserData content = user.Data;
+                    Clients.SailPlay.Models.UserData content = response.Data;
 
                     // Reaching this line means the request itself succeeded. Only a response
                     // status of Success counts as an existing guest, so null data or any other
@@ -376,11 +376,11 @@ namespace Plugin.SailPlay.App.Wpf.Models
 
                     // A card number that fails validation, including an empty one, means "no
                     // card". The branches below cover the four found/card combinations.
-                    bool isNumberNotChecked = !new CardNumberValidator().Validate(CardNumber).IsValid;
+                    bool isCardNumberInvalid = !new CardNumberValidator().Validate(CardNumber).IsValid;
 
                     // This branch handles a new guest without a card, and only the phone number is
                     // sent to the service.
-                    if (!isUserFound && isNumberNotChecked)
+                    if (!isUserFound && isCardNumberInvalid)
                     {
                         SetLoadingMessage(CultureHelper.GetCultureString("string_create_guest_by_phone_number"));
 
@@ -403,7 +403,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                             .AddNotificationMessage(CultureHelper.GetCultureString(
                                 "string_guest_registered_successfully"));
                     }
-                    else if (!isUserFound && !isNumberNotChecked)
+                    else if (!isUserFound && !isCardNumberInvalid)
                     {
                         SetLoadingMessage(
                             CultureHelper.GetCultureString("string_creating_guest_by_phone_number_with_attached_card"));
@@ -426,18 +426,18 @@ namespace Plugin.SailPlay.App.Wpf.Models
                             return;
                         }
                     }
-                    else if (isUserFound && !isNumberNotChecked)
+                    else if (isUserFound && !isCardNumberInvalid)
                     {
                         SetLoadingMessage(CultureHelper.GetCultureString("string_linking_new_card_to_guest"));
 
-                        Clients.SailPlay.Models.UserData mergingNewGuest =
+                        Clients.SailPlay.Models.UserData cardUser =
                             PluginContext.UserClient.CreateUser(
                                 new Dictionary<UserIdParam, object>
                                 {
                                     { UserIdParam.PhoneOrCard, _cardNumber }
                                 }).Data;
 
-                        if (mergingNewGuest?.Status != ResponceStatus.Ok)
+                        if (cardUser?.Status != ResponceStatus.Ok)
                         {
                             PluginContext.Operations
                                 .AddErrorMessage(CultureHelper.GetCultureString("string_account_has_not_been_created"));

@@ -335,25 +335,25 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 {
                     SetLoadingMessage(CultureHelper.GetCultureString("string_checking_existing_guests"));
 
-                    RestSharp.RestResponse<Clients.SailPlay.Models.UserData> user =
+                    RestSharp.RestResponse<Clients.SailPlay.Models.UserData> response =
                         PluginContext.UserClient.GetUserInfo(
                             new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone));
 
-                    if (user == null)
+                    if (response == null)
                     {
                         PluginContext.Operations
                             .AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_register_new_guest_card"));
                         return;
                     }
 
-                    if (!user.IsSuccessful)
+                    if (!response.IsSuccessful)
                     {
                         PluginContext.Operations
                             .AddErrorMessage(CultureHelper.GetCultureString("string_failed_to_register_new_guest_card"));
                         return;
                     }
 
-                    Clients.SailPlay.Models.UserData content = user.Data;
+                    Clients.SailPlay.Models.UserData content = response.Data;
 
                     bool isUserFound = content?.Status == ResponceStatus.Ok;
 
@@ -409,9 +409,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         IOrder order = PluginContext.Operations.GetOrderById(_orderId.Value);
                         // The guest is fetched again so the check-in uses the profile after the
                         // merge, not the data returned by the merge call.
-                        user = PluginContext.UserClient.GetUserInfo(
+                        response = PluginContext.UserClient.GetUserInfo(
                             new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone));
-                        content = user.Data;
+                        content = response.Data;
 
                         if (content?.Status != ResponceStatus.Ok)
                         {
