@@ -32,11 +32,11 @@ namespace Plugin.SailPlay.App.Wpf.Models
         {
         }
 
-        public OrderMtsBonusModel(Guid orderGuid, IViewManager viewManager, Action<Exception> onError,
+        public OrderMtsBonusModel(Guid orderId, IViewManager viewManager, Action<Exception> onError,
             IOperationService operationService)
         {
             _operationService = operationService;
-            _orderId = orderGuid;
+            _orderId = orderId;
             _viewManager = viewManager;
             _onError = onError;
         }
@@ -64,9 +64,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
                 {
                     // A value that fails the bonus link rules is dropped silently: no message is
                     // shown and the window stays open.
-                    var validator = new BonusLinkValidator().Validate(value);
+                    var validation = new BonusLinkValidator().Validate(value);
                     
-                    if (validator.IsValid)
+                    if (validation.IsValid)
                     {
                         // The helper is passed the current order state looked up by id, not a
                         // cached instance, so edits made elsewhere are seen.

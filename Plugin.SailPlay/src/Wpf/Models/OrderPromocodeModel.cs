@@ -111,20 +111,20 @@ namespace Plugin.SailPlay.App.Wpf.Models
 
         }
 
-        public OrderPromocodeModel(Guid orderGuid, IViewManager viewManager, Action<Exception> onError,
+        public OrderPromocodeModel(Guid orderId, IViewManager viewManager, Action<Exception> onError,
             IOperationService operationService)
         {
             _operationService = operationService;
-            _orderId = orderGuid;
+            _orderId = orderId;
             _viewManager = viewManager;
             _onError = onError;
 
             PromocodeTitle = CultureHelper.GetCultureString("string_promocode");
 
-            var orderPromocodeData = PluginContext.Operations.GetOrderById(orderGuid);
+            var order = PluginContext.Operations.GetOrderById(orderId);
             // Restores the code already stored on the order, so reopening the screen shows its
             // earlier state.
-            Promocode = orderPromocodeData.GetPromocodeData();
+            Promocode = order.GetPromocodeData();
 
             IsPromocodeActivated = !string.IsNullOrWhiteSpace(Promocode);
             

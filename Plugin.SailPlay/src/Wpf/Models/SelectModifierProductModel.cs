@@ -162,7 +162,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
             SelectedModifiers = ModifiersItems.Sum(s => s.Count);
         }
 
-        public void ClearModifiers(object obj)
+        public void ClearModifiers(object parameter)
         {
             ModifiersItems
                 .ToList()
@@ -175,9 +175,9 @@ namespace Plugin.SailPlay.App.Wpf.Models
             SelectedModifiers = ModifiersItems.Sum(s => s.Count);
         }
 
-        public void AcceptModifierToOrder(object obj)
+        public void AcceptModifierToOrder(object parameter)
         {
-            if (obj is Window win)
+            if (parameter is Window window)
             {
                 foreach (var item in ModifiersItems.Where(q => q.Count > 0))
                 {
@@ -193,7 +193,7 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         _product);
                 }
                 // The window closes once every chosen item is added, or at once when none is.
-                win.Close();
+                window.Close();
             }
         }
 

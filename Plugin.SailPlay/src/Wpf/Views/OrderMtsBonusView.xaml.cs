@@ -28,12 +28,12 @@ namespace Plugin.SailPlay.App.Wpf.Views
         /// The order id is required. A null operationService falls back to
         /// PluginContext.Operations.
         /// </summary>
-        public static Window Generator(Guid orderGuid, IViewManager viewManager, Action<Exception> onError,
+        public static Window Generator(Guid orderId, IViewManager viewManager, Action<Exception> onError,
             IOperationService operationService)
         {
             var view = new OrderMtsBonusView();
             var model =
-                new OrderMtsBonusModel(orderGuid, viewManager, onError, operationService ?? PluginContext.Operations);
+                new OrderMtsBonusModel(orderId, viewManager, onError, operationService ?? PluginContext.Operations);
             var viewModel = new OrderMtsBonusViewModel();
             // Attaches a scanner to this view that forwards scans to the model's OnBarcodeScanned.
             // It is assigned before MvvmFactory builds the window, so the returned window already

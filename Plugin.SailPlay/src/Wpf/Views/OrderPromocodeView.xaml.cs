@@ -28,11 +28,11 @@ namespace Plugin.SailPlay.App.Wpf.Views
         /// Needs a concrete order id. A null operationService is replaced with
         /// PluginContext.Operations.
         /// </summary>
-        public static Window Generator(Guid orderGuid, IViewManager viewManager, Action<Exception> onError,
+        public static Window Generator(Guid orderId, IViewManager viewManager, Action<Exception> onError,
             IOperationService operationService)
         {
             var view = new OrderPromocodeView();
-            var model = new OrderPromocodeModel(orderGuid, viewManager, onError, operationService ?? PluginContext.Operations);
+            var model = new OrderPromocodeModel(orderId, viewManager, onError, operationService ?? PluginContext.Operations);
             var viewModel = new OrderPromocodeViewModel();
             // Scans on this window go to the model's OnBarcodeScanned. The scanner is created with
             // the model, before the window is assembled.

@@ -32,12 +32,12 @@ namespace Plugin.SailPlay.App.Wpf.Views
         public static Window Generator(IGroupModifier groupModifier, INewOrderProductItemStub product, IOrder order,
             Action<Exception> onError, IEditSession session, IOperationService operationService)
         {
-            var uiElement = new SelectModifierProductView();
+            var view = new SelectModifierProductView();
             var model = new SelectModifierProductModel(groupModifier, product, order, onError, session, operationService);
             var viewModel = new SelectModifierProductViewModel();
 
             // MvvmFactory ties the model, the view model and the view into the returned window.
-            return MvvmFactory.CreateWindow(model, viewModel, uiElement);
+            return MvvmFactory.CreateWindow(model, viewModel, view);
         }
     }
 }
