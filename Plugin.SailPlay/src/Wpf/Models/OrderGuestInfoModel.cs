@@ -20,7 +20,7 @@ using Serilog;
 namespace Plugin.SailPlay.App.Wpf.Models
 {
     /// <summary>
-    ///     Модель данных для экрана <see cref="GuestInfoView" />
+    ///     Модель данных для экрана <see cref="OrderGuestInfoView" />
     /// </summary>
     public class OrderGuestInfoModel : BaseModel
     {
@@ -694,13 +694,13 @@ namespace Plugin.SailPlay.App.Wpf.Models
                         CultureHelper.GetCultureString("string_subscription_name"),
                         CultureHelper.GetCultureString("string_subscription_description"),
                         15,
-                       ((DateTimeOffset)DateTime.Now.AddDays(-5.0))
+                       DateTime.Now.AddDays(-5.0)
                     ),
                     SubscriptionItem.Create(
                         CultureHelper.GetCultureString("string_subscription_name"),
                         CultureHelper.GetCultureString("string_subscription_description"),
                         15,
-                       ((DateTimeOffset)DateTime.Now.AddDays(-5.0))
+                       DateTime.Now.AddDays(-5.0)
                     )
             });
         }
